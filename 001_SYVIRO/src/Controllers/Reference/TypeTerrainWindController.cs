@@ -1,0 +1,36 @@
+#region
+
+using GlobalLibrary;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Caching.Memory;
+using SYVIRO.Data.Utilities;
+using SYVIRO.Models;
+using SYVIRO.Models.BussinessModels;
+using SYVIRO.Models.Enums;
+
+#endregion
+
+namespace SYVIRO.Controllers
+{
+    public class TypeTerrainWindController : BaseReferenceWithSortNumController<TypeTerrainForWind, string>
+    {
+        #region Properties
+
+        protected override string _partialViewPath => "Shared/EditDialogs/_editTypeTerrainWindPartial";
+
+        protected override string _viewPath => "~/Views/Reference/TypeTerrainWind.cshtml";
+
+        #endregion
+
+        #region Constructors
+
+        public TypeTerrainWindController(MVLContext context, IViewRenderService service, IMemoryCache cache)
+            : base(context, service, cache)
+        {
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,47 @@
+using System;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.Extensions.Caching.Memory;
+using SYVIRO.Models;
+using SYVIRO.Models.Enums;
+using SYVIRO.Data.Db;
+using BrataVo;
+using GlobalLibrary;
+using GlobalLibrary.Models;
+using Shaman.ExcelImport;
+using Shaman.ExcelImport.Models;
+using Shaman.ExcelImport.Interface;
+using SYVIRO.Models.ModelsAdd;
+
+namespace SYVIRO.Controllers
+{
+    /// <summary>
+    /// Контроллер импорта линии
+    /// </summary>
+    public class ImportLineController : BaseImportController
+    {
+        #region Constructors
+
+        public ImportLineController(MVLContext context, IServiceProvider service, IMemoryCache cache) : base(context, service, cache) { }
+
+        #endregion
+
+        #region Constants
+
+        /// <summary>
+        /// Путь шаблона для загрузки данных
+        /// </summary>
+        protected override string _templatePath { get { return "~/template/ExcelImport/LineImport.xlsx"; } }
+
+        /// <summary>
+        /// Тип загрузки
+        /// </summary>
+        protected override ETypeImport _typeImport { get { return ETypeImport.Line; } }
+
+        /// <summary>
+        /// Имя вида загрузки
+        /// </summary>
+        protected override string _viewPath { get { return "~/Views/Import/LineImport.cshtml"; } }
+
+        #endregion
+    }
+}

@@ -1,0 +1,4 @@
+namespace SYVIRO.Calculate.Calculate
+{
+    public class Coeffs { }
+}

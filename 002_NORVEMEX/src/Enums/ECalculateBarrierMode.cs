@@ -1,0 +1,13 @@
+using System.ComponentModel;
+
+namespace SYVIRO.Calculate.Enums
+{
+    public enum ECalculateBarrierMode
+    {
+        [Description("По высоте от уровня моря")]
+        ByBasement,
+
+        [Description("По расстоянию от провода")]
+        ByWireDistance
+    }
+}

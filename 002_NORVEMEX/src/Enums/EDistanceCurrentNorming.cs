@@ -1,0 +1,14 @@
+using System.ComponentModel;
+
+namespace SYVIRO.Calculate.Enums
+{
+    public enum EDistanceCurrentNorming
+    {
+        [Description("C учетом максимальной токовой нагрузки")]
+        Imax,
+
+        [Description("Без учета токовой нагрузки")]
+        I0
+
+    }
+}

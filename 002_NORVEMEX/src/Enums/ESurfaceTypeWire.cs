@@ -1,0 +1,8 @@
+namespace SYVIRO.Calculate.Enums
+{
+    public enum ESurfaceTypeWire
+    {
+        Stranded = 0,
+        Solid = 1
+    }
+}

@@ -1,0 +1,13 @@
+namespace SYVIRO.Calculate.Enums
+{
+    public enum ETypeAir
+    {
+        Dirty,
+
+        Sunny,
+
+        Polluted,
+
+        Other
+    }
+}

@@ -1,0 +1,13 @@
+using System.ComponentModel;
+
+namespace SYVIRO.Calculate.Enums
+{
+    public enum ETypeConnection
+    {
+        [Description("Прямое")]
+        Straight,
+
+        [Description("Параллельное")]
+        Fork
+    }
+}

@@ -1,0 +1,8 @@
+namespace SYVIRO.Calculate.Enums
+{
+    public enum ETypeRelief
+    {
+        Barrier = 1,
+        Point = 2
+    }
+}

@@ -1,0 +1,9 @@
+namespace SYVIRO.Calculate.Enums
+{
+    public enum ETypeTerminalCurrent
+    {
+        Emergency = 1,
+
+        Permissible
+    }
+}

@@ -1,0 +1,11 @@
+namespace SYVIRO.Calculate.Enums
+{
+    public enum ETypeWire
+    {
+        Aluminum,
+        Copper,
+        Steel,
+        AluminiumSteel,
+        Other
+    }
+}

@@ -1,0 +1,7 @@
+namespace BrataVo.Models.ApiModels
+{
+    public class SpanOverloadCalcResult
+    {
+		public float OverloadCurrent { get; set; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace SYVIRO.Calculate.Contract
+{
+    public interface IConditionOnePoint : ICondition
+    {
+        float SizeMidSpan { get; set; }
+
+        float MidAltitude { get; set; }
+    }
+}

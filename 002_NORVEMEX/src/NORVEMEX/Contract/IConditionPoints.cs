@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace SYVIRO.Calculate.Contract
+{
+    public interface IConditionPoints : ICondition
+    {
+        ICollection<IPointMeasuring> PointsBuildingSpan { get; set; }
+    }
+}

@@ -1,0 +1,80 @@
+using System;
+using System.Threading.Tasks;
+using DbCustomLogger;
+using DbCustomLogger.Models;
+using Microsoft.EntityFrameworkCore;
+using SYVIRO.Models.Enums;
+
+
+namespace SYVIRO
+{
+    public static class Logger
+    {
+
+        #region Methods
+
+        public static async Task<bool> AddLogAsync(Exception ex)
+        {
+            return Task.Run(() =>
+            {
+                try
+                {
+                    using (var db = new MVLContext())
+                    {
+                        string messageLog = ex.Message + (ex.InnerException != null ? ex.InnerException.Message : "");
+                        if (messageLog.Length >= 4000)
+                            messageLog = messageLog.Substring(0, 4000);
+                        var addingLog = db.Logs.Add(new CustomLog { EventLogType = LogEventEnum.Exception, ExceptionStackTrace = ex.StackTrace, MessageLog = messageLog, ControllerName = ex.Source });
+                        db.SaveChanges();
+                        return addingLog.State == EntityState.Added;
+                    }
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+               
+            }).Result;
+        }
+
+        public static async Task<bool> AddLogImportAsync(string message, ETypeImport type, EResultImport result, Guid updateToken)
+        {
+
+            try
+            {
+                using (var db = new MVLContext())
+                {
+                    var res = await db.ImportLogs.AddAsync(new ImportLog
+                    {
+                        Id = Guid.NewGuid(),
+                        HistoryImportID = updateToken,
+                        Result = result,
+                        Message = message,
+                        Type = type
+                    });
+
+                    await db.SaveChangesAsync();
+                    return res.State == EntityState.Added;
+                }
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
+
+        public static string GetEventName(int id)
+        {
+            switch (id)
+            {
+                case 0:
+                    return "Ошибка";
+                case 1:
+                    return "Информационное сообщение";
+                default:
+                    return "Неопозннаное событие";
+            }
+        }
+        #endregion
+    }
+}

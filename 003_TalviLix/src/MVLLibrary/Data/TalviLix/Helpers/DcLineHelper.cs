@@ -1,0 +1,29 @@
+using Microsoft.EntityFrameworkCore;
+using SYVIRO;
+using SYVIRO.Models;
+using TalviLix;
+using System;
+using System.Linq;
+
+namespace TalviLix.Helpers
+{
+    public static class DcLineHelper
+    {
+        public static int GetMaxNumber(Guid dcId, MVLContext _db)
+        {
+
+            try
+            {
+                if (_db == null)
+                    _db = new MVLContext();
+                int maxNumber = _db.DcLine.AsNoTracking().Where(x => x.DcID == dcId).DefaultIfEmpty().Max(x => x.SortNumber) + 1;
+                return maxNumber;
+            }
+            catch (Exception ex)
+            {
+                Logger.AddLogAsync(ex);
+                return -1;
+            }
+        }
+    }
+}

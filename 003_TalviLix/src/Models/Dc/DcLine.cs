@@ -1,0 +1,15 @@
+using SYVIRO.Models.Enums;
+using SYVIRO.Models.Interfaces;
+using System;
+
+namespace SYVIRO.Models
+{
+    public class DcLine
+    {
+        public int SortNumber { get; set; }
+        public Guid DcID { get; set; }
+        public Dc Dc { get; set; }
+        public Guid LineId { get; set; }
+        public Line Line { get; set; }
+    }
+}

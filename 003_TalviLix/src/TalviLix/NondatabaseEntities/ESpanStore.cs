@@ -1,0 +1,14 @@
+using System.ComponentModel;
+
+namespace SYVIRO
+{
+    public enum ESpanImport
+    {
+        [Description("Неизвестно")]
+        Unknown,
+        [Description("Замер в середине пролета")]
+        OnePoint,
+        [Description("Замер по двум точкам")]
+        TwoPoint,
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace SYVIRO.Models
+{
+    public enum ETypeIgnore
+    {
+        [System.ComponentModel.Description("Линия")]
+        Line,
+        [System.ComponentModel.Description("Пролет")]
+        Span,
+        [System.ComponentModel.Description("Подразделение")]
+        Dc
+    }
+}

@@ -1,0 +1,8 @@
+namespace SYVIRO.Models.Enums
+{
+    public enum EPositionTerminal
+    {
+        Begin = 1,
+        End = 2
+    }
+}

@@ -1,0 +1,9 @@
+namespace SYVIRO.Models.Enums
+{
+    public enum ETypeMessageUser
+    {
+        Error  = 1,
+        Warning = 2,
+        Info = 3,
+    }
+}

@@ -1,0 +1,17 @@
+namespace SYVIRO.Models.Enums
+{
+    /// <summary>
+    /// Тип тока на оборудовании (аварийный или допустимый)
+    /// </summary>
+    public enum ETypeTerminalCurrent
+    {
+        /// <summary>
+        /// аварийный
+        /// </summary>
+        Emergency = 1,
+        /// <summary>
+        /// допустимый
+        /// </summary>
+        Permissible = 2
+    }
+}

@@ -1,0 +1,12 @@
+using SYVIRO.Calculate.Contract;
+using System;
+
+namespace SYVIRO.Models.ContractModels.Line
+{
+    public class TypeTerminalContract : ITypeTerminalEquipment
+    {
+        public Guid ID { get; set; }
+
+        public string Name { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+using SYVIRO.Calculate.Contract;
+
+namespace SYVIRO.Models.ContractModels
+{
+    public class PointF : IPointF
+    {
+        public PointF(float x, float y)
+        {
+            IsEmpty = false;
+            X = x;
+            Y = y;
+        }
+
+        public bool IsEmpty { get; }
+        public float X { get; set; }
+        public float Y { get; set; }
+    }
+}
