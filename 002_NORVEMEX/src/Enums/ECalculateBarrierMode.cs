@@ -8,6 +8,9 @@ namespace SYVIRO.Calculate.Enums
         ByBasement,
 
         [Description("По расстоянию от провода")]
-        ByWireDistance
+        ByWireDistance,
+
+        [Description("По высоте от уровня моря")]
+        Altitude = ByBasement
     }
 }

@@ -14,6 +14,12 @@ namespace SYVIRO.Calculate.Enums
         Distance,
 
         [Description("По ПУЭ")]
-        Pue
+        Pue,
+
+        [Description("Результирующее")]
+        Dtn = Result,
+
+        [Description("По ПУЭ")]
+        Admissible = Pue
     }
 }

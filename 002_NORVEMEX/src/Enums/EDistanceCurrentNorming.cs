@@ -8,7 +8,9 @@ namespace SYVIRO.Calculate.Enums
         Imax,
 
         [Description("Без учета токовой нагрузки")]
-        I0
+        I0,
 
+        [Description("Без учета токовой нагрузки")]
+        PUE7 = I0
     }
 }

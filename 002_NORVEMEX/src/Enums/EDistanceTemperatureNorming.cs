@@ -14,6 +14,9 @@ namespace SYVIRO.Calculate.Enums
         T99max,
 
         [Description("При заданной температуре окружающего воздуха")]
-        Tspec
+        Tspec,
+
+        [Description("При наивысшей температуре окружающего воздуха")]
+        TN0 = Tmax
     }
 }

@@ -3,6 +3,8 @@ namespace SYVIRO.Calculate.Enums
     public enum ESurfaceTypeWire
     {
         Stranded = 0,
-        Solid = 1
+        Solid = 1,
+        NORMAL = Solid,
+        Round = Solid
     }
 }

@@ -44,6 +44,12 @@ namespace SYVIRO.Calculate.Enums
         Temp40 = 40,
 
         [Description("45")]
-        Temp45 = 45
+        Temp45 = 45,
+
+        [Description("45")]
+        Min45 = Temp45,
+
+        [Description("25")]
+        Norma = Temp25
     }
 }

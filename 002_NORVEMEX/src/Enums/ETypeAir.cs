@@ -8,6 +8,11 @@ namespace SYVIRO.Calculate.Enums
 
         Polluted,
 
-        Other
+        Other,
+
+        Dust = Dirty,
+        Town = Dirty,
+        PollutedIndustry = Dirty,
+        NotInclude = Other
     }
 }

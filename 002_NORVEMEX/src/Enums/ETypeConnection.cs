@@ -8,6 +8,15 @@ namespace SYVIRO.Calculate.Enums
         Straight,
 
         [Description("Параллельное")]
-        Fork
+        Fork,
+
+        [Description("Прямое")]
+        Single = Straight,
+
+        [Description("Параллельное")]
+        Double = Fork,
+
+        [Description("Параллельное")]
+        SplitPhase = Fork
     }
 }

@@ -3,6 +3,7 @@ namespace SYVIRO.Calculate.Enums
     public enum ETypeRelief
     {
         Barrier = 1,
-        Point = 2
+        Point = 2,
+        PointMeasuring = Point
     }
 }

@@ -26,6 +26,39 @@ namespace SYVIRO.Calculate.Enums
         CableLine,
 
         [Description("Провод")]
-        WireSpan
+        WireSpan,
+
+        [Description("Выключатель")]
+        SwitchOff = Switcher,
+
+        [Description("Выключатель")]
+        KaSwitch = Switcher,
+
+        [Description("Заградитель")]
+        SeparatePhase = Blocker,
+
+        [Description("Шина")]
+        SeparatePower = Tire,
+
+        [Description("Ошиновка")]
+        Busbar = Bus,
+
+        [Description("Разъединитель")]
+        Switch = Disconnector,
+
+        [Description("Трансформатор тока")]
+        CurrentTransformer = Transformer,
+
+        [Description("Кабельный участок")]
+        Cable = CableLine,
+
+        [Description("Кабельный участок")]
+        VLCable = CableLine,
+
+        [Description("Провод")]
+        Beam = WireSpan,
+
+        [Description("Провод")]
+        Wire = WireSpan
     }
 }

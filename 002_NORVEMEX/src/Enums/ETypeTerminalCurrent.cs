@@ -4,6 +4,12 @@ namespace SYVIRO.Calculate.Enums
     {
         Emergency = 1,
 
-        Permissible
+        Permissible,
+
+        // ДДТН
+        Max = Permissible,
+        Maximum = Permissible,
+        // АДТН
+        Minimum = Emergency
     }
 }

@@ -6,6 +6,18 @@ namespace SYVIRO.Calculate.Enums
         Copper,
         Steel,
         AluminiumSteel,
-        Other
+        Other,
+
+        Alluminium = Aluminum,
+        Aluminium = Aluminum,
+        Alumoniy = Aluminum,
+        UNSC = Aluminum,
+
+        // Марки проводов справочника: А, М, С/ПС/ПСО, АС, прочие
+        TWIST_M = Aluminum,
+        STEP_M = Copper,
+        TWO_METAL = Steel,
+        AC = AluminiumSteel,
+        ND = Other
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
+using static GlobalLibrary.EnumHelper;
 using SYVIRO.Calculate.Enums;
 using Newtonsoft.Json;
 using SYVIRO.Calculate.CalculatePart;
@@ -233,8 +234,8 @@ namespace SYVIRO.Calculate
                     var gamma1 = _api.Gamma.Ga1n(specificMass, s);
                     var gamma4 =
                         _api.Gamma.Ga4n(
-                            speedWind: span.Condition.WindSpeed, alpha: span.Condition.WindDirection,
-                            d: span.Wire.DiameterWire, s: s, length: span.LengthSpan);
+                            vWind: span.Condition.WindSpeed, dWind: span.Condition.WindDirection,
+                            diameterWire: span.Wire.DiameterWire, squareWire: s, lengthSpan: span.LengthSpan);
                     gamma = _api.Gamma.Ga6n(gamma1, gamma4);
                 }
                 else
@@ -384,8 +385,8 @@ namespace SYVIRO.Calculate
                     var gamma1 = _api.Gamma.Ga1n(specificMass, s);
                     var gamma4 =
                         _api.Gamma.Ga4n(
-                            speedWind: span.Condition.WindSpeed, alpha: span.Condition.WindDirection,
-                            d: span.Wire.DiameterWire, s: s, length: span.LengthSpan);
+                            vWind: span.Condition.WindSpeed, dWind: span.Condition.WindDirection,
+                            diameterWire: span.Wire.DiameterWire, squareWire: s, lengthSpan: span.LengthSpan);
                     gamma = _api.Gamma.Ga6n(gamma1, gamma4);
                 }
                 else
@@ -728,8 +729,8 @@ namespace SYVIRO.Calculate
                     var gamma1 = _api.Gamma.Ga1n(specificMass, s);
                     var gamma4 =
                         _api.Gamma.Ga4n(
-                            speedWind: span.Condition.WindSpeed, alpha: span.Condition.WindDirection,
-                            d: span.Wire.DiameterWire, s: s, length: span.LengthSpan);
+                            vWind: span.Condition.WindSpeed, dWind: span.Condition.WindDirection,
+                            diameterWire: span.Wire.DiameterWire, squareWire: s, lengthSpan: span.LengthSpan);
                     gamma = _api.Gamma.Ga6n(gamma1, gamma4);
                 }
                 else
@@ -1221,8 +1222,8 @@ namespace SYVIRO.Calculate
                 }
 
 
-                var temps = Enum.GetValues(typeof(ETemperatureTerminal));
-                var types = Enum.GetValues(typeof(ETypeTerminalCurrent));
+                var temps = Enum.GetValues(typeof(ETemperatureTerminal)).Cast<ETemperatureTerminal>().Distinct().ToArray();
+                var types = Enum.GetValues(typeof(ETypeTerminalCurrent)).Cast<ETypeTerminalCurrent>().Distinct().ToArray();
                 foreach (ETypeTerminalCurrent type in types)
                 {
                     foreach (ETemperatureTerminal temp in temps)
@@ -1388,12 +1389,12 @@ namespace SYVIRO.Calculate
                             if (t.TypeTerminal != ETypeTerminal.Bus && t.TypeTerminal != ETypeTerminal.Tire &&
                                 t.TypeTerminal != ETypeTerminal.WireSpan)
                             {
-                                if (t.Position == 0 && line.FromConnectionType == EConnectionType.SplitPhase)
+                                if (t.Position == 0 && line.FromConnectionType == ETypeConnection.SplitPhase)
                                 {
                                     reduceCount = 1;
                                 }
 
-                                if (t.Position == 1 && line.ToConnectionType == EConnectionType.SplitPhase)
+                                if (t.Position == 1 && line.ToConnectionType == ETypeConnection.SplitPhase)
                                 {
                                     reduceCount = 1;
                                 }
@@ -2169,8 +2170,8 @@ namespace SYVIRO.Calculate
                     var gamma1 = _api.Gamma.Ga1n(specificMass, s);
                     var gamma4 =
                         _api.Gamma.Ga4n(
-                            speedWind: span.Condition.WindSpeed, alpha: span.Condition.WindDirection,
-                            d: span.Wire.DiameterWire, s: s, length: span.LengthSpan);
+                            vWind: span.Condition.WindSpeed, dWind: span.Condition.WindDirection,
+                            diameterWire: span.Wire.DiameterWire, squareWire: s, lengthSpan: span.LengthSpan);
                     gamma = _api.Gamma.Ga6n(gamma1, gamma4);
                 }
                 else

@@ -3,6 +3,7 @@ using SYVIRO.Calculate.Enums;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace SYVIRO.Models.CalcViewModels
 {
@@ -43,7 +44,7 @@ namespace SYVIRO.Models.CalcViewModels
 
 		public SpanCalcViewEx()
 		{
-			Array temperatureTypes = Enum.GetValues(typeof(ETemperatureTerminal));
+			Array temperatureTypes = Enum.GetValues(typeof(ETemperatureTerminal)).Cast<ETemperatureTerminal>().Distinct().ToArray();
 			Icont = new double[temperatureTypes.Length];
 			Iemrg = new double[temperatureTypes.Length];
 
@@ -78,7 +79,7 @@ namespace SYVIRO.Models.CalcViewModels
 			Spans = new List<SpanCalcViewEx>();
 			SpanNameError = new List<string>();
 
-			Array temperatureTypes = Enum.GetValues(typeof(ETemperatureTerminal));
+			Array temperatureTypes = Enum.GetValues(typeof(ETemperatureTerminal)).Cast<ETemperatureTerminal>().Distinct().ToArray();
 			Iminimals = new double[temperatureTypes.Length];
 			for (int i = 0; i < temperatureTypes.Length; i++)
 			{

@@ -37,7 +37,7 @@ namespace SYVIRO
             }).Result;
         }
 
-        public static async Task<bool> AddLogImportAsync(string message, ETypeImport type, EResultImport result, Guid updateToken)
+        public static async Task<bool> AddLogImportAsync(string messageText, ETypeImport typeImport, EResultImport resultImport = EResultImport.Error, Guid updateToken = default)
         {
 
             try
@@ -48,9 +48,9 @@ namespace SYVIRO
                     {
                         Id = Guid.NewGuid(),
                         HistoryImportID = updateToken,
-                        Result = result,
-                        Message = message,
-                        Type = type
+                        Result = resultImport,
+                        Message = messageText,
+                        Type = typeImport
                     });
 
                     await db.SaveChangesAsync();

@@ -1,4 +1,4 @@
-using CalculateBaseMethod;
+using SYVIRO.Calculate.Extension;
 using SYVIRO.Calculate.CalculatePart.Base;
 using SYVIRO.Calculate.Contract;
 using SYVIRO.Calculate.Enums;

@@ -10,6 +10,15 @@ namespace SYVIRO.Calculate.Logger.Attributes
 
         Important = 3,
 
-        Main = 4
+        Main = 4,
+
+        None = SwitchOff,
+        Nothing = SwitchOff,
+        Manual = OnlyAPI,
+        Info = All,
+        Custom = All,
+        Prog_Test = All,
+        Error = Important,
+        Minimum = Main
     }
 }

@@ -1,5 +1,4 @@
 using SYVIRO.Models.Enums;
-using SYVIRO.Models.Interfaces;
 using System;
 
 namespace SYVIRO.Models

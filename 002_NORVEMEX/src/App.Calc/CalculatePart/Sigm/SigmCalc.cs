@@ -41,7 +41,8 @@ namespace SYVIRO.Calculate.CalculatePart.Sigm
         {
             float sigmvM = 0,sigmvP,sigmvL,eps = 0.001f, KF, sR;
 
-            API.LengthSpans.LengthEqSpan(gaMass, sigmR0, lengthSpan, deltHWire, out float lengthSpanBig, out _);
+            float lengthSpanBig = 0, lengthSpanSmall = 0;
+            API.LengthSpans.LengthEqSpan(gaMass, sigmR0, lengthSpan, deltHWire, ref lengthSpanBig, ref lengthSpanSmall);
 
             float C = API.Sigms.CoeffC(sigmR0, gaMass, lengthSpanBig, lengthSpan);
 
@@ -234,7 +235,7 @@ namespace SYVIRO.Calculate.CalculatePart.Sigm
             float lengthSpanBig=0;
             float lengthSpanSmall=0;
 
-            API.LengthSpans.LengthEqSpan( gaR, sigm0R, lengthSpan, deltaH, out lengthSpanBig, out lengthSpanSmall);
+            API.LengthSpans.LengthEqSpan( gaR, sigm0R, lengthSpan, deltaH, ref lengthSpanBig, ref lengthSpanSmall);
             double eps = 0.001;
             double C = sigm0R / gaR * (Math.Sinh(gaR * lengthSpanBig / 2.0 / sigm0R) + Math.Sinh(gaR * (2.0 * lengthSpan - lengthSpanBig) / 2.0 / sigm0R));
             double sigmTemp = sigm0R;
@@ -283,7 +284,7 @@ namespace SYVIRO.Calculate.CalculatePart.Sigm
                 float deltaSigm = -0.1f;
                 for (int iter = 0; Math.Abs(Hx - Hsp) > 0.001f && iter < 50000; iter++)
                 {
-                    API.LengthSpans.LengthEqSpan(gaMass, sigm, span.LengthSpan, deltHWire, out lengthEqSpanBig, out lengthEqSpanSmall);
+                    API.LengthSpans.LengthEqSpan(gaMass, sigm, span.LengthSpan, deltHWire, ref lengthEqSpanBig, ref lengthEqSpanSmall);
                     float sigmaMax = API.Sags.Sag(sigm, gaMass, lengthEqSpanBig);
                     float sigmaMin = API.Sags.Sag(sigm, gaMass, lengthEqSpanSmall);
                     float lengthEqSpan_2 = -lengthEqSpanBig / 2;

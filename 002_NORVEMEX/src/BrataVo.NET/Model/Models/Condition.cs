@@ -2,6 +2,7 @@ using SYVIRO.Calculate.Contract;
 using SYVIRO.Calculate.Enums;
 using System;
 using System.Collections.Generic;
+using GlobalLibrary;
 
 namespace SYVIRO.Calculate.Models
 { 
@@ -56,7 +57,7 @@ namespace SYVIRO.Calculate.Models
         /// </summary>
         public ICollection<IPointMeasuring> PointsBuildingSpan { get; set; }
 
-        public static Condition WorstConditions(EDistanceTemperatureNorming tempNorming, float? tempNormingValue)
+        public static Condition WorstConditions(EDistanceTemperatureNorming tempNorming = EDistanceTemperatureNorming.Tmax, float? tempNormingValue = null)
         {
             Condition cond = new Condition()
             {

@@ -2,15 +2,11 @@ using SYVIRO.Calculate.CalculatePart.Axes;
 using SYVIRO.Calculate.CalculatePart.Base;
 using SYVIRO.Calculate.CalculatePart.LengthSpan;
 using SYVIRO.Calculate.CalculatePart.Sags;
-using SYVIRO.Calculate.CalculatePart.Sigms;
-using SYVIRO.Calculate.CalculatePart.SpanSides;
-using SYVIRO.Calculate.CalculatePart.Spans;
 using SYVIRO.Calculate.CalculatePart.Wires;
 using SYVIRO.Calculate.Contract;
 using SYVIRO.Calculate.Models;
 using System.Collections.Generic;
 using System.Numerics;
-using static SYVIRO.Calculate.CalculatePart.Sigms.SigmCalc;
 
 namespace SYVIRO.Calculate.CalculatePart.Mech
 {

@@ -14,6 +14,12 @@ namespace SYVIRO.Models.Enums
         /// ДопТокСпус I0
         /// </summary>
         [System.ComponentModel.Description("Без учета токовой нагрузки")]
-        I0
+        I0,
+        [System.ComponentModel.Description("C учетом максимальной токовой нагрузки")]
+        I_1_3 = Imax,
+        [System.ComponentModel.Description("C учетом максимальной токовой нагрузки")]
+        Whole = Imax,
+        [System.ComponentModel.Description("Без учета токовой нагрузки")]
+        I_0 = I0
     }
 }

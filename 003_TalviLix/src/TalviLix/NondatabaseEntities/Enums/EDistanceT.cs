@@ -24,6 +24,14 @@ namespace SYVIRO.Models.Enums
         /// При заданной температуре
         /// </summary>
         [System.ComponentModel.Description("При заданной температуре окружающего воздуха")]
-        Tspec
+        Tspec,
+        [System.ComponentModel.Description("При наивысшей температуре окружающего воздуха")]
+        I_Up = Tmax,
+        [System.ComponentModel.Description("При среднегодовой температуре окружающего воздуха")]
+        I_Dn = Tavg,
+        [System.ComponentModel.Description("При температуре воздуха теплого периода с обеспеченностью 0.99")]
+        WindNormat = T99max,
+        [System.ComponentModel.Description("При заданной температуре окружающего воздуха")]
+        Specified = Tspec
     }
 }

@@ -21,6 +21,32 @@ namespace SYVIRO.Models.Enums
         [System.ComponentModel.Description("Концевое оборудование линии")]
         LineEquipment,
         [System.ComponentModel.Description("База ПК версии")]
-        DelphiDb
+        DelphiDb,
+        [System.ComponentModel.Description("Провод")]
+        Import = Wire,
+        [System.ComponentModel.Description("Линия")]
+        Lines = Line,
+        [System.ComponentModel.Description("Линия")]
+        LineRegion = Line,
+        [System.ComponentModel.Description("Линия")]
+        ApplyFile = Line,
+        [System.ComponentModel.Description("Пролет")]
+        Spans = Span,
+        [System.ComponentModel.Description("Пролет")]
+        Импорт_пролетов = Span,
+        [System.ComponentModel.Description("Класс напряжения")]
+        TypeLine = VoltageClass,
+        [System.ComponentModel.Description("Подразделение")]
+        Department = Dc,
+        [System.ComponentModel.Description("Допустимые габариты")]
+        DistanceInfo = AllowDistance,
+        [System.ComponentModel.Description("Допустимые габариты")]
+        None = AllowDistance,
+        [System.ComponentModel.Description("Концевое оборудование")]
+        EndEquipment = Equipment,
+        [System.ComponentModel.Description("Концевое оборудование")]
+        TerminalEquipmentDtn = Equipment,
+        [System.ComponentModel.Description("Концевое оборудование линии")]
+        EndEquipmentLine = LineEquipment
     }
 }

@@ -12,6 +12,16 @@ namespace SYVIRO.Models.Enums
         /// <summary>
         /// допустимый
         /// </summary>
-        Permissible = 2
+        Permissible = 2,
+        /// <summary>
+        /// ДДТН, длительный
+        /// </summary>
+        Ddtn = Permissible,
+        Long = Permissible,
+        /// <summary>
+        /// АДТН, максимальный
+        /// </summary>
+        Adtn = Emergency,
+        Maximum = Emergency
     }
 }

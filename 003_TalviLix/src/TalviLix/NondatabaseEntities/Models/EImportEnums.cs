@@ -9,6 +9,22 @@ namespace SYVIRO.Models.Enums
         [System.ComponentModel.Description("Импорт выполнен, но есть не импортированные записи")]
         SuccessWithError,
         [System.ComponentModel.Description("Импорт не выполнен из-за настроек игнорирования")]
-        Warning
+        Warning,
+        [System.ComponentModel.Description("Импорт успешно завершился")]
+        OK = Success,
+        [System.ComponentModel.Description("Импорт успешно завершился")]
+        Ok = Success,
+        [System.ComponentModel.Description("Импорт успешно завершился")]
+        True = Success,
+        [System.ComponentModel.Description("Импорт успешно завершился")]
+        Успешно = Success,
+        [System.ComponentModel.Description("Импорт не выполнен")]
+        Ошибка = Error,
+        [System.ComponentModel.Description("Импорт выполнен, но есть не импортированные записи")]
+        Импорт_с_ошибкой = SuccessWithError,
+        [System.ComponentModel.Description("Импорт не выполнен из-за настроек игнорирования")]
+        Info = Warning,
+        [System.ComponentModel.Description("Импорт не выполнен из-за настроек игнорирования")]
+        Trans = Warning
     }
 }

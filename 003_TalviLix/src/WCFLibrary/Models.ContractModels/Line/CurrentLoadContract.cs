@@ -10,9 +10,9 @@ namespace SYVIRO.Models.ContractModels.Line
         {
             this.TheCurrent = current.Current;
             this.TerminalEquipmentId = current.TerminalEquipmentId;
-            this.Temperature = current.Temperature;
-            this.Type = current.Type;
-            this.Time = current.Time;
+            this.Temperature = (ETemperatureTerminal)current.Temperature;
+            this.Type = (ETypeTerminalCurrent)current.Type;
+            this.Time = (ETimeTerminal)current.Time;
         }
         public float TheCurrent { get; set; }
         public Guid TerminalEquipmentId { get; set; }

@@ -39,21 +39,26 @@ namespace SYVIRO.Calculate.CalculatePart
 
         internal MethodsAPI(Guid calcId, ICalculationLogger logger)
         {
-            Sags = new SagCalc(this);
-            Axes = new AxesCalc(this);
-            Alfas = new AlfaCalc(this);
-            Sigms = new SigmCalc(this);
-            Wires = new WireCalc(this);
-            Spans = new SpanCalc(this);
-            Mechs = new MechCalc(this);
-            Gamma = new GammaCalc(this);
-            Coeffs = new CoeffsCalc(this);
-            Currents = new CurrentCalc(this);
-            Criterions = new CriterionCalc(this);
-            Points = new PointsOfWireCalc(this);
-            LengthSpans = new LengthSpanCalc(this);
-            WeatherCriterions = new WeatherCriterionCalc(this);
-            Overloads = new OverloadCalc(this);
+            Sags = Create<SagCalc, ISagCalc>(calcId, logger);
+            Axes = Create<AxesCalc, IAxesCalc>(calcId, logger);
+            Alfas = Create<AlfaCalc, IAlfaCalc>(calcId, logger);
+            Sigms = Create<SigmCalc, ISigmCalc>(calcId, logger);
+            Wires = Create<WireCalc, IWireCalc>(calcId, logger);
+            Spans = Create<SpanCalc, ISpanCalc>(calcId, logger);
+            Mechs = Create<MechCalc, IMechCalc>(calcId, logger);
+            Gamma = Create<GammaCalc, IGammaCalc>(calcId, logger);
+            Coeffs = Create<CoeffsCalc, ICoeffsCalc>(calcId, logger);
+            Currents = Create<CurrentCalc, ICurrentCalc>(calcId, logger);
+            Criterions = Create<CriterionCalc, ICriterionCalc>(calcId, logger);
+            Points = Create<PointsOfWireCalc, IPointsOfWireCalc>(calcId, logger);
+            LengthSpans = Create<LengthSpanCalc, ILengthSpanCalc>(calcId, logger);
+            WeatherCriterions = Create<WeatherCriterionCalc, IWeatherCriterions>(calcId, logger);
+            Overloads = Create<OverloadCalc, IOverloadCalc>(calcId, logger);
+        }
+
+        private TInterface Create<Tclass, TInterface>(Guid calcId, ICalculationLogger logger) where Tclass : TInterface where TInterface : Base.IApiCalc
+        {
+            return new CalcFactory<Tclass, TInterface>(calcId, logger).CreateCalcFactory(this);
         }
     }
 }

@@ -97,7 +97,7 @@ namespace SYVIRO.Calculate.CalculatePart.Wires
                     tmax = pt;
                 }
                 iter += 1;
-            } while ((Math.Abs(tmax - tmin) > 0.01) || (iter > 1000));
+            } while ((Math.Abs(tmax - tmin) > 0.01) && (iter < 1000));
             return pt;
         }
 

@@ -2,11 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Reflection;
-using SYVIRO.Calculate.Enums;
 
-namespace SYVIRO.Calculate
+namespace GlobalLibrary
 {
-    internal static class EnumHelper
+    public static class EnumHelper
     {
         public static Dictionary<int, string> GetListParam<TEnum>() where TEnum : struct, IConvertible
         {
@@ -15,7 +14,7 @@ namespace SYVIRO.Calculate
             {
                 int index = -1;
                 index = (int)System.Enum.Parse(typeof(TEnum), value?.ToString() ?? "", true);
-                if (index != -1)
+                if (index != -1 && !enums.ContainsKey(index))
                 {
                     enums.Add(index, value.GetDescription());
                 }

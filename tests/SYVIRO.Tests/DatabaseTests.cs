@@ -1,0 +1,75 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.EntityFrameworkCore;
+using MvlHelper;
+using SYVIRO.Calculate;
+using SYVIRO.Calculate.Logger.Attributes;
+using SYVIRO.Models;
+using Xunit;
+
+namespace SYVIRO.Tests
+{
+    /// <summary>
+    /// Чистая база PostgreSQL (tools/postgres.sh), схема из миграции проекта
+    /// </summary>
+    public class DatabaseFixture
+    {
+        public DatabaseFixture()
+        {
+            MVLContext.ConnectionString = Environment.GetEnvironmentVariable("SYVIRO_TEST_DB")
+                ?? "Host=localhost;Database=syviro_test;Username=syviro;Password=syviro";
+            using var db = new MVLContext();
+            db.Database.EnsureDeleted();
+            db.Database.Migrate();
+        }
+    }
+
+    public class DatabaseTests : IClassFixture<DatabaseFixture>
+    {
+        [Fact]
+        public void Migration_CreatesSchemaWithRowsTheCodeNamesById()
+        {
+            using var db = new MVLContext();
+            Assert.Empty(db.Database.GetPendingMigrations());
+            Assert.Equal(new[] { "Admin", "Calculator", "Estimator" }, db.Roles.OrderBy(x => x.Name).Select(x => x.Name).ToArray());
+            Assert.Contains(db.Roles, x => x.Id == new Guid("D1A69991-21E0-420C-ABF3-3C84BECFF5DF") && x.DisplayName == "Администратор");
+            Assert.True(db.Dcs.Any(x => x.Id == GuideHelper.Dc.IA && x.ParentID == null));
+            Assert.Equal(4, db.TypeAirPolutions.Count());
+            Assert.Equal(4, db.CorrectionFactorWinds.Count(x => x.TypeTerrainForWindId == GuideHelper.TypeTerrainWind.Pue7.Plain));
+            Assert.Equal(GuideHelper.AllowDirectory.Pue6, db.TypeTerrainForWind.Single(x => x.Id == GuideHelper.TypeTerrainWind.Pue6.Plain).AllowableDirectoryId);
+            Assert.Equal(7, db.TypeTerminalEquipments.Count());
+            Assert.True(db.TypeWires.Any(x => x.Id == GuideHelper.WireBrand.AC));
+            Assert.True(db.ClaimStatuses.Any(x => x.Id == ClaimStatus.ClaimStatusOpen));
+        }
+
+        [Fact]
+        public async Task SpanCalculationWithLogging_WritesCalculationAndItsSteps()
+        {
+            // как в CalculationController: уровень Custom, затем Prog_Test
+            var logger = new LoggerCalculateHelper<MVLContext>("Иванов И.И.", "ИА", ELogLevel.Custom);
+            logger.Level = ELogLevel.Prog_Test;
+            var api = new CalculateApiN<LoggerCalculateHelper<MVLContext>>(logger);
+            var span = SpanCalculationTests.Contract(SpanCalculationTests.Span300(SpanCalculationTests.Wire240()), wireHeightAtMiddle: 15);
+
+            api.CalculateSpan(span);
+            Assert.True(await logger.SaveSteps());
+
+            using var db = new MVLContext();
+            var log = db.CalculateLogs.Include(x => x.Steps).Single(x => x.Method == nameof(CalculateApiN<LoggerCalculateHelper<MVLContext>>.CalculateSpan));
+            Assert.Equal("Иванов И.И.", log.UserName);
+            Assert.Equal(Calculate.Enums.EResultCalculation.Success, log.Result);
+            Assert.NotEmpty(log.Steps);
+            Assert.True(db.CalculateStepLogs.Any(x => x.ClassName == "SYVIRO.Calculate.CalculatePart.Wires.WireCalc" && x.Method == "TemperatureWire"));
+        }
+
+        [Fact]
+        public async Task LoggerAddLog_WritesErrorLogRow()
+        {
+            await Logger.AddLogAsync(new InvalidOperationException("Проверка журнала ошибок"));
+
+            using var db = new MVLContext();
+            Assert.True(db.Logs.Any(x => x.MessageLog == "Проверка журнала ошибок"));
+        }
+    }
+}
