@@ -15,17 +15,25 @@ namespace SYVIRO.Tests
     /// </summary>
     public class DatabaseFixture
     {
+        public static readonly string ConnectionString = Environment.GetEnvironmentVariable("SYVIRO_TEST_DB")
+            ?? "Host=localhost;Database=syviro_test;Username=syviro;Password=syviro";
+
         public DatabaseFixture()
         {
-            MVLContext.ConnectionString = Environment.GetEnvironmentVariable("SYVIRO_TEST_DB")
-                ?? "Host=localhost;Database=syviro_test;Username=syviro;Password=syviro";
+            MVLContext.ConnectionString = ConnectionString;
             using var db = new MVLContext();
             db.Database.EnsureDeleted();
             db.Database.Migrate();
         }
     }
 
-    public class DatabaseTests : IClassFixture<DatabaseFixture>
+    [CollectionDefinition("Database")]
+    public class DatabaseCollection : ICollectionFixture<DatabaseFixture>
+    {
+    }
+
+    [Collection("Database")]
+    public class DatabaseTests
     {
         [Fact]
         public void Migration_CreatesSchemaWithRowsTheCodeNamesById()

@@ -8,7 +8,6 @@ using Microsoft.Extensions.Caching.Memory;
 using Microsoft.Extensions.Logging;
 using SYVIRO.Controllers.RenderView;
 using SYVIRO.Models;
-using static DbCustomLogger.Logger;
 
 namespace SYVIRO.Controllers
 {

@@ -1,5 +1,6 @@
 using Microsoft.AspNetCore.Mvc.ModelBinding;
 using Microsoft.AspNetCore.Mvc.ModelBinding.Binders;
+using Microsoft.Extensions.Logging.Abstractions;
 using System;
 using System.Threading.Tasks;
 
@@ -11,7 +12,7 @@ namespace SYVIRO.Data.Binders
 
         public FloatModelBinder()
         {
-            _baseBinder = new SimpleTypeModelBinder(typeof(float));
+            _baseBinder = new SimpleTypeModelBinder(typeof(float), NullLoggerFactory.Instance);
         }
 
         public Task BindModelAsync(ModelBindingContext bindingContext)
@@ -44,6 +45,17 @@ namespace SYVIRO.Data.Binders
             }
 
             return _baseBinder.BindModelAsync(bindingContext);
+        }
+    }
+
+    /// <summary>
+    /// Подключает FloatModelBinder к числам float
+    /// </summary>
+    public class FloatModelBinderProvider : IModelBinderProvider
+    {
+        public IModelBinder GetBinder(ModelBinderProviderContext context)
+        {
+            return context.Metadata.ModelType == typeof(float) ? new FloatModelBinder() : null;
         }
     }
 }

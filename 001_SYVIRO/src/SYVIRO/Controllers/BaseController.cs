@@ -20,11 +20,10 @@ using Microsoft.Extensions.Caching.Memory;
 
 using SYVIRO;
 using SYVIRO.Models;
-using MVL.Extensions;
 using SYVIRO.Data.Utilities;
 using SYVIRO.Data.Models;
 using SYVIRO.Data.Extensions;
-using SYVIRO.Guids;
+using MvlHelper;
 using GlobalLibrary;
 
 namespace SYVIRO.Controllers
@@ -131,8 +130,9 @@ namespace SYVIRO.Controllers
             }
         }
 
-        public string RenderPartialViewToString(string viewName, object model)
+        public string RenderPartialViewToString(string partialViewName, object model = null)
         {
+            var viewName = partialViewName;
             if (string.IsNullOrEmpty(viewName))
                 viewName = ControllerContext.ActionDescriptor.DisplayName;
 
@@ -178,7 +178,7 @@ namespace SYVIRO.Controllers
             }
         }
 
-        protected JsonResult Success(object result, object additionalinfo = null)
+        protected JsonResult Success(object result = null, object additionalinfo = null)
         {
             return Json(new
             {
@@ -305,7 +305,7 @@ namespace SYVIRO.Controllers
             return user;
         }
 
-        public ActionResult GetCurrentUserInfo()
+        public virtual ActionResult GetCurrentUserInfo()
         {
             try
             {

@@ -4,8 +4,6 @@ using System.Net;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using SYVIRO.Models;
-using static SYVIRO.Models.RequestExtension;
-using static SYVIRO.RightMatrix.RightMatrix;
 using SYVIRO.Guids;
 using SYVIRO.Services;
 using Microsoft.Extensions.Caching.Memory;
@@ -28,7 +26,7 @@ namespace SYVIRO.Controllers
             _emailSender = emailSender;
         }
 
-        public ActionResult GetCurrentUserInfo()
+        public override ActionResult GetCurrentUserInfo()
         {
             try
             {
