@@ -57,6 +57,25 @@ namespace SYVIRO.Tests
             }));
         }
 
+        /// <summary>Клиент, вошедший администратором</summary>
+        public async Task<HttpClient> Admin()
+        {
+            var client = Client();
+            await SignIn(client, "admin", "Admin-123");
+            return client;
+        }
+
+        public static async Task<string> Post(HttpClient client, string url, params (string Key, string Value)[] form)
+        {
+            var response = await client.PostAsync(url, new FormUrlEncodedContent(form.Select(x => new KeyValuePair<string, string>(x.Key, x.Value))));
+            return await response.Content.ReadAsStringAsync();
+        }
+
+        public static string Id(string successJson)
+        {
+            return Regex.Match(successJson, "\"result\":\"([0-9a-f-]{36})\"").Groups[1].Value;
+        }
+
         public void Dispose()
         {
             Factory.Dispose();

@@ -145,7 +145,7 @@ namespace SYVIRO.Controllers
         protected void ReOrderSortNum(TEntity volt)
         {
             var orders = _db.Set<TEntity>().Local.Where(x => x.SortNumber.HasValue && !x.IsDel).ToList();
-            orders.AddRange(_db.Set<TEntity>().Where(x => x.SortNumber.HasValue && !x.IsDel && !orders.Any(o => o.Id == x.Id)));
+            orders.AddRange(_db.Set<TEntity>().Where(x => x.SortNumber.HasValue && !x.IsDel && !orders.Select(o => o.Id).Contains(x.Id)));
             foreach (var order in orders.OrderBy(x => x.SortNumber).Where(x => x.SortNumber == volt.SortNumber))
             {
                 if (order.Id != volt.Id)

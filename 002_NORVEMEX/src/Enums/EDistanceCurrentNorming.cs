@@ -11,6 +11,12 @@ namespace SYVIRO.Calculate.Enums
         I0,
 
         [Description("Без учета токовой нагрузки")]
-        PUE7 = I0
+        PUE7 = I0,
+
+        [Description("C учетом максимальной токовой нагрузки")]
+        перепадНапряжения = Imax,
+
+        [Description("Без учета токовой нагрузки")]
+        равномернаяПлотностьТока = I0
     }
 }

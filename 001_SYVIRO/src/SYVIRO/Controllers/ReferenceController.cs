@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using SYVIRO.Models;
-using OfficeOpenXml;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -121,8 +120,8 @@ namespace SYVIRO.Controllers
                 var result = _db.TypeTerrains
                     .AsNoTracking()
                     .Where(x => !x.IsDel)
-                    .Select(x => new ListItem<Guid>(x.Id, x.Name))
-                    .OrderBy(x => x.Text);
+                    .OrderBy(x => x.Name)
+                    .Select(x => new ListItem<Guid>(x.Id, x.Name));
                 return Success(result);
             }
             catch (Exception ex)
@@ -139,8 +138,8 @@ namespace SYVIRO.Controllers
                 var result = _db.TypeTerrainForWind
                     .AsNoTracking()
                     .Where(x => !x.IsDel)
-                    .Select(x => new ListItem<Guid>(x.Id, x.Name))
-                    .OrderBy(x => x.Text);
+                    .OrderBy(x => x.Name)
+                    .Select(x => new ListItem<Guid>(x.Id, x.Name));
                 return Success(result);
             }
             catch (Exception ex)
@@ -156,7 +155,7 @@ namespace SYVIRO.Controllers
                 var result = _db.TypeBarriers
                     .AsNoTracking()
                     .Where(x => !x.IsDel)
-                    .Select(x => new ListItem<Guid>(x.Id, x.Name)).OrderBy(x => x.Text);
+                    .OrderBy(x => x.Name).Select(x => new ListItem<Guid>(x.Id, x.Name));
                 return Success(result);
             }
             catch (Exception ex)

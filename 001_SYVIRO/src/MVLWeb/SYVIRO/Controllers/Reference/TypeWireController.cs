@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using SYVIRO.Models;
-using SYVIRO.Models.ModelView;
 using SYVIRO.Data.Utilities;
 using GlobalLibrary;
 using Microsoft.Extensions.Caching.Memory;
