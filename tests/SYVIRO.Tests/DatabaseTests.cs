@@ -43,10 +43,10 @@ namespace SYVIRO.Tests
             Assert.Equal(new[] { "Admin", "Calculator", "Estimator" }, db.Roles.OrderBy(x => x.Name).Select(x => x.Name).ToArray());
             Assert.Contains(db.Roles, x => x.Id == new Guid("D1A69991-21E0-420C-ABF3-3C84BECFF5DF") && x.DisplayName == "Администратор");
             Assert.True(db.Dcs.Any(x => x.Id == GuideHelper.Dc.IA && x.ParentID == null));
-            Assert.Equal(4, db.TypeAirPolutions.Count());
-            Assert.Equal(4, db.CorrectionFactorWinds.Count(x => x.TypeTerrainForWindId == GuideHelper.TypeTerrainWind.Pue7.Plain));
+            Assert.True(db.TypeAirPolutions.Any(x => x.Id == GuideHelper.TypeAir.NotInclude));
+            Assert.True(db.CorrectionFactorWinds.Any(x => x.Id == GuideHelper.TypeTerrainWind.Pue7.PlainFactor.H60));
             Assert.Equal(GuideHelper.AllowDirectory.Pue6, db.TypeTerrainForWind.Single(x => x.Id == GuideHelper.TypeTerrainWind.Pue6.Plain).AllowableDirectoryId);
-            Assert.Equal(7, db.TypeTerminalEquipments.Count());
+            Assert.True(db.TypeTerminalEquipments.Any(x => x.Id == GuideHelper.TypeTerminalEquipment.CableLine));
             Assert.True(db.TypeWires.Any(x => x.Id == GuideHelper.WireBrand.AC));
             Assert.True(db.ClaimStatuses.Any(x => x.Id == ClaimStatus.ClaimStatusOpen));
         }

@@ -8,7 +8,9 @@ using System.Net.Sockets;
 using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
+using Microsoft.AspNetCore.Identity;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Extensions.DependencyInjection;
 using SmtpStub;
 using Xunit;
 
@@ -62,6 +64,22 @@ namespace SYVIRO.Tests
         {
             var client = Client();
             await SignIn(client, "admin", "Admin-123");
+            return client;
+        }
+
+        /// <summary>Клиент, вошедший пользователем без роли администратора</summary>
+        public async Task<HttpClient> User(string userName)
+        {
+            using (var scope = Factory.Services.CreateScope())
+            {
+                var users = scope.ServiceProvider.GetRequiredService<UserManager<SYVIRO.Models.ApplicationUser>>();
+                if (await users.FindByNameAsync(userName) == null)
+                {
+                    await users.CreateAsync(new SYVIRO.Models.ApplicationUser { UserName = userName, Email = userName + "@localhost", Name = userName, LastName = userName, DcId = MvlHelper.GuideHelper.Dc.IA }, "User-123");
+                }
+            }
+            var client = Client();
+            await SignIn(client, userName, "User-123");
             return client;
         }
 

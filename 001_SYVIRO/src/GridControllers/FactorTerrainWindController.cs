@@ -17,7 +17,7 @@ namespace SYVIRO.Controllers
     public class FactorTerrainWindController : BaseUpdateController<CorrectionFactorWind>
     {
         protected override string _partialViewPath => "Shared/EditDialogs/_editTerrainFactorPartial";
-        protected override string _viewPath => "";
+        protected override string _viewPath => "~/Views/Reference/TypeTerrainWind.cshtml";
 
         public FactorTerrainWindController(MVLContext context, IViewRenderService service, IMemoryCache cache) : base(context, service, cache)
         {

@@ -2249,7 +2249,7 @@ namespace SYVIRO.Calculate
             wire.ExternalWiringCount = null;
             wire.ExternalWiringDiameter = null;
 
-            string fileName = @"c:\temp\dtn.csv";
+            string fileName = Path.Combine(Path.GetTempPath(), "dtn.csv");
             if (File.Exists(fileName))
             {
                 File.Delete(fileName);

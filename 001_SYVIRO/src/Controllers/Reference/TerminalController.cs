@@ -159,7 +159,7 @@ namespace SYVIRO.Controllers
                 {
                     foreach (ETimeTerminal time in Enum.GetValues(typeof(ETimeTerminal)))
                     {
-                        if (time == ETimeTerminal.Year)
+                        if (time == ETimeTerminal.NoTimelimit)
                         {
                             var order = new DTN(new List<CurrentLoad>(), "ДДТН", time, 0);
                             list.Add(order);
@@ -180,7 +180,7 @@ namespace SYVIRO.Controllers
                         var loadA = db.CurrentsLoad.Where(x => x.TerminalEquipmentId == terminalId && x.Type == ETypeTerminalCurrent.Adtn);
                         foreach (ETimeTerminal time in Enum.GetValues(typeof(ETimeTerminal)))
                         {
-                            if (time == ETimeTerminal.Year)
+                            if (time == ETimeTerminal.NoTimelimit)
                             {
                                 var order = new DTN(loadP.Where(x => x.Time == time), "ДДТН", time, terminal.A);
                                 list.Add(order);

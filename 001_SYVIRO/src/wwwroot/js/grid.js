@@ -35,7 +35,8 @@ syviro.grid = function (opt) {
         height: 'auto',
         autowidth: true,
         multiselect: opt.multiselect || false,
-        jsonReader: { repeatitems: false, id: 'id' },
+        jsonReader: $.extend({ repeatitems: false, id: 'id' }, opt.jsonReader),
+        onSelectRow: opt.onSelectRow,
         loadError: function (xhr) { alert('Не удалось загрузить строки: ' + xhr.status); },
         ondblClickRow: function (id) { edit(rowData(id)); }
     });
@@ -59,10 +60,10 @@ syviro.grid = function (opt) {
             $form.submit(function (e) {
                 e.preventDefault();
                 var data = opt.formData ? opt.formData($form) : syviro.formData($form);
+                var saved = function (res) { syviro.handle(res, function () { syviro.closeDialog(); reload(); }); };
                 syviro.check(opt.checks || [], data).done(function () {
-                    $.post(syviro.url(c + (opt.saveAction ? opt.saveAction(row) : (opt.editAction || 'EditRow'))), data, function (res) {
-                        syviro.handle(res, function () { syviro.closeDialog(); reload(); });
-                    });
+                    if (opt.save) { opt.save($form, data, saved); return; }
+                    $.post(syviro.url(c + (opt.saveAction ? opt.saveAction(row) : (opt.editAction || 'EditRow'))), data, saved);
                 });
             });
         });
