@@ -68,14 +68,14 @@ namespace SYVIRO.Tests
         }
 
         /// <summary>Клиент, вошедший пользователем без роли администратора</summary>
-        public async Task<HttpClient> User(string userName)
+        public async Task<HttpClient> User(string userName, Guid? dcId = null)
         {
             using (var scope = Factory.Services.CreateScope())
             {
                 var users = scope.ServiceProvider.GetRequiredService<UserManager<SYVIRO.Models.ApplicationUser>>();
                 if (await users.FindByNameAsync(userName) == null)
                 {
-                    await users.CreateAsync(new SYVIRO.Models.ApplicationUser { UserName = userName, Email = userName + "@localhost", Name = userName, LastName = userName, DcId = MvlHelper.GuideHelper.Dc.IA }, "User-123");
+                    await users.CreateAsync(new SYVIRO.Models.ApplicationUser { UserName = userName, Email = userName + "@localhost", Name = userName, LastName = userName, DcId = dcId ?? MvlHelper.GuideHelper.Dc.IA }, "User-123");
                 }
             }
             var client = Client();

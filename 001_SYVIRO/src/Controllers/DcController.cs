@@ -3,7 +3,7 @@ using GlobalLibrary.Models;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using SYVIRO.Data.Utilities;
-using SYVIRO.Guids;
+using MvlHelper;
 using MVL.Helpers;
 using SYVIRO.Models;
 using System;
@@ -42,7 +42,7 @@ namespace SYVIRO.Controllers
             try
             {
                 var result = new List<TreeJs>();
-                var ids = GetUserDcIds();
+                var ids = GetUserDcIds(true);
                 var query = _db.Dcs.AsNoTracking().Where(dc => ids.Any(x => x == dc.Id || (x + "").ToUpper() == (dc.ParentID + "").ToUpper()));
                 if (typeLoad == "line" || typeLoad == "span")
                 {
@@ -64,7 +64,7 @@ namespace SYVIRO.Controllers
                 }));
                 if (typeLoad == "line" || typeLoad == "span")
                 {
-                    foreach (var dc in query.Where(x => x.Lines.Count > 0))
+                    foreach (var dc in query.Where(x => x.Lines.Count > 0).ToList())
                     {
                         foreach (var dcLine in dc.Lines.OrderBy(x => x.Line.VoltageClass.Name).ThenBy(x => x.Line.Name))
                         {
@@ -113,7 +113,7 @@ namespace SYVIRO.Controllers
             try
             {
                 var result = new List<TreeJs>();
-                var ids = GetUserDcIds();
+                var ids = GetUserDcIds(true);
                 Guid? filialId = dcId.ToGuid();
                 Guid? lineId = null;
                 //нам передающли Id линии. Соответвенно найдем подразделение связанное с этойлинией
@@ -186,7 +186,7 @@ namespace SYVIRO.Controllers
                 {
                     if (filialId != null)
                     {
-                        foreach (var dc in query.Where(x => x.Lines.Count > 0))
+                        foreach (var dc in query.Where(x => x.Lines.Count > 0).ToList())
                         {
                             foreach (var dcLine in dc.Lines.OrderBy(x => x.Line.VoltageClass.Name).ThenBy(x => x.Line.Name))
                             {
@@ -240,7 +240,7 @@ namespace SYVIRO.Controllers
             try
             {
                 var result = new List<string>();
-                var userIds = GetUserDcIds();
+                var userIds = GetUserDcIds(true);
                 if (text.IsEmpty())
                 {
                     return Success(Array.Empty<string>());
@@ -277,7 +277,7 @@ namespace SYVIRO.Controllers
         {
             try
             {
-                var ids = GetUserDcIds();
+                var ids = GetUserDcIds(true);
                 var query = _db.Dcs.AsNoTracking().Where(x => ids.Any(id => id == x.Id || id == x.ParentID) && x.ParentID != MvlHelper.GuideHelper.Dc.IA && x.Id != MvlHelper.GuideHelper.Dc.IA).OrderBy(x => x.Name);
                 return Success(query.Select(x => new ListItem<Guid>(x.Id, x.Name)));
             }

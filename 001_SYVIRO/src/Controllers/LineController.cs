@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.AspNetCore.Mvc;
 using SYVIRO.Models;
 using GlobalLibrary;
-using static SYVIRO.Data.EFExtensions;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.EntityFrameworkCore;
 using SYVIRO.Models.Enums;
@@ -35,7 +34,7 @@ namespace SYVIRO.Controllers
         {
             try
             {
-                IEnumerable<DcLine> obj = _db.DcLine.Where(x=>x.DcID == dcLineId).AsNoTracking().Include(x => x.Line).ThenInclude(x => x.Spans).Include(x => x.Line).ThenInclude(x => x.Dcs).Include(x => x.Line).ThenInclude(x => x.VoltageClass).AsEnumerable();
+                IEnumerable<DcLine> obj = _db.DcLine.Where(x=>x.DcID == dcLineId).AsNoTrackingWithIdentityResolution().Include(x => x.Line).ThenInclude(x => x.Spans).Include(x => x.Line).ThenInclude(x => x.Dcs).Include(x => x.Line).ThenInclude(x => x.VoltageClass).AsEnumerable();
                 if (sord.ToLower() == "asc")
                 {
                     switch (sidx)

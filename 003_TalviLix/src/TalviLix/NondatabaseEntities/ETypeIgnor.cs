@@ -9,6 +9,8 @@ namespace SYVIRO.Models
         [System.ComponentModel.Description("Пролет")]
         Span,
         [System.ComponentModel.Description("Подразделение")]
-        Dc
+        Dc,
+        [System.ComponentModel.Description("Подразделение")]
+        Dispatch = Dc
     }
 }

@@ -16,7 +16,7 @@ namespace TalviLix.Helpers
             {
                 if (_db == null)
                     _db = new MVLContext();
-                int maxNumber = _db.DcLine.AsNoTracking().Where(x => x.DcID == dcId).DefaultIfEmpty().Max(x => x.SortNumber) + 1;
+                int maxNumber = (_db.DcLine.AsNoTracking().Where(x => x.DcID == dcId).Max(x => (int?)x.SortNumber) ?? 0) + 1;
                 return maxNumber;
             }
             catch (Exception ex)
