@@ -56,16 +56,16 @@ namespace SYVIRO.Tests
         public async Task SortNumbers_AreCheckedAndRenumberedOnInsert()
         {
             var client = await _site.Admin();
-            Assert.Equal(HttpStatusCode.Conflict, (await client.GetAsync("/TypeTerrain/IsCorrectSortNum?sortNum=0")).StatusCode);
+            Assert.Equal(HttpStatusCode.Conflict, (await client.GetAsync("/TypeAirPolution/IsCorrectSortNum?sortNum=0")).StatusCode);
 
-            await Post(client, "/TypeTerrain/EditRow", ("SortNumber", "1"), ("Name", "Местность А"), ("IsDel", "false"));
-            await Post(client, "/TypeTerrain/EditRow", ("SortNumber", "2"), ("Name", "Местность Б"), ("IsDel", "false"));
-            await Post(client, "/TypeTerrain/EditRow", ("SortNumber", "1"), ("Name", "Местность В"), ("IsDel", "false"));
+            // новая запись на первом месте сдвигает остальные: сначала засеянные «Чистая атмосфера» (1) и «Атмосфера промышленного города» (2)
+            await Post(client, "/TypeAirPolution/EditRow", ("SortNumber", "1"), ("Name", "Морская атмосфера"), ("IsDel", "false"));
+            var rows = await Rows(client, "TypeAirPolution", "атмосфера", sidx: "num");
+            Assert.Matches("\"num\":1,\"name\":\"Морская атмосфера\".*\"num\":2,\"name\":\"Чистая атмосфера\".*\"num\":3,\"name\":\"Атмосфера промышленного города\"", rows);
 
-            var rows = await Rows(client, "TypeTerrain", "Местность", sidx: "num");
-            Assert.Matches("\"num\":1,\"name\":\"Местность В\".*\"num\":2,\"name\":\"Местность А\".*\"num\":3,\"name\":\"Местность Б\"", rows);
-            Assert.Equal(HttpStatusCode.Conflict, (await client.GetAsync("/TypeTerrain/IsCorrectSortNum?sortNum=5")).StatusCode);
-            Assert.Equal(HttpStatusCode.OK, (await client.GetAsync("/TypeTerrain/IsCorrectSortNum?sortNum=4")).StatusCode);
+            var count = System.Text.RegularExpressions.Regex.Matches(await Rows(client, "TypeAirPolution", ""), "\"num\":").Count;
+            Assert.Equal(HttpStatusCode.OK, (await client.GetAsync($"/TypeAirPolution/IsCorrectSortNum?sortNum={count + 1}")).StatusCode);
+            Assert.Equal(HttpStatusCode.Conflict, (await client.GetAsync($"/TypeAirPolution/IsCorrectSortNum?sortNum={count + 2}")).StatusCode);
         }
 
         [Fact]

@@ -251,7 +251,7 @@ namespace SYVIRO.Controllers
                 var retVal = new List<ListItem<Guid>>();
                 var ids = GetUserDcIds(true);
                 var line = _db.Lines.AsNoTracking()
-                    .Include(x => x.Dcs).ThenInclude(x => x.Line)
+                    .Include(x => x.Dcs)
                     .Include(x => x.Dcs).ThenInclude(x => x.Dc)
                     .FirstOrDefault(x => x.Id == lineId);
                 if (line == null)
@@ -309,7 +309,7 @@ namespace SYVIRO.Controllers
         protected void ReOrderSortNum(Span volt)
         {
             var orders = _db.Spans.Local.Where(x => x.LineId == volt.LineId).ToList();
-            orders.AddRange(_db.Spans.Where(x => x.LineId == volt.LineId && !orders.Any(o => x.Id == o.Id)));
+            orders.AddRange(_db.Spans.Where(x => x.LineId == volt.LineId && !orders.Select(o => o.Id).Contains(x.Id)));
             foreach (var item in orders.Where(x => x.SortNumber == volt.SortNumber).OrderBy(x => x.SortNumber))
             {
                 if (item.Id != volt.Id)

@@ -16,6 +16,7 @@ namespace SYVIRO.Controllers
     public class BarrierController : BaseSpanDependencyController<Barrier>
     {
         protected override string _partialViewPath => "Shared/EditDialogs/SpanPage/_editBarrierPartial";
+        protected override string _viewPath => "~/Views/Line/Span.cshtml";
 
         public BarrierController(MVLContext context, IViewRenderService service, IMemoryCache cache) : base(context, service, cache)
         {

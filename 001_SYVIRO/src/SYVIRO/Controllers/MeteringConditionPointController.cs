@@ -14,6 +14,7 @@ namespace SYVIRO.Controllers
     public class MeteringConditionPointController : BaseSpanDependencyController<MeteringConditionPoint>
     {
         protected override string _partialViewPath => "Shared/EditDialogs/SpanPage/_editMeteringConditionPointPartial";
+        protected override string _viewPath => "~/Views/Line/Span.cshtml";
 
         public MeteringConditionPointController(MVLContext context, IViewRenderService service, IMemoryCache cache) : base(context, service, cache)
         {

@@ -14,7 +14,7 @@ namespace SYVIRO.Controllers
     public class ReliefController : BaseSpanDependencyController<Relief>
     {
         protected override string _partialViewPath => "Shared/EditDialogs/SpanPage/_editReliefPartial";
-        protected override string _viewPath => throw new NotSupportedException();
+        protected override string _viewPath => "~/Views/Line/Span.cshtml";
 
         public ReliefController(MVLContext context, IViewRenderService service, IMemoryCache cache)
             : base(context, service, cache)

@@ -92,3 +92,68 @@ syviro.grid = function (opt) {
 
     return { grid: $grid, reload: reload, selectedRows: selectedRows, edit: edit };
 };
+
+// Простая таблица строк, которые действие возвращает массивом, с диалогом правки из GetEditPartial.
+// opt: controller, load(): Deferred массива строк, columns: [{name, title}], prepare($form, row) - заполнение скрытых полей,
+//      formData($form) - данные для EditRow, checks, toolbar: [{text, click(row)}]
+syviro.table = function ($box, opt) {
+    var c = opt.controller + '/';
+    var $toolbar = $('<div class="toolbar">').appendTo($box);
+    var $table = $('<table class="grid-table"><thead><tr></tr></thead><tbody></tbody></table>').appendTo($box);
+    $.each(opt.columns, function (i, col) { $table.find('thead tr').append($('<th>').text(col.title)); });
+    $.each([['add', 'Добавить'], ['edit', 'Изменить'], ['remove', 'Удалить']], function (i, b) {
+        $('<button type="button">').addClass(b[0]).text(b[1]).appendTo($toolbar);
+    });
+    $.each(opt.toolbar || [], function (i, b) {
+        $('<button type="button">').text(b.text).click(function () { var r = current(); if (r) b.click(r, reload); }).appendTo($toolbar);
+    });
+
+    function current() {
+        var $tr = $table.find('tr.selected');
+        if (!$tr.length) { alert('Выберите строку'); return null; }
+        return $tr.data('row');
+    }
+
+    function reload() {
+        var $body = $table.find('tbody').empty();
+        if (!opt.ready()) return;
+        opt.load().done(function (rows) {
+            $body.empty();
+            $.each(rows, function (i, r) {
+                var $tr = $('<tr>').data('row', r).click(function () { $body.find('tr').removeClass('selected'); $tr.addClass('selected'); });
+                $.each(opt.columns, function (j, col) {
+                    var v = col.format ? col.format(r) : r[col.name];
+                    $tr.append($('<td>').text(v === null || v === undefined ? '' : v));
+                });
+                $body.append($tr);
+            });
+        });
+    }
+
+    function edit(row) {
+        $.getJSON(syviro.url(c + 'GetEditPartial'), function (html) {
+            var $form = syviro.showDialog(html).find('form');
+            var lookups = $form.find('select[data-lookup]').map(function () {
+                return syviro.fillSelect($(this), $(this).data('lookup'), opt.lookupData ? opt.lookupData() : null);
+            }).get();
+            syviro.fillForm($form, row);
+            $.when.apply($, lookups).always(function () { syviro.fillForm($form, row); if (opt.prepare) opt.prepare($form, row); });
+            $form.submit(function (e) {
+                e.preventDefault();
+                var data = opt.formData ? opt.formData($form, row) : syviro.formData($form);
+                syviro.check(opt.checks || [], data).done(function () {
+                    $.post(syviro.url(c + 'EditRow'), data, function (res) { syviro.handle(res, function () { syviro.closeDialog(); reload(); if (opt.changed) opt.changed(); }); });
+                });
+            });
+        });
+    }
+
+    $toolbar.find('.add').click(function () { if (opt.ready()) edit(null); });
+    $toolbar.find('.edit').click(function () { var r = current(); if (r) edit(r); });
+    $toolbar.find('.remove').click(function () {
+        var r = current();
+        if (!r || !confirm('Удалить выбранную строку?')) return;
+        $.post(syviro.url(c + 'RemoveRow'), { id: r.id }, function (res) { syviro.handle(res, function () { reload(); if (opt.changed) opt.changed(); }); });
+    });
+    return { reload: reload };
+};
