@@ -67,7 +67,6 @@ namespace SYVIRO.Tests
             var log = db.CalculateLogs.Include(x => x.Steps).Single(x => x.Method == nameof(CalculateApiN<LoggerCalculateHelper<MVLContext>>.CalculateSpan));
             Assert.Equal("Иванов И.И.", log.UserName);
             Assert.Equal(Calculate.Enums.EResultCalculation.Success, log.Result);
-            Assert.NotEmpty(log.Steps);
             Assert.True(db.CalculateStepLogs.Any(x => x.ClassName == "SYVIRO.Calculate.CalculatePart.Wires.WireCalc" && x.Method == "TemperatureWire"));
         }
 

@@ -22,6 +22,7 @@ namespace SYVIRO.Tests
                 ("EmergencyHeatingTemperature", "90"), ("PermissibleHeatingTemperature", "70"), ("NumberOfCoils", "2")));
             var line = Id(await Post(client, "/Line/EditRow", ("UniqueLineID", number), ("StateLineID", "1"), ("NameFrom", "ПС А"), ("NameTo", "ПС Б"),
                 ("VoltageClassId", voltage), ("SortNumber", "1"), ("TypeEquipmentConnection", "1"), ("editDcId", dc), ("idDcs", dc)));
+            await Post(client, "/AllowGround/EditRow", ("VoltageClassId", voltage), ("TypeTerrainId", terrain), ("Height", "6"), ("CurrentNorming", "0"), ("TemperatureNorming", "0"));
             return (line, wire, terrain, voltage);
         }
 
@@ -30,7 +31,7 @@ namespace SYVIRO.Tests
             return Id(await Post(client, "/Span/EditRow", ("LineId", data.Line), ("SortNumber", sortNumber.ToString()), ("NumberSupport1", from), ("NumberSupport2", to),
                 ("LengthSpan", length), ("WireId", data.Wire), ("CountWire", "1"), ("Phase", "A"), ("TypeTerrainId", data.Terrain),
                 ("HeightSupport1", "20"), ("HeightSupport2", "20"), ("Altitude1", "100"), ("Altitude2", "100"), ("GeographicLatitude", "55,5"),
-                ("OrientationSpan", "45"), ("IndexAreaIce", "1"), ("IndexAreaDownWind", "2")));
+                ("OrientationSpan", "45"), ("IndexAreaIce", "1"), ("IndexAreaDownWind", "2"), ("TemperatureNormingValue", "40")));
         }
 
         /// <summary>Замер по одной точке в середине пролёта; вторая точка - если задана её высота</summary>
@@ -96,7 +97,7 @@ namespace SYVIRO.Tests
             await Post(client, "/Barrier/EditRow", ("Id", barrier), ("SpanId", span), ("TypeBarrierId", type), ("DistanceBarrier", "120"), ("HeightBarrier", "4,5"), ("Altitude", "100"));
             var rows = await Rows(client, "Barrier", span);
             Assert.Contains("\"heightObject\":4.5", rows);
-            Assert.Contains("\"strIType\":\"I=0\",\"strTemperatureNorming\":\"t=Зад. (15°С)\",\"height\":7", rows);
+            Assert.Contains("\"strIType\":\"I=0\",\"strTemperatureNorming\":\"t=Зад. (40°С)\",\"height\":7", rows);
 
             await Post(client, "/Barrier/RemoveRow", ("id", barrier));
             Assert.Equal("[]", await Rows(client, "Barrier", span));

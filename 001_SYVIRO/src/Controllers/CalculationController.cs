@@ -10,17 +10,13 @@ using SYVIRO.Calculate.Enums;
 using SYVIRO.Calculate.Logger.Attributes;
 using SYVIRO.Models.CalcViewModels;
 using Newtonsoft.Json;
-using SYVIRO.Models.ContractModel.Grounds;
-using SYVIRO.Calculate.Barriers;
 using GlobalLibrary;
 using Microsoft.AspNetCore.Hosting;
-using SYVIRO.Models.ContractModel.Equipment;
 using System.Text;
 using Microsoft.EntityFrameworkCore;
 using SYVIRO.Data.Extensions;
 using BrataVo.Models.ApiModels;
 using SYVIRO.Models.ContractModels.Line;
-using SYVIRO.Calculate.Receiver.Base;
 using MvlHelper;
 using Microsoft.Extensions.Caching.Memory;
 using TalviLix;
@@ -28,7 +24,6 @@ using System.Threading.Tasks;
 using SYVIRO.Data;
 using SYVIRO.Calculate.Logger;
 using Microsoft.AspNetCore.Identity;
-using SYVIRO.Calculate.Receiver;
 using SYVIRO.Calculate.Models;
 
 namespace SYVIRO.Controllers
@@ -229,7 +224,7 @@ namespace SYVIRO.Controllers
                     barriers = _pointsWire.DistancesOfBarrier
                 });
             }
-            catch (SYVIRO.Models.CustomException.InvalidModelCalculationException ex)
+            catch (SYVIRO.Calculate.Exceptions.InvalidModelCalculationException ex)
             {
                 if (ex.InnerException != null)
                 {
@@ -986,8 +981,8 @@ namespace SYVIRO.Controllers
                         if (allowable != null)
                         {
                             barrierContract.AllowableDistanceBarrier = allowable.Height.HasValue ? (float)allowable.Height.Value : 0f;
-                            barrierContract.CurrentNorming = allowable.CurrentNorming;
-                            barrierContract.TemperatureNorming = allowable.TemperatureNorming;
+                            barrierContract.CurrentNorming = (EDistanceCurrentNorming)allowable.CurrentNorming;
+                            barrierContract.TemperatureNorming = (EDistanceTemperatureNorming)allowable.TemperatureNorming;
                             barrierContract.SpanLengthNormingValue = allowable.SpanLength.HasValue ? Convert.ToSingle(allowable.SpanLength.Value) : (float?)null;
                         }
                         else
@@ -1017,8 +1012,8 @@ namespace SYVIRO.Controllers
                         NumberSupport2 = span.NumberSupport2,
                         CountWire = span.CountWire,
                         Phase = span.Phase,
-                        IndexAreaDownWind = span.IndexAreaDownWind,
-                        IndexAreaIce = span.IndexAreaIce,
+                        IndexAreaDownWind = (EWindRegion)span.IndexAreaDownWind,
+                        IndexAreaIce = (EIceRegion)span.IndexAreaIce,
                         GeographicLatitude = span.GeographicLatitude,
                         OrientationSpan = span.OrientationSpan,
                         Wire = new Models.ContractModels.WireContract(span.Wire),

@@ -94,6 +94,13 @@ syviro.linePage = function (connections) {
         if (needLine()) return;
         $.post(syviro.url('Line/UpdateTypeConnection'), { id: line.id, conn: $('#connection').val() }, function (res) { syviro.handle(res, loadLines); });
     });
+    $('#groupCalc').click(function () {
+        if (needDc()) return;
+        $('#calcResult').html('<p>Расчёт…</p>');
+        $.getJSON(syviro.url('Calculation/GetViewCalculateGrLine'), { dcIds: dcId, typeReport: $('#groupReport').val() }, function (res) {
+            $('#calcResult').html(typeof res === 'string' ? res : res.success ? res.result : res.message);
+        });
+    });
     $('#spans').click(function () { if (!needLine()) window.location = syviro.url('Span?id=' + line.id); });
     $('#filter').click(function () {
         $.getJSON(syviro.url('Line/GetFilterDialog'), function (res) {

@@ -117,6 +117,11 @@ syviro.spanPage = function (lineId) {
             { name: 'using_', title: 'Используется', format: function (r) { return r.using_ ? 'да' : 'нет'; } }
         ],
         toolbar: [{
+            text: 'Рассчитать tпр и σ0',
+            click: function (row, reload) {
+                $.getJSON(syviro.url('Calculation/GetMetetringParam'), { meteringId: row.id, withTempWire: true }, function (res) { syviro.handle(res, reload); });
+            }
+        }, {
             text: 'Использовать в расчёте',
             click: function (row, reload) {
                 $.getJSON(syviro.url('MeteringConditionPoint/ChangedUsingMetering'), { id: row.id, spanId: span.id, flag: !row.using_ }, function (res) { syviro.handle(res, reload); });
@@ -124,5 +129,63 @@ syviro.spanPage = function (lineId) {
         }]
     });
     $('#meteringType').change(meterings.reload);
+
+    // расчёты: ответ Success(разметка) или Error(разметка диалога ошибки _LayoutErrorDlg)
+    function show(path, data) {
+        $('#calcResult').html('<p>Расчёт…</p>');
+        $.ajax({ url: syviro.url(path), data: data, traditional: true, dataType: 'json' }).done(function (res) {
+            if (typeof res === 'string') $('#calcResult').html(res);
+            else if (res.success) $('#calcResult').html(res.result);
+            else $('#calcResult').html(typeof res.message === 'string' && res.message.indexOf('<') >= 0 ? res.message : $('<p class="validation">').text(res.message));
+        });
+    }
+    function needSpan() { if (!span) { alert('Выберите пролёт'); return true; } return false; }
+    $('#calcSpan').click(function () { if (!needSpan()) show('Calculation/GetViewCalculateSpan', { spanId: span.id, isUsedAltitude: true, tempWire: 0 }); });
+    $('#calcLine').click(function () { show('Calculation/GetViewCalculateLine', { lineId: lineId, isUsedAltitude: true }); });
+    $('#calcLineEx').click(function () { show('Calculation/GetViewCalculateLineEx', { lineId: lineId }); });
+    $('#lineDtn').click(function () { show('Calculation/GetViewCalcLineDtn', { lineId: lineId, spanId: span ? span.id : null }); });
+    $('#terminals').click(function () { show('Calculation/GetViewTerminalEquipment', { lineId: lineId, pue: false }); });
+    $('#terminalsPue').click(function () { show('Calculation/GetViewTerminalEquipment', { lineId: lineId, pue: true }); });
+    $('#overloadLine').click(function () {
+        var t = prompt('Допустимая температура провода, °C', '90');
+        if (t) show('Calculation/GetViewOverloadCalcLine', { lineId: lineId, wireTemperature: t });
+    });
+    $('#minCurrents').click(function () {
+        $.getJSON(syviro.url('Calculation/GetMinCurrents'), { lineId: lineId, spanId: span ? span.id : null }, function (res) {
+            syviro.handle(res, function (rows) {
+                var $t = $('<table class="grid-table"><tr><th>Ток</th><th>Температура воздуха, °C</th><th>Ток, А</th></tr></table>');
+                $.each(rows, function (i, r) { $t.append($('<tr>').append($('<td>').text(r.typeCurrent === 2 ? 'ДДТН' : 'АДТН'), $('<td>').text(r.temperature), $('<td>').text(Math.round(r.current)))); });
+                $('#calcResult').empty().append('<h3>Наименьшие токи линии</h3>', $t);
+            });
+        });
+    });
+    $('#pointsWire').click(function () {
+        if (needSpan()) return;
+        $.getJSON(syviro.url('Calculation/GetPointsWire'), { spanId: span.id, isUseAltitude: true, typeGr: 'source', isRecalcParam: false }, function (res) {
+            syviro.handle(res, function (r) {
+                var xs = r.points.map(function (p) { return p.x; }), ys = r.points.map(function (p) { return p.y; });
+                var minX = Math.min.apply(null, xs), maxX = Math.max.apply(null, xs), minY = Math.min.apply(null, ys), maxY = Math.max.apply(null, ys);
+                var sx = function (x) { return 10 + (x - minX) / ((maxX - minX) || 1) * 580; }, sy = function (y) { return 190 - (y - minY) / ((maxY - minY) || 1) * 180; };
+                var path = r.points.map(function (p) { return sx(p.x).toFixed(1) + ',' + sy(p.y).toFixed(1); }).join(' ');
+                $('#calcResult').html('<h3>Кривая провода</h3><svg width="600" height="200" class="wire-curve"><polyline fill="none" stroke="#2c4a6b" stroke-width="2" points="' + path + '"/></svg>' +
+                    '<p>Расстояние до земли в середине пролёта: ' + r.lengthToEarth.toFixed(2) + ' м, наименьшее: ' + r.minLengthToEarth.toFixed(2) + ' м</p>');
+            });
+        });
+    });
+    $('#overloadSpan').click(function () {
+        if (needSpan()) return;
+        $.getJSON(syviro.url('Calculation/GetOverloadCalcPartial'), function (html) {
+            var $form = syviro.showDialog(html).find('form');
+            $.getJSON(syviro.url('Span/GetListSpanMeteringConditions'), { spanId: span.id, worstIncluded: true }, function (items) {
+                $.each(items, function (i, item) { $form.find('[name=conditionId]').append($('<option>').val(item.id).text(item.text)); });
+            });
+            $form.submit(function (e) {
+                e.preventDefault();
+                $.getJSON(syviro.url('Calculation/GetOverloadCalcSpan'), $.extend({ spanId: span.id }, syviro.formData($form)), function (res) {
+                    syviro.handle(res, function (r) { $form.find('.overload-current').text(r.overloadCurrent.toFixed(0)); });
+                });
+            });
+        });
+    });
     loadSpans();
 };

@@ -16,8 +16,9 @@ namespace SYVIRO.Calculate.Logger.Attributes
         Nothing = SwitchOff,
         Manual = OnlyAPI,
         Info = All,
-        Custom = All,
-        Prog_Test = All,
+        // уровень расчётов сайта: пишутся основные шаги
+        Custom = Main,
+        Prog_Test = Main,
         Error = Important,
         Minimum = Main
     }

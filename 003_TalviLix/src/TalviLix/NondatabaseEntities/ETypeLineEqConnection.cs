@@ -30,5 +30,33 @@ namespace SYVIRO.Models
 
         [Description("Развилка - Комбинированное")]
         ForkCombi = 9,
+
+        // Схемы присоединения оборудования по концам линии, которыми их называет расчёт
+        [Description("Прямое - Прямое")]
+        SingleBus = StraightStraight,
+
+        [Description("Развилка - Прямое")]
+        Disconnector_SwitchOff = ForkStraight,
+
+        [Description("Прямое - Развилка")]
+        SwitchOff_Disconnector = StraightFork,
+
+        [Description("Развилка - Развилка")]
+        Disconnector_SwitchOff_CurrentTransformer = ForkFork,
+
+        [Description("Комбинированное - Комбинированное")]
+        Disconnector_SwitchOff_Blocker = CombiCombi,
+
+        [Description("Комбинированное - Прямое")]
+        CurrentTransformer_Disconnector_SwitchOff = CombiStraight,
+
+        [Description("Комбинированное - Развилка")]
+        CurrentTransformer_Disconnector_SwitchOff_Blocker = CombiFork,
+
+        [Description("Прямое - Комбинированное")]
+        SwitchOff_Disconnector_CurrentTransformer = StraightCombi,
+
+        [Description("Развилка - Комбинированное")]
+        Disconnector_SwitchOff_CurrentTransformer_Blocker = ForkCombi,
     }
 }

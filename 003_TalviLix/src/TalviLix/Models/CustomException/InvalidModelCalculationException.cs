@@ -2,7 +2,7 @@ using System;
 
 namespace SYVIRO.Models.CustomException
 {
-    public class InvalidModelCalculationException: Exception
+    public class InvalidModelCalculationException: SYVIRO.Calculate.Exceptions.InvalidModelCalculationException
     {
         public InvalidModelCalculationException(): base()
         {

@@ -3,6 +3,7 @@ namespace SYVIRO.Models.Enums
     public enum EPositionTerminal
     {
         Begin = 1,
-        End = 2
+        End = 2,
+        Start = Begin
     }
 }
