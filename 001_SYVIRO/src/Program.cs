@@ -32,7 +32,7 @@ MVLContext.ConnectionString = connectionString;
 SiteSettings.Defaults = builder.Configuration.GetSection("SiteSettings");
 
 builder.Services.AddDbContext<MVLContext>(options => options.UseNpgsql(connectionString));
-builder.Services.AddIdentity<ApplicationUser, ApplicationRole>()
+builder.Services.AddIdentity<ApplicationUser, ApplicationRole>(options => options.Lockout.AllowedForNewUsers = false)
     .AddUserStore<ApplicationUserStore>()
     .AddRoleStore<ApplicationRoleStore>()
     .AddDefaultTokenProviders();

@@ -64,7 +64,7 @@ namespace SYVIRO.Tests
             Assert.True(await logger.SaveSteps());
 
             using var db = new MVLContext();
-            var log = db.CalculateLogs.Include(x => x.Steps).Single(x => x.Method == nameof(CalculateApiN<LoggerCalculateHelper<MVLContext>>.CalculateSpan));
+            var log = db.CalculateLogs.Include(x => x.Steps).Single(x => x.Method == nameof(CalculateApiN<LoggerCalculateHelper<MVLContext>>.CalculateSpan) && x.UserName == "Иванов И.И.");
             Assert.Equal("Иванов И.И.", log.UserName);
             Assert.Equal(Calculate.Enums.EResultCalculation.Success, log.Result);
             Assert.True(db.CalculateStepLogs.Any(x => x.ClassName == "SYVIRO.Calculate.CalculatePart.Wires.WireCalc" && x.Method == "TemperatureWire"));

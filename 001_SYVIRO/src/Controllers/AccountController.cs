@@ -39,6 +39,12 @@ namespace SYVIRO.Controllers
         {
             if (ModelState.IsValid)
             {
+                // пользователь, заблокированный на странице пользователей, не входит
+                if ((await _userManager.FindByNameAsync(model.UserName))?.LockoutEnabled == true)
+                {
+                    ModelState.AddModelError("", "Пользователь заблокирован");
+                    return View(model);
+                }
                 var result = await _signInManager.PasswordSignInAsync(model.UserName, model.Password, false, false);
                 if (result.Succeeded)
                 {

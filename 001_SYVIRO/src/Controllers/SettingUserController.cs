@@ -13,6 +13,7 @@ using TalviLix;
 
 namespace SYVIRO.Controllers
 {
+    [Authorize(Roles = "Admin")]
     public sealed class SettingUserController : BaseController
     {
         protected override string _partialViewPath => "Shared/EditDialogs/Settings/_editSettingUserPartial";
@@ -149,9 +150,6 @@ namespace SYVIRO.Controllers
                     if (obj.IsApplyDelete())
                     {
                         await _userManager.DeleteAsync(obj);
-
-                        _db.Remove(obj);
-                        _db.SaveChanges();
                     }
                 }
                 return Success();
@@ -181,7 +179,7 @@ namespace SYVIRO.Controllers
             }
         }
 
-        public async Task<IActionResult> EditRow(ApplicationUser obj)
+        public async Task<IActionResult> EditRow(ApplicationUser obj, string password = null)
         {
             try
             {
@@ -199,13 +197,17 @@ namespace SYVIRO.Controllers
 
                 if (obj.Id.IsEmpty())
                 {
-                    obj.Id = Guid.NewGuid();            
-
+                    obj.Id = Guid.NewGuid();
+                    obj.Roles.Clear();
+                    var created = await _userManager.CreateAsync(obj, password);
+                    if (!created.Succeeded)
+                    {
+                        return Error(string.Join(" ", created.Errors.Select(x => x.Description)));
+                    }
                     if (role.IsNotNull())
                     {
                         await _userManager.AddToRoleAsync(obj, role.Name);
                     }
-                    _db.Users.Add(obj);
 
                 }
                 else
@@ -225,6 +227,8 @@ namespace SYVIRO.Controllers
                         if (oldRole.IsNotNull() && model.IsNotNull() && role.IsNotNull() && role.Id != oldRole.RoleId)
                         {
                             var tmpRole = _db.Roles.FirstOrDefault(x => x.Id == oldRole.RoleId);
+                            // иначе UserManager при сохранении пользователя вернёт старую роль
+                            model.Roles.Remove(oldRole);
                             await _userManager.RemoveFromRoleAsync(model, tmpRole.Name);
 
                             if (role.IsNotNull() && model.IsNotNull())

@@ -58,7 +58,7 @@ namespace SYVIRO
             set => Set(nameof(Emails), string.Join(";", value ?? new string[0]));
         }
 
-        private static string Get(string name)
+        internal static string Get(string name)
         {
             return _values.GetOrAdd(name, key =>
             {
@@ -69,7 +69,7 @@ namespace SYVIRO
             });
         }
 
-        private static void Set(string name, string value)
+        internal static void Set(string name, string value)
         {
             using (var db = new MVLContext())
             {
@@ -86,6 +86,19 @@ namespace SYVIRO
             }
             _values[name] = value;
             ChangeSiteSetting?.Invoke(null, EventArgs.Empty);
+        }
+    }
+
+    /// <summary>
+    /// Настройки расчёта; хранятся в таблице Settings
+    /// </summary>
+    public static class CalculateSetting
+    {
+        /// <summary>Версия ПУЭ (нормативный документ) по умолчанию</summary>
+        public static Guid PueVersionDefault
+        {
+            get => SiteSettings.Get(nameof(PueVersionDefault)).ToGuid();
+            set => SiteSettings.Set(nameof(PueVersionDefault), value.ToString());
         }
     }
 

@@ -42,6 +42,7 @@ namespace SYVIRO.Controllers
                 result.Add("ErrorLog", SiteSettings.PeriodErrorClear.ToString() ?? "");
                 result.Add("CalcLog", SiteSettings.PeriodCalcClear.ToString() ?? "");
                 result.Add("ImportLog", SiteSettings.PeriodImportClear.ToString() ?? "");
+                result.Add("Emails", string.Join("; ", SiteSettings.Emails));
 
                 return Success(result);
             }
@@ -82,6 +83,11 @@ namespace SYVIRO.Controllers
                 if (data.ContainsKey("ImportLog"))
                 {
                     SiteSettings.PeriodImportClear = data["ImportLog"].ToInt(90);
+                }
+
+                if (data.ContainsKey("Emails"))
+                {
+                    SiteSettings.Emails = (data["Emails"] ?? "").Split(new[] { ';', ',', ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 }
 
                 return Success();

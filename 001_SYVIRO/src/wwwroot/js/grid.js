@@ -35,6 +35,7 @@ syviro.grid = function (opt) {
         height: 'auto',
         autowidth: true,
         multiselect: opt.multiselect || false,
+        singleSelectClickMode: 'selectonly',
         jsonReader: $.extend({ repeatitems: false, id: 'id' }, opt.jsonReader),
         onSelectRow: opt.onSelectRow,
         loadError: function (xhr) { alert('Не удалось загрузить строки: ' + xhr.status); },
