@@ -13,7 +13,7 @@ using SYVIRO.Data.Utilities;
 using GlobalLibrary;
 using TalviLix.Enums;
 using GlobalLibrary.Models;
-using SYVIRO.Guids;
+using MvlHelper;
 
 namespace SYVIRO.Controllers
 {
@@ -594,7 +594,7 @@ namespace SYVIRO.Controllers
                                 .FirstOrDefault();
                 if (claim == null)
                     return Error("Заявка не найдена");
-                if (!claim.UserId.Equals(GetCurrentUser().Id) && !User.IsInRole(ERoles.Администратор.GetDescription()))
+                if (!claim.UserId.Equals(GetCurrentUser().Id) && !User.IsInRole(ERoles.Admin.GetDescription()))
                     return Error("Вы не можете менять статус данной заявки");
 
                 if ((claim.ClaimStatusId == iStatus) && (date == null || date == claim.DateClose))

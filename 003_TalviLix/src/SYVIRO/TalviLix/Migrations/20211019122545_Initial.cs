@@ -1362,6 +1362,17 @@ namespace TalviLix.Migrations
                     { new Guid("b5361bdd-9b80-4df3-b8c4-b63f6d437ba6"), "Выполнена", 3 },
                     { new Guid("6ebfa0e8-0346-42e5-bf33-c1a8cca8fcd8"), "Закрыта", 4 }
                 });
+
+            // Категории заявок: без категории заявку не открыть, а страницы категорий нет
+            migrationBuilder.InsertData(
+                table: "ClaimCategories",
+                columns: new[] { "Id", "Name", "SortOrder" },
+                values: new object[,]
+                {
+                    { new Guid("3f0e6c0a-6b1e-4c47-9b8a-1c2d3e4f5a01"), "Ошибка в расчёте", 1 },
+                    { new Guid("3f0e6c0a-6b1e-4c47-9b8a-1c2d3e4f5a02"), "Ошибка в работе сайта", 2 },
+                    { new Guid("3f0e6c0a-6b1e-4c47-9b8a-1c2d3e4f5a03"), "Предложение по доработке", 3 }
+                });
         }
 
         protected override void Down(MigrationBuilder migrationBuilder)

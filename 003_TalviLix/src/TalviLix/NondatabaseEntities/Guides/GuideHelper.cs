@@ -4,11 +4,11 @@ namespace MvlHelper
 {
     public static class GuideHelper
     {
-        internal static class Roles
+        public static class Roles
         {
-            internal static readonly Guid Admin = new Guid("{D1A69991-21E0-420C-ABF3-3C84BECFF5DF}");
-            internal static readonly Guid Calculator = new Guid("{0BC1DA6F-A271-4393-BB71-6319773CE77B}");
-            internal static readonly Guid Estimator = new Guid("{FD6886D2-5A3E-4125-943A-FC76E4B26FE1}");
+            public static readonly Guid Admin = new Guid("{D1A69991-21E0-420C-ABF3-3C84BECFF5DF}");
+            public static readonly Guid Calculator = new Guid("{0BC1DA6F-A271-4393-BB71-6319773CE77B}");
+            public static readonly Guid Estimator = new Guid("{FD6886D2-5A3E-4125-943A-FC76E4B26FE1}");
         }
 
         public static class Dc
