@@ -29,6 +29,18 @@ namespace SYVIRO.Models.CalcViewModels
 		public ISpan BaseSpan { get; set; }
 
 		public string TypeAirPolutionName { get; set; }
+
+		/// <summary>Ток, ограниченный габаритом до земли</summary>
+		public string TextHabaritCurrent(string format) => Text(ItoGround, format);
+
+		/// <summary>Температура провода, ограниченная габаритом до земли</summary>
+		public string TextGroundTemperature(string format) => Text(TemperWireToGround, format);
+
+		/// <summary>Температура провода, ограниченная габаритом до препятствий</summary>
+		public string TextBarrierTemperature(string format) => Text(TemperWireToBarrier, format);
+
+		// расчёт отмечает 1e6, если габарит не ограничивает, и -1e6, если он нарушен уже без тока
+		private static string Text(float value, string format) => value >= 1e6f ? "> max" : value <= -1e6f ? "—" : value.ToString(format);
 	}
 
 	//--------------------------------------------------

@@ -27,7 +27,7 @@ namespace SYVIRO.Controllers
     public class ExcelController : BaseController
     {
         private const string _longDashChar = "—";
-        private static string _pathToTemplate = "template\\Excel\\";
+        private static string _pathToTemplate = "template/Excel/";
 
         public ExcelController(MVLContext context,
                                IServiceProvider service,

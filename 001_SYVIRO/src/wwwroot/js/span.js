@@ -150,6 +150,10 @@ syviro.spanPage = function (lineId) {
         var t = prompt('Допустимая температура провода, °C', '90');
         if (t) show('Calculation/GetViewOverloadCalcLine', { lineId: lineId, wireTemperature: t });
     });
+    $('.report').click(function () {
+        if ($(this).data('span') && needSpan()) return;
+        window.location = syviro.url('Excel/' + $(this).data('report') + '?' + $.param({ lineId: lineId, spanId: span ? span.id : '', isUsedAltitude: true }));
+    });
     $('#minCurrents').click(function () {
         $.getJSON(syviro.url('Calculation/GetMinCurrents'), { lineId: lineId, spanId: span ? span.id : null }, function (res) {
             syviro.handle(res, function (rows) {
