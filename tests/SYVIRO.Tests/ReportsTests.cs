@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.IO;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using OfficeOpenXml;
 using Xunit;
@@ -53,6 +54,24 @@ namespace SYVIRO.Tests
             await client.GetStringAsync($"/Calculation/GetViewCalculateWireDtn?wireId={_calc.Data.Wire}");
             var dtn = Sheet(await client.GetByteArrayAsync($"/Excel/GetWireDtnReport?wireId={_calc.Data.Wire}"));
             Assert.Contains("АС-240/32 C-501", dtn.Cells["A1:C5"].Text + string.Join("|", System.Linq.Enumerable.Select(dtn.Cells["A1:C5"], c => c.Text)));
+        }
+
+        [Fact]
+        public async Task CurrentAndLineEndEquipmentReports_OfTheCalculationJustRun()
+        {
+            var client = await _calc.Prepare(_site);
+            var line = await client.GetStringAsync($"/Calculation/GetViewCalculateLine?lineId={_calc.Data.Line}&isUsedAltitude=true");
+            var scId = Regex.Match(line, "scId=([0-9a-f-]{36})").Groups[1].Value;
+            var currents = Sheet(await client.GetByteArrayAsync($"/Excel/GetCurrentReport?spanId={_calc.Data.Line}&scId={scId}&isLine=true"));
+            Assert.Equal("1 - 2", currents.Name);
+            Assert.True(Number(currents.Cells[2, 6].Value) > 100);
+            Assert.Contains("проведите расчёт заново", await client.GetStringAsync($"/Excel/GetCurrentReport?spanId={_calc.Data.Line}&scId={System.Guid.NewGuid()}&isLine=true"));
+
+            var terminals = await client.GetStringAsync($"/Calculation/GetViewTerminalEquipment?lineId={_calc.Data.Line}&pue=true");
+            var terminalId = Regex.Match(terminals, "terminalId=([0-9a-f-]{36})").Groups[1].Value;
+            // по ПУЭ-7 провод АС-240/32 держит 605 А при +25 °C (столбец K краткого отчёта)
+            Assert.Equal("605", Sheet(await client.GetByteArrayAsync($"/Excel/GetTerminalEquipmentReport?terminalId={terminalId}&type=short")).Cells["K4"].Text);
+            Assert.StartsWith("Отчет по", Sheet(await client.GetByteArrayAsync($"/Excel/GetTerminalEquipmentReport?terminalId={terminalId}&type=full")).Name);
         }
 
         [Fact]

@@ -333,6 +333,25 @@ namespace SYVIRO.Controllers
             return viewResSpan;
         }
 
+        /// <summary>
+        /// Токовая нагрузка пролётов при условиях расчёта - для отчёта Excel/GetCurrentReport (ключ scId + пользователь)
+        /// </summary>
+        private Guid CacheSourceConditions(IEnumerable<SpanCalcView> spans)
+        {
+            var scId = Guid.NewGuid();
+            _cache.Set(scId.ToString() + UserProvider.GetUserID.ToString(), spans.ToDictionary(x => x.ID, x => new[] { new ResultSourceCondition
+            {
+                SpanId = x.ID,
+                AirTemperature = x.BaseSpan.Condition.AirTemperature,
+                WindSpeed = x.BaseSpan.Condition.WindSpeed,
+                I = x.BaseSpan.Condition.TheCurent,
+                WireTemperature = x.Tpro,
+                Imd = x.Imd / x.BaseSpan.CountWire,
+                Imdd = x.Imdd / x.BaseSpan.CountWire
+            } }));
+            return scId;
+        }
+
         public LineCalcView GetCalculatedLine(Guid lineId, bool isUsedAltitude)
         {
             try
@@ -479,6 +498,7 @@ namespace SYVIRO.Controllers
 
                 ViewData["TempWire"] = tempWire;
                 ViewData["UsedAltitude"] = isUsedAltitude;
+                ViewData["ScId"] = CacheSourceConditions(new[] { resView });
                 return Success(RenderPartialViewToString("_viewSpanCalc", resView), intermediateResults);
             }
             catch (Exception e)
@@ -518,6 +538,7 @@ namespace SYVIRO.Controllers
                 {
                     _cache.Set(lineId.ToString() + UserProvider.GetUserID.ToString(), resView);
                 }
+                ViewData["ScId"] = CacheSourceConditions(resView.SpanCalcViews);
                 ViewData["LineId"] = lineId;
                 ViewData["UsedAltitude"] = isUsedAltitude;
                 return Success(RenderPartialViewToString("_viewLineCalc", resView));
@@ -1408,9 +1429,9 @@ namespace SYVIRO.Controllers
             }
             
             resRows.AddRange(terms.Where(x => x.Type == ETypeTerminal.Cable || x.Type == ETypeTerminal.Beam));
-            var termsNames = Enum.GetValues(typeof(ETypeTerminal));
-            var temperatures = Enum.GetValues(typeof(ETemperatureTerminal));
-            var current = Enum.GetValues(typeof(ETypeTerminalCurrent));
+            var termsNames = Enum.GetValues(typeof(ETypeTerminal)).Cast<ETypeTerminal>().Distinct();
+            var temperatures = Enum.GetValues(typeof(ETemperatureTerminal)).Cast<ETemperatureTerminal>().Distinct();
+            var current = Enum.GetValues(typeof(ETypeTerminalCurrent)).Cast<ETypeTerminalCurrent>().Distinct();
             foreach (var t in termsNames)
             {
                 var termType = (ETypeTerminal)t;
@@ -1521,7 +1542,7 @@ namespace SYVIRO.Controllers
 
         private Dictionary<int, int> GetCountRows(ICollection<ITerminalEquipment> terminals)
         {
-            var tableTypes = Enum.GetValues(typeof(ETypeTerminal));
+            var tableTypes = Enum.GetValues(typeof(ETypeTerminal)).Cast<ETypeTerminal>().Distinct();
             int captionFirst = 30;
             int captionSecond = 12;
             int countBusTire = 0;
@@ -1562,7 +1583,7 @@ namespace SYVIRO.Controllers
 
         private Dictionary<int, int> GetCountRows(IList<IIdtnRow> rows)
         {
-            var tableTypes = Enum.GetValues(typeof(ETypeTerminal));
+            var tableTypes = Enum.GetValues(typeof(ETypeTerminal)).Cast<ETypeTerminal>().Distinct();
             int captionFirst = 30;
             int captionSecond = 12;
             int countBusTire = 0;
@@ -1685,8 +1706,8 @@ namespace SYVIRO.Controllers
 
             foreach (var r in resTerms)
             {
-                var temperatures = Enum.GetValues(typeof(ETemperatureTerminal));
-                var current = Enum.GetValues(typeof(ETypeTerminalCurrent));
+                var temperatures = Enum.GetValues(typeof(ETemperatureTerminal)).Cast<ETemperatureTerminal>().Distinct();
+                var current = Enum.GetValues(typeof(ETypeTerminalCurrent)).Cast<ETypeTerminalCurrent>().Distinct();
 
                 foreach (var term in r.Rows)
                 {

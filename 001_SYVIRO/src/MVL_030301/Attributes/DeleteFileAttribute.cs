@@ -1,5 +1,7 @@
+using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Filters;
+using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.FileProviders;
 using System.IO;
 
@@ -14,13 +16,13 @@ namespace SYVIRO.Data.Attributes
             try
             {
                 // Получем атрибуты возвращаемого объекта
-                if (context.Result is VirtualFileResult result && result.FileProvider != null)
+                if (context.Result is VirtualFileResult result)
                 {
                     // Получем проаайдер
                     PhysicalFileProvider physicalPath = result.FileProvider as PhysicalFileProvider;
 
-                    // Получем полный путь к файлу
-                    string filePath = Path.Combine(physicalPath.Root, result.FileName.Replace("~/", ""));
+                    // Получем полный путь к файлу (без провайдера файл отдаётся из wwwroot)
+                    string filePath = Path.Combine(physicalPath?.Root ?? context.HttpContext.RequestServices.GetRequiredService<IWebHostEnvironment>().WebRootPath, result.FileName.Replace("~/", ""));
 
                     // Если файл существует - удаляем
                     if (File.Exists(filePath))

@@ -964,10 +964,8 @@ namespace SYVIRO.Controllers
                 ExcelWorksheet templateSheet = null;
                 if (isLine)
                 {
-                    using (ExcelPackage xlPackage = new ExcelPackage(templateFile))
-                    {
-                        templateSheet = xlPackage.Workbook.Worksheets[1];
-                    }
+                    // лист-шаблон копируется в книгу отчёта, поэтому его пакет не закрывается раньше
+                    templateSheet = new ExcelPackage(templateFile).Workbook.Worksheets[1];
                 }
 
                 using (ExcelPackage xlPackage = new ExcelPackage(resFile, templateFile))
