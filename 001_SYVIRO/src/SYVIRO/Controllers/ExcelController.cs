@@ -59,6 +59,7 @@ namespace SYVIRO.Controllers
                 if (!_cache.TryGetValue(spanId.ToString() + UserProvider.GetUserID, out resSpan) || resSpan.IsNull())
                 {
                     CalculationController controller = new CalculationController(_db, _serviceProvider, _cache, null, _userManager);
+                    controller.ControllerContext = ControllerContext;
                     resSpan = controller.GetCalculatedSpan(spanId, isUsedAltitude);
                 }
 
@@ -244,6 +245,7 @@ namespace SYVIRO.Controllers
                 {
                     CalculationController calcController =
                         new CalculationController(_db, _serviceProvider, _cache, null, _userManager);
+                    calcController.ControllerContext = ControllerContext;
                     resLine = calcController.GetCalculatedLine(lineId, isUsedAltitude);
                 }
 
@@ -648,6 +650,7 @@ namespace SYVIRO.Controllers
                 {
                     CalculationController calcController =
                         new CalculationController(_db, _serviceProvider, _cache, null, _userManager);
+                    calcController.ControllerContext = ControllerContext;
                     resLine = calcController.GetCalculatedLineEx(lineId);
                 }
 
