@@ -7,7 +7,6 @@ using Microsoft.Extensions.Caching.Memory;
 using SYVIRO.Controllers.RenderView;
 using SYVIRO.Models;
 using SYVIRO.Models.Enums;
-using static DbCustomLogger.Logger;
 
 namespace SYVIRO.Controllers {
 	public abstract class BaseImportController : BaseController {

@@ -4,7 +4,6 @@ using System.Linq;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.SqlServer.Server;
 using SYVIRO.Data.Import;
-using SYVIRO.Data.Import.Column;
 using SYVIRO.Data.Utilities;
 using SYVIRO.Models;
 using SYVIRO.Models.BussinessModels;
@@ -12,7 +11,7 @@ using SYVIRO.Models.BussinessModels.Import;
 using SYVIRO.Models.Enums;
 using System.Threading.Tasks;
 using DbCustomLogger.Models;
-using GlobalLibrary.ExceptionsHelper;
+using GlobalLibrary;
 using GlobalLibrary.Models;
 using SYVIRO.Data.Import.FileParser;
 using MVL.Helpers;
@@ -73,13 +72,13 @@ namespace SYVIRO.Controllers
                 Task<string> task = null;
                 if (lines.IsNotNull())
                 {
-                    task = Data.Import.Import.ImportWireFormTxt(lines, taskId, taskProgress, progress);
+                    task = Data.Import.Import.AddWires(lines, taskId, taskProgress, progress);
                 }
                 
                     
                 if (wireData.IsNotNull() && wireData.Count > 0)
                 {
-                    task = Data.Import.Import.ImportWireFromExcel(wireData, taskId, taskProgress, progress);
+                    task = Data.Import.Import.AddWires(wireData, taskId, taskProgress, progress);
                 }
 
                 progress.ProgressChanged += Progress_ProgressChanged;
@@ -139,7 +138,7 @@ namespace SYVIRO.Controllers
                     UserName = UserHelper.GetUserFullName(GetUserId(User))
                 });
                 _db.SaveChanges();
-                var task = Data.Import.Import.ImportLineFromExcel(lineData, isDcLine, isImportVoltage, GetUserDcIds(true).ToArray(), taskId, taskProgress, progress);
+                var task = Data.Import.Import.LinesImport(lineData, progress, taskProgress, isDcLine, taskId, GetUserDcIds(true).ToArray(), isImportVoltage);
 
                 progress.ProgressChanged += Progress_ProgressChanged;
 
@@ -336,8 +335,8 @@ namespace SYVIRO.Controllers
                     UserName = UserHelper.GetUserFullName(GetUserId(User))
                 });
                 _db.SaveChanges();
-                var task = Data.Import.Import.ImportLineEquipmentFromExcel(data, equipmentTypeId, isImportVoltage, isImportTerminal,
-                    GetUserDcIds(true).ToArray(), taskId, taskProgress, progress);
+                var task = Data.Import.Import.EquipmentsAsync(equipmentTypeId, data, taskId, progress, taskProgress, isImportTerminal,
+                    isImportVoltage, GetUserDcIds(true).ToArray());
 
                 progress.ProgressChanged += Progress_ProgressChanged;
 
@@ -409,7 +408,7 @@ namespace SYVIRO.Controllers
                     UserName = UserHelper.GetUserFullName(GetUserId(User))
                 });
                 _db.SaveChanges();
-                var task = Data.Import.Import.ImportSpanPointExcel(pointData, lineId, typeImport, taskId, taskProgress, progress);
+                var task = Data.Import.Import.StartImportAsync(pointData, lineId, taskId, taskProgress, progress, typeImport);
 
                 progress.ProgressChanged += Progress_ProgressChanged;
 
@@ -469,7 +468,7 @@ namespace SYVIRO.Controllers
                     UserName = UserHelper.GetUserFullName(GetUserId(User))
                 });
                 _db.SaveChanges();
-                var task = Data.Import.Import.ImportSpanDb(data, lineId, taskId, taskProgress, progress);
+                var task = Data.Import.Import.ParseLines(data, lineId, taskId, taskProgress, progress);
 
                 progress.ProgressChanged += Progress_ProgressChanged;
 
@@ -525,7 +524,7 @@ namespace SYVIRO.Controllers
                     UserName = UserHelper.GetUserFullName(GetUserId(User))
                 });
                 _db.SaveChanges();
-                var task = Data.Import.Import.ImportDistanceFromExcel(data, isImportVoltage, taskId, taskProgress, progress);
+                var task = Task.Run(() => Data.Import.Import.ImportAllowDistance(data, taskId, taskProgress, progress, isImportVoltage));
 
                 progress.ProgressChanged += Progress_ProgressChanged;
 

@@ -10,5 +10,9 @@ namespace SYVIRO
         OnePoint,
         [Description("Замер по двум точкам")]
         TwoPoint,
+        [Description("Неизвестно")]
+        Text = Unknown,
+        [Description("Неизвестно")]
+        None = Unknown,
     }
 }

@@ -11,7 +11,6 @@ using SYVIRO.Models.BussinessModels;
 using SYVIRO.Models.Enums;
 using MvlHelper;
 using SYVIRO;
-using DbEntity;
 using Microsoft.AspNetCore.Http;
 using System.Collections;
 
@@ -127,7 +126,7 @@ namespace SYVIRO.Data.Import
 
 
 
-                            var terminal = ImportEquipment(nameType, strCurrent, strTension, isImportTerminal, isImportVoltage, ref count, updateToken, context);
+                            var terminal = ImportEquipment(nameType, strCurrent, strTension, isImportTerminal, isImportVoltage, ref count, updateToken, context, typeEquipmentId);
                             Wire wire = null;
                             if (typeEquipmentId == MvlHelper.GuideHelper.TypeTerminalEquipment.Bus || typeEquipmentId == MvlHelper.GuideHelper.TypeTerminalEquipment.Tire) // если тип оборудования - "Ошиновка"
                             {

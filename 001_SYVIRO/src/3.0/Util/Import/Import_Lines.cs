@@ -11,8 +11,6 @@ using SYVIRO.Models.BussinessModels;
 using SYVIRO.Models.Enums;
 using MvlHelper;
 using SYVIRO;
-using DbEntity;
-using Microsoft.IdentityModel.Tokens;
 using Microsoft.AspNetCore.Http;
 using System.Collections;
 

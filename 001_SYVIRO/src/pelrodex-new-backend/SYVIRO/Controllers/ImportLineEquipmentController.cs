@@ -3,14 +3,8 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.Extensions.Caching.Memory;
 using SYVIRO.Models;
 using SYVIRO.Models.Enums;
-using SYVIRO.Data.Db;
-using BrataVo;
 using GlobalLibrary;
 using GlobalLibrary.Models;
-using Shaman.ExcelImport;
-using Shaman.ExcelImport.Models;
-using Shaman.ExcelImport.Interface;
-using SYVIRO.Models.ModelsAdd;
 
 namespace SYVIRO.Controllers
 {

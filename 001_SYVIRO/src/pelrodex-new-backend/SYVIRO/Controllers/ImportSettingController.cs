@@ -5,13 +5,7 @@ using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Caching.Memory;
 using SYVIRO.Models;
 using SYVIRO.Models.Enums;
-using SYVIRO.Models.ModelsAdd;
-using MVL.ReportObjectsLibrary;
-using SYVIRO.Data.Calculable;
-using SYVIRO.Data.Db;
-using SYVIRO.Data.Helpers;
 using SYVIRO.Data.Utilities;
-using TalviLix.DTO;
 using GlobalLibrary;
 using GlobalLibrary.Models;
 
@@ -37,6 +31,11 @@ namespace SYVIRO.Controllers
         #endregion
 
         #region Pulic
+
+        public override ActionResult LoadRows(string sidx, string sord, int page, int rows, string searchText, bool isShowDeleted, string searchCol = null)
+        {
+            return LoadSettingRows(sidx, sord, page, rows, searchText, -1, searchCol);
+        }
 
         /// <summary>
         /// Получить список настоек игнорирования

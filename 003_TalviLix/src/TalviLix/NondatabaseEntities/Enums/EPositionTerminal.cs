@@ -4,6 +4,8 @@ namespace SYVIRO.Models.Enums
     {
         Begin = 1,
         End = 2,
-        Start = Begin
+        Start = Begin,
+        StartLine = Begin,
+        EndLine = End
     }
 }

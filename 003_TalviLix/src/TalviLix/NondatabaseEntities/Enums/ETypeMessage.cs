@@ -5,5 +5,8 @@ namespace SYVIRO.Models.Enums
         Error  = 1,
         Warning = 2,
         Info = 3,
+        Message = Info,
+        Notify = Info,
+        Trans = Warning,
     }
 }

@@ -17,6 +17,10 @@ namespace SYVIRO.Models.Enums
         /// Установлен пустой уникальный номер
         /// </summary>
         [System.ComponentModel.Description("Уникальный номер не присвоен")]
-        Empty = 3
+        Empty = 3,
+        [System.ComponentModel.Description("Уникальный номер не присвоен")]
+        Notassigned = Empty,
+        [System.ComponentModel.Description("Установлен")]
+        Correct = Identifier
     }
 }

@@ -9,7 +9,6 @@ using GlobalLibrary;
 using Microsoft.EntityFrameworkCore;
 using SYVIRO.Models.BussinessModels;
 using SYVIRO.Models.Enums;
-using BrataVo.Utils;
 using MvlHelper;
 using ObjectExtension = GlobalLibrary.ObjectExtension;
 

@@ -8,12 +8,7 @@ using Microsoft.EntityFrameworkCore;
 using SYVIRO.Models;
 using SYVIRO.Models.BussinessModels;
 using SYVIRO.Models.Enums;
-using SYVIRO.Models.Guide;
-using MVLService;
-using Voltage.Models.BussinessModels.Import;
 using ImportModel = SYVIRO.Models.BussinessModels.Import;
-using GlobalFunction.Guide;
-using BrataVo.Calculate;
 
 namespace SYVIRO.Data.Import
 {
@@ -22,7 +17,7 @@ namespace SYVIRO.Data.Import
 		/// <summary>
 		/// Импорт справочника габаритов
 		/// </summary>
-		private static string ImportAllowDistance(IList<ImportModel.AllowDistanceRow> distances, Guid updateToken, TaskProgress tProgress, IProgress<TaskProgress> progress, bool isAddVoltageClass)
+		internal static string ImportAllowDistance(IList<ImportModel.AllowDistanceRow> distances, Guid updateToken, TaskProgress tProgress, IProgress<TaskProgress> progress, bool isAddVoltageClass)
 		{
 			try
 			{

@@ -8,8 +8,8 @@ namespace SYVIRO
 {
     public static class MessageUserExtension
     {
-        public static void AddLog<TEntity>(this IList<MessageUser<TEntity>> logs, TEntity id,
-            string message, ETypeMessageUser type = ETypeMessageUser.Info)
+        public static void AddLog<TEntity>(this IList<MessageUser<TEntity>> logs, TEntity id = default,
+            string message = null, ETypeMessageUser type = ETypeMessageUser.Info)
             where TEntity: struct
         {
             try
