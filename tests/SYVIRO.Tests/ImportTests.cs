@@ -224,8 +224,8 @@ namespace SYVIRO.Tests
             var client = await _site.Admin();
             var data = await SiteData.Line(client, "IMP-DB");
             await Upload(client, "UploadWireFile", "wire.xlsx", Workbook("Name|Type|SquareAl|SquareAlRated|SquareSteel|SquareSteelRated|Diametr", "|АС|95.4|95|15.9|16|13.5"), ("type", "wire"));
-            var result = await Upload(client, "UploadDelphiDbFile", "db.xlsx", Workbook(
-                "Span|Phase|WireBrand|SquareAl|SquareSteel|LengthSpan|HeightSupport1|HeightSupport2|IceRegion|WindRegion|TypeTerrain|DateMetering|Current|AirTemperature|Height",
+            const string header = "Span|Phase|WireBrand|SquareAl|SquareSteel|LengthSpan|HeightSupport1|HeightSupport2|IceRegion|WindRegion|TypeTerrain|DateMetering|Current|AirTemperature|Height";
+            var result = await Upload(client, "UploadDelphiDbFile", "db.xlsx", Workbook(header,
                 "10-11|B|АС|95|16|250|28|28|II|I|Местность IMP-DB|05.06.2026|150|18|14",
                 "11-12|B|АС|999|1|260|28|28|II|I|Местность IMP-DB|05.06.2026|150|18|13.5"),
                 ("type", "delphiDb"), ("lineId", data.Line + "_dc"));
@@ -235,6 +235,13 @@ namespace SYVIRO.Tests
             using var db = new MVLContext();
             var span = db.Spans.Include(x => x.MeteringConditions).ThenInclude(x => x.PointBuildingSpans).Single(x => x.LineId == Guid.Parse(data.Line));
             Assert.Equal(("10", "11", 125f, 14f), (span.NumberSupport1, span.NumberSupport2, span.MeteringConditions.Single().PointBuildingSpans.Single().Distance, span.MeteringConditions.Single().PointBuildingSpans.Single().Height));
+
+            var again = await Upload(client, "UploadDelphiDbFile", "db.xlsx", Workbook(header, "10-11|B|АС|95|16|260|28|28|II|I|Местность IMP-DB|05.06.2026|150|18|15"),
+                ("type", "delphiDb"), ("lineId", data.Line + "_dc"));
+            Assert.Contains("Отредактировано: 1; Не удалось обработать: 0", again);
+            db.ChangeTracker.Clear();
+            span = db.Spans.Include(x => x.MeteringConditions).ThenInclude(x => x.PointBuildingSpans).Single(x => x.LineId == Guid.Parse(data.Line));
+            Assert.Equal((260f, 15f), (span.LengthSpan, span.MeteringConditions.Single().PointBuildingSpans.Single().Height));
         }
     }
 }

@@ -103,6 +103,7 @@ namespace SYVIRO.Data.Import.FileParser
                         AirTemperature = row["AirTemperature"].ToFloat(),
                         WindSpeed = row["WindSpeed"].ToFloat(),
                         WindDirection = row["WindDirection"].ToFloat(),
+                        TypeAirPolutionId = MvlHelper.GuideHelper.TypeAir.Sunny,
                         Using = true
                     };
                     if (row["Height"].IsNotEmpty())

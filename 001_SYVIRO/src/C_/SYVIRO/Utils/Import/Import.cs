@@ -37,7 +37,7 @@ namespace SYVIRO.Data.Import
 						var counAllSpans = lines.Sum(x => x.Spans.Count);
 						foreach (var line in lines)
 						{
-							var existLine = context.Lines.AsNoTracking().Include(x => x.Spans).ThenInclude(x => x.Barriers)
+							var existLine = context.Lines.Include(x => x.Spans).ThenInclude(x => x.Barriers)
 								.Include(x => x.Spans).ThenInclude(x => x.Reliefs).Include(x => x.Spans).ThenInclude(x => x.MeteringConditions)
 								.ThenInclude(x => x.PointBuildingSpans).FirstOrDefault(x => x.Id == lineId);
 							if (existLine == null)
