@@ -50,14 +50,14 @@ namespace SYVIRO.Data.Import
             return RunImport(currents, updateToken, tProgress, progress, ETypeImport.TerminalEquipmentDtn, (item, row, db) =>
             {
                 var name = item["Name"].GetClearText();
-                var equipment = db.TerminalEquipments.Include(x => x.CurrentLoads).ToList().FirstOrDefault(x => x.Name.GetClearText().ToUpper() == name.ToUpper());
+                var equipment = db.TerminalEquipments.Include(x => x.CurrentLoads).FirstOrDefault(x => x.Name.ToUpper() == name.ToUpper());
                 var typeText = item["Type"].GetClearText().ToUpper();
                 if (equipment == null || (typeText != "ДДТН" && typeText != "АДТН"))
                 {
                     return "Для строки " + row + " не найдено оборудование " + name + " или тип тока не ДДТН/АДТН: " + typeText + ";";
                 }
                 var type = typeText == "ДДТН" ? ETypeTerminalCurrent.Ddtn : ETypeTerminalCurrent.Adtn;
-                var time = Enum.GetValues(typeof(ETimeTerminal)).Cast<ETimeTerminal>().FirstOrDefault(x => x.GetDescription() == item["Time"].GetClearText());
+                var time = FromDescription<ETimeTerminal>(item["Time"]);
                 if (time == default) time = ETimeTerminal.NoTimelimit;
                 var result = "";
                 foreach (var temperature in Enum.GetValues(typeof(ETemperatureTerminal)).Cast<ETemperatureTerminal>().Distinct())

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Text.RegularExpressions;
-using System.Threading.Tasks;
 using DbCustomLogger.Models;
 using GlobalLibrary;
 using Microsoft.EntityFrameworkCore;
@@ -133,13 +132,7 @@ namespace SYVIRO.Data.Import
         private static TerminalEquipment ImportEquipment(string name, string current, string tension, bool isImportTerminal, bool isImportVoltage,
             ref int count, Guid updateToken, MVLContext db, Guid typeEquipmentId = default)
         {
-            var text = name.GetClearText();
-            var prefix = _countPrefix.Match(text);
-            if (prefix.Success)
-            {
-                count = prefix.Groups[1].Value.ToInt(1);
-                text = prefix.Groups[2].Value.Trim();
-            }
+            var text = NameAndCount(name, ref count);
             var a = current.ToInt();
             var equipments = db.TerminalEquipments.Local.Concat(db.TerminalEquipments.ToList())
                 .Where(x => x.Name.GetClearText().ToUpper() == text.ToUpper() && (a == 0 || x.A == a)).ToList();
@@ -160,17 +153,22 @@ namespace SYVIRO.Data.Import
         /// </summary>
         private static Wire ImportWire(string name, string lineName, Guid updateToken, ref int count)
         {
-            var text = name.GetClearText();
-            var prefix = _countPrefix.Match(text);
-            if (prefix.Success)
-            {
-                count = prefix.Groups[1].Value.ToInt(1);
-                text = prefix.Groups[2].Value.Trim();
-            }
+            var text = NameAndCount(name, ref count);
             using (var db = new MVLContext())
             {
                 return db.Wires.AsNoTracking().ToList().FirstOrDefault(x => x.Name.GetClearText().ToUpper() == text.ToUpper());
             }
+        }
+
+        /// <summary>
+        /// Наименование без числа в начале ("2х РЛНД" - 2 шт.), число уходит в count
+        /// </summary>
+        private static string NameAndCount(string name, ref int count)
+        {
+            var prefix = _countPrefix.Match(name.GetClearText());
+            if (!prefix.Success) return name.GetClearText();
+            count = prefix.Groups[1].Value.ToInt(1);
+            return prefix.Groups[2].Value.Trim();
         }
 
         /// <summary>
@@ -188,7 +186,10 @@ namespace SYVIRO.Data.Import
             number2 = numbers[1].Trim();
         }
 
-        private static TEnum ParseRegion<TEnum>(object value) where TEnum : struct, Enum
+        /// <summary>
+        /// Значение перечисления по его описанию (без учета регистра), иначе значение по умолчанию
+        /// </summary>
+        internal static TEnum FromDescription<TEnum>(object value) where TEnum : struct, Enum
         {
             var text = value.GetClearText().ToUpper();
             return Enum.GetValues(typeof(TEnum)).Cast<TEnum>().FirstOrDefault(x => x.GetDescription().ToUpper() == text);
@@ -229,8 +230,8 @@ namespace SYVIRO.Data.Import
                 HeightSupport2 = item["HeightSupport2"].ToFloat(),
                 OrientationSpan = item["OrientationSpan"].ToFloat(),
                 GeographicLatitude = item["GeographicLatitude"].ToFloat(),
-                IndexAreaIce = ParseRegion<EIceRegion>(item["IceRegion"]),
-                IndexAreaDownWind = ParseRegion<EWindRegion>(item["WindRegion"]),
+                IndexAreaIce = FromDescription<EIceRegion>(item["IceRegion"]),
+                IndexAreaDownWind = FromDescription<EWindRegion>(item["WindRegion"]),
                 TypeTerrainId = terrain.Id,
                 TypeTerrainForWindId = oldSpan?.TypeTerrainForWindId ?? GuideHelper.TypeTerrainWind.Pue7.Plain,
                 SortNumber = oldSpan?.SortNumber ?? item["NumberPP"].ToInt()

@@ -92,8 +92,8 @@ namespace SYVIRO.Data.Import.FileParser
                         HeightSupport2 = row["HeightSupport2"].ToFloat(),
                         OrientationSpan = row["OrientationSpan"].ToFloat(),
                         GeographicLatitude = row["GeographicLatitude"].ToFloat(),
-                        IndexAreaIce = Enum.GetValues(typeof(EIceRegion)).Cast<EIceRegion>().FirstOrDefault(x => x.GetDescription() == row["IceRegion"].GetClearText()),
-                        IndexAreaDownWind = Enum.GetValues(typeof(EWindRegion)).Cast<EWindRegion>().FirstOrDefault(x => x.GetDescription() == row["WindRegion"].GetClearText()),
+                        IndexAreaIce = Import.FromDescription<EIceRegion>(row["IceRegion"]),
+                        IndexAreaDownWind = Import.FromDescription<EWindRegion>(row["WindRegion"]),
                         TypeTerrainId = terrains.FirstOrDefault(x => x.Name.ToUpper() == row["TypeTerrain"].GetClearText().ToUpper())?.Id ?? Guid.Empty
                     };
                     var metering = new MeteringCondition
