@@ -32,7 +32,11 @@ MVLContext.ConnectionString = connectionString;
 SiteSettings.Defaults = builder.Configuration.GetSection("SiteSettings");
 
 builder.Services.AddDbContext<MVLContext>(options => options.UseNpgsql(connectionString));
-builder.Services.AddIdentity<ApplicationUser, ApplicationRole>(options => options.Lockout.AllowedForNewUsers = false)
+builder.Services.AddIdentity<ApplicationUser, ApplicationRole>(options =>
+    {
+        options.Lockout.AllowedForNewUsers = false;
+        options.User.RequireUniqueEmail = true;
+    })
     .AddUserStore<ApplicationUserStore>()
     .AddRoleStore<ApplicationRoleStore>()
     .AddDefaultTokenProviders();

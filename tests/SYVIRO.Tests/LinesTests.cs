@@ -52,6 +52,21 @@ namespace SYVIRO.Tests
         }
 
         [Fact]
+        public async Task Department_RenamedKeepsItsLinesAndUsers()
+        {
+            var client = await _site.Admin();
+            var dc = await Dc(client, "ПМЭС до переименования");
+            var line = await Line(client, dc, "R-101", "Кашира", "Ступино");
+            await _site.User("renamed-dc-user", Guid.Parse(dc));
+
+            await Post(client, "/Dc/EditDc", ("Id", dc), ("Name", "ПМЭС после переименования"), ("ParentID", IA));
+
+            Assert.Contains(line, await client.GetStringAsync($"/Line/LoadRows?sidx=sortNum&sord=asc&dcLineId={dc}"));
+            using var db = new MVLContext();
+            Assert.True(db.Users.Any(x => x.UserName == "renamed-dc-user" && x.DcId == Guid.Parse(dc)));
+        }
+
+        [Fact]
         public async Task Lines_AddedEditedListedClearedAndRemoved()
         {
             var client = await _site.Admin();

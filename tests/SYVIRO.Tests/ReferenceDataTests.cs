@@ -90,13 +90,15 @@ namespace SYVIRO.Tests
             var client = await _site.Admin();
             var voltage = await Voltage(client, "112");
             var barrierType = Id(await Post(client, "/TypeBarrier/EditRow", ("SortNumber", "1"), ("Name", "Автодорога тест"), ("IsDel", "false")));
-            var id = Id(await Post(client, "/AllowBarrier/EditRow", ("VoltageClassId", voltage), ("TypeBarrierId", barrierType), ("Height", "7"),
+            // диалог заполняется числами с точкой, пользователь вводит с запятой: сохраняются оба
+            var id = Id(await Post(client, "/AllowBarrier/EditRow", ("VoltageClassId", voltage), ("TypeBarrierId", barrierType), ("Height", "7.5"),
                 ("CurrentNorming", "1"), ("TemperatureNorming", "2")));
-            await Post(client, "/AllowBarrier/EditRow", ("Id", id), ("VoltageClassId", voltage), ("TypeBarrierId", barrierType), ("Height", "7,5"),
+            Assert.Contains("\"height\":7.5", await Rows(client, "/AllowBarrier/LoadRows", "typeBarrier", barrierType));
+            await Post(client, "/AllowBarrier/EditRow", ("Id", id), ("VoltageClassId", voltage), ("TypeBarrierId", barrierType), ("Height", "8,5"),
                 ("CurrentNorming", "1"), ("TemperatureNorming", "2"));
 
             var rows = await Rows(client, "/AllowBarrier/LoadRows", "typeBarrier", barrierType);
-            Assert.Contains("\"height\":7.5", rows);
+            Assert.Contains("\"height\":8.5", rows);
             Assert.Contains("\"currentNormingName\":\"Без учета токовой нагрузки\"", rows);
             Assert.Contains("\"temperatureNormingName\":\"При температуре воздуха теплого периода с обеспеченностью 0.99\"", rows);
             await Post(client, "/AllowBarrier/RemoveRow", ("id", id));

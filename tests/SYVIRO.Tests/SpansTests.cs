@@ -117,6 +117,18 @@ namespace SYVIRO.Tests
         }
 
         [Fact]
+        public async Task Metering_AddedUnusedStaysUnused()
+        {
+            var client = await _site.Admin();
+            var span = await SiteData.Span(client, await SiteData.Line(client, "S-405"), 1, "1", "2");
+            await Post(client, "/MeteringConditionPoint/EditRow", ("SpanId", span), ("DateMetering", "16.06.2021"), ("AirTemperature", "20"), ("Curent", "100"),
+                ("TypeAirPolutionId", "e2a2dbc7-30ba-41ef-8c14-6ab369bf6869"), ("Using", "false"),
+                ("Points[0].Distance", "150"), ("Points[0].Height", "15"), ("Points[0].Altitude", "100"));
+
+            Assert.Contains("\"using_\":false", await Rows(client, "MeteringConditionPoint", span, "0"));
+        }
+
+        [Fact]
         public async Task Meterings_WithOneOrTwoPointsAreListedApartAndOneIsUsed()
         {
             var client = await _site.Admin();

@@ -95,7 +95,7 @@ namespace SYVIRO.Controllers
                 }
                 foreach (var error in result.Errors)
                 {
-                    ModelState.AddModelError("", error.Description);
+                    ModelState.AddModelError("", error.Code == nameof(IdentityErrorDescriber.DuplicateEmail) ? "Такой адрес уже зарегистрирован" : error.Description);
                 }
             }
             SetDcList();

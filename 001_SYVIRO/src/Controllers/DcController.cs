@@ -314,7 +314,8 @@ namespace SYVIRO.Controllers
                         {
                             if (editDc.IsChange(dc))
                             {
-                                editDc.Update(dc);
+                                // диалог передаёт только имя и родителя: линии и пользователи подразделения остаются
+                                editDc.Update(dc, true);
                             }
                         }
                     }

@@ -95,7 +95,8 @@ namespace SYVIRO.Controllers
                         CodeWorkingPlace = x.CodeWorkplace,
                         IsWork = x.IsWork,
                         DcName = x.Name,
-                        Count = x.Count
+                        Count = x.Count,
+                        Position = x.Position
                 })
                     .ToList();
                 var current = allData.FirstOrDefault(x => x.Id == idElement);

@@ -1,5 +1,6 @@
 #region
 
+using System.Linq;
 using GlobalLibrary;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
@@ -32,5 +33,14 @@ namespace SYVIRO.Controllers
         }
 
         #endregion
+
+        /// <summary>
+        /// Нормативный документ типа местности - для диалога изменения, где он только показывается
+        /// </summary>
+        [HttpGet]
+        public ActionResult GetAllowableDirectory(System.Guid id)
+        {
+            return Success(_db.TypeTerrainForWind.Where(x => x.Id == id).Select(x => x.AllowableDirectoryId).FirstOrDefault());
+        }
     }
 }

@@ -9,10 +9,12 @@ namespace SYVIRO.Data.Binders
     public class FloatModelBinder : IModelBinder
     {
         private SimpleTypeModelBinder _baseBinder;
+        private Type _type;
 
-        public FloatModelBinder()
+        public FloatModelBinder(Type type)
         {
-            _baseBinder = new SimpleTypeModelBinder(typeof(float), NullLoggerFactory.Instance);
+            _type = Nullable.GetUnderlyingType(type) ?? type;
+            _baseBinder = new SimpleTypeModelBinder(type, NullLoggerFactory.Instance);
         }
 
         public Task BindModelAsync(ModelBindingContext bindingContext)
@@ -33,9 +35,9 @@ namespace SYVIRO.Data.Binders
                     bindingContext.ModelState.SetModelValue(bindingContext.ModelName, valueProviderResult);
                     string modelState = valueProviderResult.FirstValue.Replace(".", ",");
 
-                    float result = 0;
-                    success = float.TryParse(modelState, out result);
-                    bindingContext.Result = ModelBindingResult.Success(result);
+                    double result = 0;
+                    success = double.TryParse(modelState, out result);
+                    bindingContext.Result = ModelBindingResult.Success(Convert.ChangeType(result, _type));
                 }
 
                 if (success)
@@ -49,13 +51,14 @@ namespace SYVIRO.Data.Binders
     }
 
     /// <summary>
-    /// Подключает FloatModelBinder к числам float
+    /// Подключает FloatModelBinder к числам float и double, в том числе допускающим null
     /// </summary>
     public class FloatModelBinderProvider : IModelBinderProvider
     {
         public IModelBinder GetBinder(ModelBinderProviderContext context)
         {
-            return context.Metadata.ModelType == typeof(float) ? new FloatModelBinder() : null;
+            var type = Nullable.GetUnderlyingType(context.Metadata.ModelType) ?? context.Metadata.ModelType;
+            return type == typeof(float) || type == typeof(double) ? new FloatModelBinder(context.Metadata.ModelType) : null;
         }
     }
 }

@@ -59,6 +59,8 @@ syviro.linePage = function (connections) {
             });
             if (!row) {
                 $.getJSON(syviro.url('Line/GetMaxNum'), { dcId: dcId }, function (res) { syviro.handle(res, function (n) { $form.find('[name=SortNumber]').val(n); }); });
+            } else {
+                $form.find('.new-line').hide();
             }
             $form.submit(function (e) {
                 e.preventDefault();

@@ -246,7 +246,7 @@ namespace SYVIRO.Models
                 e.Property(x => x.Id).HasColumnName("MeteringConditionId").ValueGeneratedNever();
                 e.Property(x => x.DateMetering).HasColumnType("timestamp without time zone"); // snapshot: "datetime" (invalid in PostgreSQL)
                 e.Property(x => x.TensionWire).HasDefaultValueSql("'0'");
-                e.Property(x => x.Using).HasDefaultValueSql("'TRUE'");
+                e.Property(x => x.Using).HasDefaultValueSql("'TRUE'").ValueGeneratedNever(); // false из диалога тоже записывается
                 e.Property(x => x.TypeAirPolutionId)
                     .HasDefaultValueSql("'E2A2DBC7-30BA-41EF-8C14-6AB369BF6869'");
                 e.HasOne(x => x.Span)
@@ -367,7 +367,7 @@ namespace SYVIRO.Models
                 e.Property(x => x.CodeWorkplace).HasMaxLength(255);
                 e.Property(x => x.Name).HasMaxLength(255);
                 e.Property(x => x.Count).HasDefaultValue(1);
-                e.Property(x => x.IsWork).HasDefaultValueSql("'TRUE'");
+                e.Property(x => x.IsWork).HasDefaultValueSql("'TRUE'").ValueGeneratedNever(); // false из диалога тоже записывается
                 e.HasOne(x => x.Line)
                     .WithMany(l => l.ElementTerminalEquipments)
                     .HasForeignKey(x => x.LineId)
