@@ -134,7 +134,7 @@ namespace SYVIRO.Tests
 
             var result = await Upload(client, "UploadLineFile", "lines.xlsx", Workbook(
                 "Number|Name|Id|MES|PMES|VoltageClass",
-                "1|ВЛ 35 кВ Лесная - Полевая|IMP-1|МЭС импорта|Новое ПМЭС импорта|35",
+                "1|ВЛ 35 кВ Усть-Лесная - Полевая|IMP-1|МЭС импорта|Новое ПМЭС импорта|35",
                 "2|ВЛ 35 кВ Игнор - Линия|IMP-2|МЭС импорта|Новое ПМЭС импорта|35",
                 "3|ВЛ 35 кВ Без - Подразделения|IMP-3||Новое ПМЭС импорта|35"),
                 ("type", "line"), ("isImportDc", "true"), ("isImportVoltage", "true"));
@@ -142,9 +142,12 @@ namespace SYVIRO.Tests
             Assert.Contains("Добавлено записей в справочник: 1; Отредактировано: 0; Не удалось обработать: 2", result);
             Assert.Contains("Линия не добавлена, она находится в игнорируемых ВЛ 35 кВ Игнор - Линия", result);
             Assert.Contains("Для линии ВЛ 35 кВ Без - Подразделения не указан МЭС", result);
+            // повторный импорт с другим классом напряжения меняет линию, подключение остаётся
+            Assert.Contains("Отредактировано: 1", await Upload(client, "UploadLineFile", "lines.xlsx", Workbook("Number|Name|Id|MES|PMES|VoltageClass",
+                "1|ВЛ 35 кВ Усть-Лесная - Полевая|IMP-1|МЭС импорта|Новое ПМЭС импорта|110"), ("type", "line"), ("isImportDc", "true"), ("isImportVoltage", "true")));
             using var db = new MVLContext();
             var line = db.Lines.Include(x => x.Dcs).Include(x => x.VoltageClass).Single(x => x.UniqueLineID == "IMP-1");
-            Assert.Equal(("Лесная", "Полевая", 35f), (line.NameFrom, line.NameTo, line.VoltageClass.Name));
+            Assert.Equal(("Усть-Лесная", "Полевая", 110f, ETypeLineEqConnection.StraightStraight), (line.NameFrom, line.NameTo, line.VoltageClass.Name, line.TypeEquipmentConnection));
             Assert.Equal("Новое ПМЭС импорта", db.Dcs.Single(x => x.Id == line.Dcs.Single().DcID).Name);
         }
 
@@ -165,11 +168,19 @@ namespace SYVIRO.Tests
             Assert.Contains("Добавлено записей в справочник: 2; Отредактировано: 0; Не удалось обработать: 1", one);
             Assert.Contains("Не удалось определить номера опор пролета 4", one);
 
-            var two = await Upload(client, "UploadSpanFile", "two.xlsx", Workbook(header + "Distance1|Height1|Distance2|Height2",
+            var twoFile = Workbook(header + "Distance1|Height1|Distance2|Height2",
                 "1-2|" + string.Format(common, 300, "01.06.2026") + "50|1||||100|16|200|16",
                 "1-2|A||||||||||||120|2|Автодорога|140|5||||",
-                "2-3|" + string.Format(common, 310, "02.06.2026") + "|||||100|16|200|16.5"),
-                ("type", "span"), ("lineId", data.Line + "_dc"), ("typeSpanImport", "2"));
+                "2-3|" + string.Format(common, 310, "") + "|||||100|16|200|16.5");
+            using (var package = new ExcelPackage(new MemoryStream(twoFile)))
+            {
+                // дата замера 2-3 - число в своём формате ячейки, как её вводят в русском Excel
+                var date = package.Workbook.Worksheets.First().Cells[4, 11];
+                date.Value = new DateTime(2026, 6, 2).ToOADate();
+                date.Style.Numberformat.Format = "ДД.ММ.ГГГГ";
+                twoFile = package.GetAsByteArray();
+            }
+            var two = await Upload(client, "UploadSpanFile", "two.xlsx", twoFile, ("type", "span"), ("lineId", data.Line + "_dc"), ("typeSpanImport", "2"));
             Assert.Contains("Отредактировано: 1; Не удалось обработать: 0; Не изменились: 1", two);
 
             using var db = new MVLContext();
@@ -178,6 +189,7 @@ namespace SYVIRO.Tests
             Assert.Equal((2, 1), (spans[0].Reliefs.Count, spans[0].Barriers.Count));
             Assert.Equal(310f, spans[1].LengthSpan);
             var used = spans[1].MeteringConditions.Single(x => x.Using);
+            Assert.Equal(new DateTime(2026, 6, 2), used.DateMetering);
             Assert.Equal(new[] { 16f, 16.5f }, used.PointBuildingSpans.OrderBy(x => x.Distance).Select(x => x.Height).ToArray());
             Assert.Equal(2, spans[1].MeteringConditions.Count);
         }

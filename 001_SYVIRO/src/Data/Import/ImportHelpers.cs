@@ -26,7 +26,7 @@ namespace SYVIRO.Data.Import
 
         private static readonly Regex _findSpanLength = new Regex(@"пролет\w*\s+(?:до\s+)?(\d+(?:[.,]\d+)?)\s*м", RegexOptions.IgnoreCase);
         private static readonly Regex _findSupportLength = new Regex(@"опор\w*\s+(?:до\s+)?(\d+(?:[.,]\d+)?)\s*м", RegexOptions.IgnoreCase);
-        private static readonly Regex rNameToNameFrom = new Regex(@"^(?:ВЛ\s*\d+\s*кВ\s+)?(.+?)\s*(-|–|—)\s*(.+)$", RegexOptions.IgnoreCase);
+        private static readonly Regex rNameToNameFrom = new Regex(@"^(?:ВЛ\s*\d+\s*кВ\s+)?(.+?)\s*(\s-\s|–|—)\s*(.+)$", RegexOptions.IgnoreCase);
         private static readonly Regex uniqueIdLine = new Regex(@"^[0-9A-Za-z-]+$");
         private static readonly Regex _countPrefix = new Regex(@"^(\d+)\s*[xх×*]\s*(.+)$", RegexOptions.IgnoreCase);
 

@@ -203,7 +203,7 @@ namespace SYVIRO.Data.Import
 
 
                             #region Оборудование
-                            if (codeWorkplaceEquipment.IsNotEmpty() && equqpments.Any(x => x.CodeWorkplace.ToUpper() == codeWorkplaceEquipment.ToUpper() && x.LineId != lineInf.Id)) // обнаружен дубликат кода технического места
+                            if (codeWorkplaceEquipment.IsNotEmpty() && equqpments.Any(x => x.CodeWorkplace?.ToUpper() == codeWorkplaceEquipment.ToUpper() && x.LineId != lineInf.Id)) // обнаружен дубликат кода технического места
                             {
                                 Logger.AddLogImportAsync("Ошибка, при импорте КО для ПС " + lineName + "обнаружен дубликат кода места технического оборудования " + codeWorkplaceEquipment, ETypeImport.ApplyFile, EResultImport.Error, updateToken);
                                 tProgress.MessageLog.AddLog(0, "Дубликат кода технического места " + codeWorkplaceEquipment + " для ПС " + lineName + ", строка " + num + ";");
@@ -211,7 +211,7 @@ namespace SYVIRO.Data.Import
                                 continue;
                             }
                             equipm.CodeWorkplace = codeWorkplaceEquipment;
-                            var tEquipment = equqpments.FirstOrDefault(x => (equipm.CodeWorkplace.IsEmpty() || x.CodeWorkplace.ToUpper() == equipm.CodeWorkplace.ToUpper())
+                            var tEquipment = equqpments.FirstOrDefault(x => (equipm.CodeWorkplace.IsEmpty() || x.CodeWorkplace?.ToUpper() == equipm.CodeWorkplace.ToUpper())
                             && x.TypeTerminalEquipmentId == typeEquipmentId && x.Position == equipm.Position && x.LineId == lineInf.Id);
 
                             

@@ -4,6 +4,7 @@ using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using GlobalLibrary;
 using Microsoft.AspNetCore.Http;
 using Microsoft.SqlServer.Server;
@@ -28,6 +29,8 @@ namespace SYVIRO.Data.Import.FileParser
             "WindDirection", "TypeAir", "ReliefDistance", "ReliefHeight", "TypeBarrier", "BarrierDistance", "BarrierHeight", "BarrierAltitude" };
         private static readonly string[] _delphiColumns = { "Span", "Phase", "WireBrand", "SquareAl", "SquareSteel", "CountWire", "LengthSpan", "Altitude1", "Altitude2", "HeightSupport1",
             "HeightSupport2", "OrientationSpan", "GeographicLatitude", "IceRegion", "WindRegion", "TypeTerrain", "DateMetering", "Current", "AirTemperature", "WindSpeed", "WindDirection", "Height" };
+        // формат ячейки с годом (yyyy или ГГГГ) - дата
+        private static readonly Regex _dateFormat = new Regex("yy|гг", RegexOptions.IgnoreCase);
 
         /// <summary>
         /// Строки текстового файла (.txt), null - если загружен не текстовый файл
@@ -35,7 +38,7 @@ namespace SYVIRO.Data.Import.FileParser
         public static string[] GetFileLines(IFormFileCollection files)
         {
             var file = files.FirstOrDefault(x => Path.GetExtension(x.FileName).ToLower() == ".txt");
-            if (file == null) return null;
+            if (file == null || file.Length == 0) return null;
             using (var reader = new StreamReader(file.OpenReadStream()))
             {
                 return reader.ReadToEnd().Split('\n').Select(x => x.TrimEnd('\r')).ToArray();
@@ -185,6 +188,8 @@ namespace SYVIRO.Data.Import.FileParser
                     for (var c = 1; c <= row.Length; c++)
                     {
                         var value = sheet.Cells[r, c].Value;
+                        // EPPlus отдаёт дату как DateTime только для встроенных форматов; дата в своём формате («ДД.ММ.ГГГГ») приходит числом
+                        if (value is double number && _dateFormat.IsMatch(sheet.Cells[r, c].Style.Numberformat.Format)) value = DateTime.FromOADate(number);
                         row[c - 1] = value is DateTime date ? date.ToString("dd.MM.yyyy") : Convert.ToString(value, CultureInfo.InvariantCulture)?.Trim();
                     }
                     if (row.Any(x => x.IsNotEmpty())) rows.Add(row);

@@ -202,7 +202,8 @@ namespace SYVIRO.Data.Import
 											m.TypeAirPolutionId = GuideHelper.TypeAir.Sunny;
 										}
 
-										m.SpanId = span.Id;
+										m.SpanId = existSpan?.Id ?? span.Id;
+										if (existSpan != null) context.MeteringConditions.Add(m);
 									}
 									else
 									{

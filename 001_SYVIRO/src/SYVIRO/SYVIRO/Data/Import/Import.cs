@@ -108,7 +108,7 @@ namespace SYVIRO.Data.Import
 
                                 if (maxLines > 0)
                                 {
-                                    oldLine = db.Lines.AsNoTracking().FirstOrDefault(x => (x.UniqueLineID == modelLine.UniqueLineID || x.Name == modelLine.Name));
+                                    oldLine = db.Lines.FirstOrDefault(x => (x.UniqueLineID == modelLine.UniqueLineID || x.Name == modelLine.Name));
                                 }
 
                                 isAdd = oldLine == null;
@@ -327,6 +327,7 @@ namespace SYVIRO.Data.Import
                                 }
                                 else if (modelLine.IsChange(oldLine, false))
                                 {
+                                    modelLine.TypeEquipmentConnection = oldLine.TypeEquipmentConnection; // в файле подключения нет
                                     oldLine.Update(modelLine, false);
                                     Logger.AddLogImportAsync("Линия " + modelLine.Name + " успешно обновлена", ETypeImport.Line, EResultImport.True, updateToken);
                                     countUpdate++;
