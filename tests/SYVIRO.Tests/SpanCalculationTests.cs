@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Threading.Tasks;
 using MvlHelper;
 using SYVIRO.Calculate;
 using SYVIRO.Calculate.Contract;
@@ -78,6 +79,28 @@ namespace SYVIRO.Tests
             // без тока и без солнечного нагрева провод имеет температуру воздуха, стрела - замеренную
             Assert.Equal(20, result.Tpro, 1);
             Assert.Equal(5, result.SagMax, 1);
+        }
+
+        [Fact]
+        public void SpanOverload_OfAThinWireAfterTwoHours_Finishes()
+        {
+            var wire = new Wire
+            {
+                Id = Guid.NewGuid(), Name = "АС-120/19", TypeWireId = GuideHelper.WireBrand.AC, SquareAluminiumRated = 120, SquareSteelRated = 19,
+                SquareAluminium = 118, SquareSteel = 18.8f, Diameter = 15.2f, Resistivity20 = 0.249f, SpecificMassAluminium = 324, SpecificMassSteel = 147,
+                BrakingForce = 41521, NumberOfCoils = 2, EmergencyHeatingTemperature = 90, PermissibleHeatingTemperature = 70
+            };
+            var span = Span300(wire);
+            span.LengthSpan = 250;
+            span.GeographicLatitude = 55;
+            span.OrientationSpan = 30;
+            var condition = Condition.WorstConditions();
+            condition.AirTemperature = -15;
+
+            // за 2 ч температура провода перескакивает через заданную между соседними токами: подбор тока не должен зацикливаться
+            var overload = Task.Run(() => Api().CalculateSpanOverloadCurrent(Contract(span, wireHeightAtMiddle: 13), 7200, 90, condition).OverloadCurrent);
+            Assert.True(overload.Wait(TimeSpan.FromMinutes(1)), "расчёт тока перегрузки не закончился");
+            Assert.True(overload.Result > 0);
         }
 
         [Fact]

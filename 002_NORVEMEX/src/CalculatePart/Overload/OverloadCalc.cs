@@ -156,7 +156,9 @@ namespace BrataVo.CalculatePart.Overload
 					I += dI;
 				}
 
-			} while (Math.Abs(tmp - tempWire) > 0.01);
+			// температура может перескочить через заданную между соседними токами (шаг 100 с после 2000 с):
+			// когда шаг уже не меняет ток, ближе не подойти
+			} while (Math.Abs(tmp - tempWire) > 0.01 && I + dI != I);
 
 			return I;
 		}
