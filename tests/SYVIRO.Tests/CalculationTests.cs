@@ -1,5 +1,6 @@
 using System.Globalization;
 using System.Net.Http;
+using System.Text.Json;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
@@ -116,6 +117,21 @@ namespace SYVIRO.Tests
 
             Assert.Contains("Длительно допустимый ток", await client.GetStringAsync($"/Calculation/GetViewCalcLineDtn?lineId={_calc.Data.Line}"));
             Assert.Contains("АС-240/32 C-501", await client.GetStringAsync($"/Calculation/GetViewCalculateWireDtn?wireId={_calc.Data.Wire}"));
+        }
+
+        [Fact]
+        public async Task WireDtn_OfADiameterInCentimetres_IsNearThePueCurrent()
+        {
+            var client = await _calc.Prepare(_site);
+            var wire = Id(await Post(client, "/Wire/EditRow", ("Name", "АС-70/11 см"), ("TypeWireId", "0f7d2598-88c5-4a6e-bb43-7b30a2cd91e5"),
+                ("SquareAluminiumRated", "70"), ("SquareSteelRated", "11"), ("SquareAluminium", "68"), ("SquareSteel", "11,3"), ("Diameter", "1,14"),
+                ("Resistivity20", "0,422"), ("SpecificMassAluminium", "188"), ("SpecificMassSteel", "88"), ("BrakingForce", "24130"),
+                ("EmergencyHeatingTemperature", "90"), ("PermissibleHeatingTemperature", "70"), ("NumberOfCoils", "2")));
+
+            var html = JsonDocument.Parse(await client.GetStringAsync($"/Calculation/GetViewCalculateWireDtn?wireId={wire}")).RootElement.GetProperty("result").GetString();
+            // столбцы -20 ... 45 °C, десятый - +25 °C; по ПУЭ-7 (табл. 1.3.29) АС-70/11 держит 265 А
+            var current = Regex.Matches(Regex.Match(html, "Длительно допустимый ток, А</td>(.*?)</tr>").Groups[1].Value, "<td>([0-9]+)</td>")[9].Groups[1].Value;
+            Assert.InRange(double.Parse(current), 265 * 0.85, 265 * 1.15);
         }
 
         [Fact]

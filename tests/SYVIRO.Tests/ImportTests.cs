@@ -70,7 +70,7 @@ namespace SYVIRO.Tests
             var client = await _site.Admin();
             var result = await Upload(client, "UploadWireFile", "wires.xlsx", Workbook(
                 "Name|Type|SquareAl|SquareAlRated|SquareSteel|SquareSteelRated|Diametr|Resistivity|MassAl|MassSteel|BrakingForce|Ddtn|Adtn|B",
-                "|АС|149|150|24.2|24|17.1|0.198|412|190|52279|70|90|0.00403",
+                "|АС|149|150|24.2|24|1.71|0.198|412|190|52279|70|90|0.00403",
                 "Импорт АС 185/29|АС|181|185|29|29|18.8|0.162|500|227|62055|||",
                 "|НЕТТАКОГО|120|120|19|19|15.2|0.249|330|150|41521|70|90|0.00403"), ("type", "wire"));
 
@@ -79,7 +79,7 @@ namespace SYVIRO.Tests
             Assert.Contains("не указана длительно допустимая температура, установлена температура по умолчанию 70", result);
             using (var db = new MVLContext())
             {
-                Assert.Equal(17.1f, db.Wires.Single(x => x.Name == "АС 150/24").Diameter);
+                Assert.Equal(1.71f, db.Wires.Single(x => x.Name == "АС 150/24").Diameter);
                 Assert.Equal(70, db.Wires.Single(x => x.Name == "Импорт АС 185/29").PermissibleHeatingTemperature);
             }
             var history = await Post(client, "/LogsImport/LoadHistoryRows", ("sidx", "date"), ("sord", "desc"), ("page", "1"), ("rows", "1"), ("searchText", ""), ("searchCol", ""));
@@ -235,7 +235,7 @@ namespace SYVIRO.Tests
         {
             var client = await _site.Admin();
             var data = await SiteData.Line(client, "IMP-DB");
-            await Upload(client, "UploadWireFile", "wire.xlsx", Workbook("Name|Type|SquareAl|SquareAlRated|SquareSteel|SquareSteelRated|Diametr", "|АС|95.4|95|15.9|16|13.5"), ("type", "wire"));
+            await Upload(client, "UploadWireFile", "wire.xlsx", Workbook("Name|Type|SquareAl|SquareAlRated|SquareSteel|SquareSteelRated|Diametr", "|АС|95.4|95|15.9|16|1.35"), ("type", "wire"));
             const string header = "Span|Phase|WireBrand|SquareAl|SquareSteel|LengthSpan|HeightSupport1|HeightSupport2|IceRegion|WindRegion|TypeTerrain|DateMetering|Current|AirTemperature|Height";
             var result = await Upload(client, "UploadDelphiDbFile", "db.xlsx", Workbook(header,
                 "10-11|B|АС|95|16|250|28|28|II|I|Местность IMP-DB|05.06.2026|150|18|14",

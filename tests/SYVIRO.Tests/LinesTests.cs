@@ -103,7 +103,7 @@ namespace SYVIRO.Tests
             var client = await _site.Admin();
             var line = await Line(client, await Dc(client, "ПМЭС оборудования"), "E-201", "Шатура", "Рошаль");
             var wire = Id(await Post(client, "/Wire/EditRow", ("Name", "АС-150/24 шина"), ("SquareAluminiumRated", "150"), ("SquareSteelRated", "24"),
-                ("Diameter", "17,1"), ("BrakingForce", "52000"), ("EmergencyHeatingTemperature", "90"), ("PermissibleHeatingTemperature", "70")));
+                ("Diameter", "1,71"), ("BrakingForce", "52000"), ("EmergencyHeatingTemperature", "90"), ("PermissibleHeatingTemperature", "70")));
             (string, string)[] Equipment(string position, string type, string equipment, string code) => new[]
             {
                 ("LineId", line), ("Position", position), ("Group", "1"), ("EquipmentTypeId", type), ("EquipmentId", equipment),

@@ -25,7 +25,7 @@ namespace SYVIRO.Tests
         private static (string, string)[] Wire(string name, string id = null) => new[]
         {
             ("Id", id ?? ""), ("Name", name), ("TypeWireId", "0f7d2598-88c5-4a6e-bb43-7b30a2cd91e5"), ("SquareAluminiumRated", "240"), ("SquareSteelRated", "32"),
-            ("SquareAluminium", "244"), ("SquareSteel", "31,7"), ("Diameter", "21.6"), ("Resistivity20", "0,1182"), ("SpecificMassAluminium", "671"),
+            ("SquareAluminium", "244"), ("SquareSteel", "31,7"), ("Diameter", "2.16"), ("Resistivity20", "0,1182"), ("SpecificMassAluminium", "671"),
             ("SpecificMassSteel", "250"), ("BrakingForce", "75050"), ("EmergencyHeatingTemperature", "90"), ("PermissibleHeatingTemperature", "70"), ("NumberOfCoils", "2")
         };
 
@@ -39,7 +39,7 @@ namespace SYVIRO.Tests
 
             var id = Id(await Post(client, "/Wire/EditRow", Wire("АС-240/32 тест")));
             await Post(client, "/Wire/EditRow", Wire("АС-240/32 тест", id)[..^1]);
-            Assert.Contains("\"diameterWire\":21.6", await Rows(client, "/Wire/LoadRows", "name", "240/32 тест"));
+            Assert.Contains("\"diameterWire\":2.16", await Rows(client, "/Wire/LoadRows", "name", "240/32 тест"));
 
             var calc = await Post(client, "/Wire/ViewRow", ("id", id));
             Assert.Matches("\"limWirMax\":[1-9]", calc);

@@ -26,7 +26,7 @@ namespace SYVIRO.Tests
         {
             Id = Guid.NewGuid(), Name = "АС-240/32", TypeWireId = GuideHelper.WireBrand.AC,
             SquareAluminiumRated = 240, SquareSteelRated = 32, SquareAluminium = 244, SquareSteel = 31.7f,
-            Diameter = 21.6f, Resistivity20 = 0.1182f, SpecificMassAluminium = 671, SpecificMassSteel = 250,
+            Diameter = 2.16f, Resistivity20 = 0.1182f, SpecificMassAluminium = 671, SpecificMassSteel = 250,
             BrakingForce = 75050, NumberOfCoils = 2, EmergencyHeatingTemperature = 90, PermissibleHeatingTemperature = 70
         };
 
@@ -82,23 +82,24 @@ namespace SYVIRO.Tests
         }
 
         [Fact]
-        public void SpanOverload_OfAThinWireAfterTwoHours_Finishes()
+        public void SpanOverload_OfAThinWireInAStrongWindAfterAnHour_Finishes()
         {
             var wire = new Wire
             {
-                Id = Guid.NewGuid(), Name = "АС-120/19", TypeWireId = GuideHelper.WireBrand.AC, SquareAluminiumRated = 120, SquareSteelRated = 19,
-                SquareAluminium = 118, SquareSteel = 18.8f, Diameter = 15.2f, Resistivity20 = 0.249f, SpecificMassAluminium = 324, SpecificMassSteel = 147,
-                BrakingForce = 41521, NumberOfCoils = 2, EmergencyHeatingTemperature = 90, PermissibleHeatingTemperature = 70
+                Id = Guid.NewGuid(), Name = "АС-70/11", TypeWireId = GuideHelper.WireBrand.AC, SquareAluminiumRated = 70, SquareSteelRated = 11,
+                SquareAluminium = 68, SquareSteel = 11.3f, Diameter = 1.14f, Resistivity20 = 0.422f, SpecificMassAluminium = 188, SpecificMassSteel = 88,
+                BrakingForce = 24130, NumberOfCoils = 2, EmergencyHeatingTemperature = 90, PermissibleHeatingTemperature = 70
             };
             var span = Span300(wire);
             span.LengthSpan = 250;
             span.GeographicLatitude = 55;
             span.OrientationSpan = 30;
             var condition = Condition.WorstConditions();
-            condition.AirTemperature = -15;
+            condition.AirTemperature = 25;
+            condition.WindSpeed = 20;
 
-            // за 2 ч температура провода перескакивает через заданную между соседними токами: подбор тока не должен зацикливаться
-            var overload = Task.Run(() => Api().CalculateSpanOverloadCurrent(Contract(span, wireHeightAtMiddle: 13), 7200, 90, condition).OverloadCurrent);
+            // при шаге 100 с после 2000 с температура провода перескакивает через заданную между соседними токами: подбор тока не должен зацикливаться
+            var overload = Task.Run(() => Api().CalculateSpanOverloadCurrent(Contract(span, wireHeightAtMiddle: 13), 3600, 90, condition).OverloadCurrent);
             Assert.True(overload.Wait(TimeSpan.FromMinutes(1)), "расчёт тока перегрузки не закончился");
             Assert.True(overload.Result > 0);
         }

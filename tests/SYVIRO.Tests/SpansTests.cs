@@ -17,7 +17,7 @@ namespace SYVIRO.Tests
             var voltage = Id(await Post(client, "/VoltageClass/EditRow", ("Name", "110"), ("IsDel", "false")));
             var terrain = Id(await Post(client, "/TypeTerrain/EditRow", ("SortNumber", "1"), ("Name", "Местность " + number), ("IsDel", "false")));
             var wire = Id(await Post(client, "/Wire/EditRow", ("Name", "АС-240/32 " + number), ("TypeWireId", "0f7d2598-88c5-4a6e-bb43-7b30a2cd91e5"),
-                ("SquareAluminiumRated", "240"), ("SquareSteelRated", "32"), ("SquareAluminium", "244"), ("SquareSteel", "31,7"), ("Diameter", "21,6"),
+                ("SquareAluminiumRated", "240"), ("SquareSteelRated", "32"), ("SquareAluminium", "244"), ("SquareSteel", "31,7"), ("Diameter", "2,16"),
                 ("Resistivity20", "0,1182"), ("SpecificMassAluminium", "671"), ("SpecificMassSteel", "250"), ("BrakingForce", "75050"),
                 ("EmergencyHeatingTemperature", "90"), ("PermissibleHeatingTemperature", "70"), ("NumberOfCoils", "2")));
             var line = Id(await Post(client, "/Line/EditRow", ("UniqueLineID", number), ("StateLineID", "1"), ("NameFrom", "ПС А"), ("NameTo", "ПС Б"),

@@ -70,11 +70,11 @@ namespace SYVIRO.Data.Import
         }
 
         /// <summary>
-        /// Диаметр круга, площадь которого равна сечению провода, мм
+        /// Диаметр круга, площадь которого равна сечению провода, см
         /// </summary>
         private static float CalcDiametrWire(float squareAluminium, float squareSteel)
         {
-            return (float)Math.Round(Math.Sqrt(4 * (squareAluminium + squareSteel) / Math.PI), 2);
+            return (float)Math.Round(Math.Sqrt(4 * (squareAluminium + squareSteel) / Math.PI) / 10, 3);
         }
 
         /// <summary>
