@@ -71,8 +71,8 @@ namespace SYVIRO.Tests
             var result = await Upload(client, "UploadWireFile", "wires.xlsx", Workbook(
                 "Name|Type|SquareAl|SquareAlRated|SquareSteel|SquareSteelRated|Diametr|Resistivity|MassAl|MassSteel|BrakingForce|Ddtn|Adtn|B",
                 "|АС|149|150|24.2|24|1.71|0.198|412|190|52279|70|90|0.00403",
-                "Импорт АС 185/29|АС|181|185|29|29|18.8|0.162|500|227|62055|||",
-                "|НЕТТАКОГО|120|120|19|19|15.2|0.249|330|150|41521|70|90|0.00403"), ("type", "wire"));
+                "Импорт АС 185/29|АС|181|185|29|29|1.88|0.162|500|227|62055|||",
+                "|НЕТТАКОГО|120|120|19|19|1.52|0.249|330|150|41521|70|90|0.00403"), ("type", "wire"));
 
             Assert.Contains("Добавлено записей в справочник: 2; Отредактировано: 0; Не удалось обработать: 1", result);
             Assert.Contains("Не удалось связать провод НЕТТАКОГО 120/19 с типом провода НЕТТАКОГО, строка 3", result);
