@@ -115,5 +115,60 @@ namespace SYVIRO.Tests
             await Post(client, "/Claims/DeleteClaim", ("id", id));
             Assert.DoesNotContain(id, await Post(client, "/Claims/Load", ("sidx", "num"), ("sord", "asc"), ("page", "1"), ("rows", "50"), ("searchCol", "title"), ("searchText", "правки")));
         }
+
+        [Fact]
+        public async Task Claim_IsNotEditedByAnotherUserNorWhenClosed()
+        {
+            var author = await _site.User("claimant6");
+            var id = await Claim(author, "Заявка автора");
+
+            Assert.Contains("Вы не можете изменить данную заявку", await Post(await _site.User("claimant7"), "/Claims/UpdateClaim", ("Id", id), ("ClaimCategoryId", Category), ("Title", "Чужая правка"), ("Content", "x")));
+            await Post(await _site.Admin(), "/Claims/ChangeClaimStatus", ("claimId", id), ("status", "close"));
+            Assert.Contains("Вы не можете изменить данную заявку", await Post(author, "/Claims/UpdateClaim", ("Id", id), ("ClaimCategoryId", Category), ("Title", "Правка закрытой"), ("Content", "x")));
+            Assert.Contains("\"title\":\"Заявка автора\"", await Post(author, "/Claims/Load", ("sidx", "num"), ("sord", "asc"), ("page", "1"), ("rows", "50"), ("searchCol", "title"), ("searchText", "автора")));
+        }
+
+        [Fact]
+        public async Task Claim_IsNotDeletedByAnotherUser()
+        {
+            var id = await Claim(await _site.User("claimant8"), "Заявка не для удаления");
+
+            Assert.Contains("Вы не можете удалить данную заявку", await Post(await _site.User("claimant9"), "/Claims/DeleteClaim", ("id", id)));
+            Assert.Contains(id, await Post(await _site.Admin(), "/Claims/Load", ("sidx", "num"), ("sord", "asc"), ("page", "1"), ("rows", "50"), ("searchCol", "title"), ("searchText", "не для удаления")));
+        }
+
+        [Fact]
+        public async Task Attachment_IsNotDeletedByAnotherUser()
+        {
+            var author = await _site.User("claimant10");
+            var id = await Claim(author, "Заявка с вложением");
+            await author.PostAsync("/Claims/UploadFile", new MultipartFormDataContent { { new StringContent(id), "claimId" }, { new StringContent("файл"), "files", "c.txt" } });
+            var file = Regex.Match(await author.GetStringAsync($"/Claims/GetClaimAttachmentList?claimId={id}"), "\"id\":\"([0-9a-f-]{36})\"").Groups[1].Value;
+
+            Assert.Contains("Вы не можете удалить вложение данной заявки", await Post(await _site.User("claimant11"), "/Claims/DeleteAttachment", ("claimId", id), ("attachmentId", file)));
+            Assert.Contains("c.txt", await author.GetStringAsync($"/Claims/GetClaimAttachmentList?claimId={id}"));
+        }
+
+        [Fact]
+        public async Task Comment_OfAnotherAuthorIsNotOverwritten()
+        {
+            var author = await _site.User("claimant12");
+            var id = await Claim(author, "Заявка с чужим комментарием");
+            var comment = Id(await Post(author, "/Claims/UpdateClaimComment", ("ClaimId", id), ("Content", "Комментарий автора")));
+
+            Assert.Contains("Вы не можете изменить данный комментарий", await Post(await _site.User("claimant13"), "/Claims/UpdateClaimComment", ("Id", comment), ("ClaimId", id), ("Content", "Переписано")));
+            Assert.Contains("Комментарий автора", await author.GetStringAsync($"/Claims/GetClaimComments?claimId={id}"));
+        }
+
+        [Fact]
+        public async Task Comment_OfAnotherAuthorIsNotDeleted()
+        {
+            var author = await _site.User("claimant14");
+            var id = await Claim(author, "Заявка с комментарием автора");
+            var comment = Id(await Post(author, "/Claims/UpdateClaimComment", ("ClaimId", id), ("Content", "Комментарий автора")));
+
+            Assert.Contains("Вы не можете удалить данный комментарий", await Post(await _site.User("claimant15"), "/Claims/DeleteClaimComment", ("claimId", id), ("commentId", comment)));
+            Assert.Contains(comment, await author.GetStringAsync($"/Claims/GetClaimComments?claimId={id}"));
+        }
     }
 }

@@ -38,6 +38,29 @@ namespace SYVIRO.Tests
         }
 
         [Fact]
+        public async Task ErrorLog_FindsAnErrorByTheLocalDateItIsShownWith()
+        {
+            var client = await _site.Admin();
+            var line = await SiteData.Line(client, "L-603");
+            await client.GetStringAsync($"/Calculation/GetViewTerminalEquipment?lineId={line.Line}");
+
+            // часовой пояс сервера, в котором местная дата уже не совпадает с датой UTC
+            var tz = Environment.GetEnvironmentVariable("TZ");
+            Environment.SetEnvironmentVariable("TZ", DateTime.UtcNow.Hour >= 12 ? "Pacific/Kiritimati" : "Etc/GMT+12");
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                Assert.Contains("Для заданной линии нет пролетов", await Post(client, "/Logs/LoadLogsRow", ("sidx", "dateLog"), ("sord", "desc"), ("page", "1"), ("rows", "50"),
+                    ("searchCol", "dateLog"), ("searchText", DateTime.Now.ToString("yyyy-MM-dd"))));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", tz);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
+        [Fact]
         public async Task CalculationLog_HoldsTheCalculationWithItsSteps()
         {
             var client = await _site.Admin();
@@ -92,6 +115,38 @@ namespace SYVIRO.Tests
         }
 
         [Fact]
+        public async Task Users_AreSortedByRole()
+        {
+            var admin = await _site.Admin();
+            await _site.User("sorted1");
+
+            Assert.Contains("\"count\":", await Post(admin, "/SettingUser/LoadRows", ("sidx", "roleName"), ("sord", "asc"), ("page", "1"), ("rows", "20"), ("isShowDeleted", "false")));
+        }
+
+        [Fact]
+        public async Task User_WithoutARoleGetsTheChosenRole()
+        {
+            var admin = await _site.Admin();
+            await _site.User("norole1");
+            var id = Regex.Match(await Post(admin, "/SettingUser/LoadRows", ("sidx", "login"), ("sord", "asc"), ("page", "1"), ("rows", "20"), ("isShowDeleted", "false"),
+                ("searchCol", "login"), ("searchText", "norole1")), "\"id\":\"([0-9a-f-]{36})\"").Groups[1].Value;
+
+            await Post(admin, "/SettingUser/EditRow", ("Id", id), ("UserName", "norole1"), ("Email", "norole1@localhost"), ("LastName", "norole1"), ("Name", "norole1"),
+                ("DcId", "5d311666-baee-4be4-b272-eed49e857548"), ("Roles[0].RoleId", Calculator), ("LockoutEnabled", "false"));
+            Assert.Contains($"\"roleId\":\"{Calculator}\"", await Post(admin, "/SettingUser/LoadRows", ("sidx", "login"), ("sord", "asc"), ("page", "1"), ("rows", "20"),
+                ("isShowDeleted", "false"), ("searchCol", "login"), ("searchText", "norole1")));
+        }
+
+        [Fact]
+        public async Task User_EditedAfterItWasRemovedIsNotAnError()
+        {
+            var admin = await _site.Admin();
+
+            Assert.Contains("\"success\":true", await Post(admin, "/SettingUser/EditRow", ("Id", Guid.NewGuid().ToString()), ("UserName", "removed1"), ("Email", "removed1@localhost"),
+                ("LastName", "Удалённый"), ("Name", "Пользователь"), ("DcId", "5d311666-baee-4be4-b272-eed49e857548"), ("Roles[0].RoleId", Calculator)));
+        }
+
+        [Fact]
         public async Task UsersPage_IsForTheAdministratorOnly()
         {
             var client = await _site.User("calculator2");
@@ -113,6 +168,21 @@ namespace SYVIRO.Tests
             Assert.Equal("30", db.Settings.Single(x => x.Name == "PeriodErrorClear").Value);
             Assert.Contains("\"id\":\"bc8bb17f-a631-4bef-abf3-594ee6f03bc6\",\"text\":\"ПУЭ-7\",\"select\":true", await client.GetStringAsync("/SettingCalculation/GetPueVersions"));
             Assert.Contains("МВЛ тест", await client.GetStringAsync("/Home/Contact"));
+        }
+
+        [Fact]
+        public async Task Controllers_AreUnsubscribedFromSettingsChangesAfterTheirRequest()
+        {
+            var client = await _site.Admin();
+            var field = typeof(SYVIRO.SiteSettings).GetField("ChangeSiteSetting", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic);
+            int Subscribers() => (field.GetValue(null) as Delegate)?.GetInvocationList().Length ?? 0;
+            var before = Subscribers();
+
+            for (var i = 0; i < 10; i++)
+            {
+                await client.GetStringAsync("/User/GetCurrentUserInfo");
+            }
+            Assert.True(Subscribers() <= before);
         }
     }
 }

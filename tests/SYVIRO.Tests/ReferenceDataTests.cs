@@ -137,5 +137,14 @@ namespace SYVIRO.Tests
             Assert.Equal(HttpStatusCode.Conflict, (await client.GetAsync($"/FactorTerrainWind/IsUniqueHeight?nameObj=100&typeTerrainId={pue7Plain}")).StatusCode);
             Assert.Equal(HttpStatusCode.OK, (await client.GetAsync($"/FactorTerrainWind/IsUniqueHeight?nameObj=100&id={id}&typeTerrainId={pue7Plain}")).StatusCode);
         }
+
+        [Fact]
+        public async Task WindFactor_UniquenessOfAnEditedRecordWithoutTerrainTypeIsAnswered()
+        {
+            var client = await _site.Admin();
+            await Post(client, "/FactorTerrainWind/EditRow", ("Height", "150"), ("Factor", "2,2"), ("TypeTerrainForWindId", "10575571-a8b8-4a08-8bdc-076b5e6ecc59"));
+
+            Assert.Equal(HttpStatusCode.Conflict, (await client.GetAsync($"/FactorTerrainWind/IsUniqueHeight?nameObj=150&id={Guid.NewGuid()}")).StatusCode);
+        }
     }
 }

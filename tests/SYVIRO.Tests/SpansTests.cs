@@ -155,5 +155,52 @@ namespace SYVIRO.Tests
             await Post(client, "/MeteringConditionPoint/RemoveRow", ("id", two));
             Assert.Equal("[]", await Rows(client, "MeteringConditionPoint", span, "1"));
         }
+
+        [Fact]
+        public async Task Metering_WithANewSecondPointIsStoredWithBothPoints()
+        {
+            var client = await _site.Admin();
+            var span = await SiteData.Span(client, await SiteData.Line(client, "S-406"), 1, "1", "2");
+            var two = Id(await Post(client, "/MeteringConditionPoint/EditRow", ("SpanId", span), ("DateMetering", "15.06.2021"), ("AirTemperature", "20"), ("Curent", "100"),
+                ("TypeAirPolutionId", "e2a2dbc7-30ba-41ef-8c14-6ab369bf6869"), ("Using", "true"), ("Points[0].Distance", "100"), ("Points[0].Height", "16"), ("Points[0].Altitude", "100"),
+                ("Points[1].Id", ""), ("Points[1].Distance", "200"), ("Points[1].Height", "16,5"), ("Points[1].Altitude", "100")));
+
+            Assert.Contains(two, await Rows(client, "MeteringConditionPoint", span, "1"));
+        }
+
+        [Fact]
+        public async Task Metering_EditedWithASecondPointGetsIt()
+        {
+            var client = await _site.Admin();
+            var span = await SiteData.Span(client, await SiteData.Line(client, "S-407"), 1, "1", "2");
+            var one = await SiteData.Metering(client, span, "15");
+            var pointId = Regex.Match(await Rows(client, "MeteringConditionPoint", span, "0"), "\"pointId1\":\"([0-9a-f-]{36})\"").Groups[1].Value;
+
+            await Post(client, "/MeteringConditionPoint/EditRow", ("Id", one), ("SpanId", span), ("DateMetering", "15.06.2021"), ("AirTemperature", "20"), ("Curent", "100"),
+                ("TypeAirPolutionId", "e2a2dbc7-30ba-41ef-8c14-6ab369bf6869"), ("Using", "true"), ("Points[0].Id", pointId), ("Points[0].Distance", "100"), ("Points[0].Height", "15"),
+                ("Points[0].Altitude", "100"), ("Points[1].Id", ""), ("Points[1].Distance", "200"), ("Points[1].Height", "17"), ("Points[1].Altitude", "100"));
+            Assert.Contains("\"sizeMidSpanH2\":\"17\"", await Rows(client, "MeteringConditionPoint", span, "1"));
+        }
+
+        [Fact]
+        public async Task Metering_RemovedMeanwhileIsNotEdited()
+        {
+            var client = await _site.Admin();
+            var span = await SiteData.Span(client, await SiteData.Line(client, "S-408"), 1, "1", "2");
+
+            Assert.Contains("Замер не найден", await Post(client, "/MeteringConditionPoint/EditRow", ("Id", System.Guid.NewGuid().ToString()), ("SpanId", span), ("DateMetering", "15.06.2021"),
+                ("AirTemperature", "20"), ("Curent", "100"), ("TypeAirPolutionId", "e2a2dbc7-30ba-41ef-8c14-6ab369bf6869"), ("Points[0].Distance", "150"), ("Points[0].Height", "15"), ("Points[0].Altitude", "100")));
+        }
+
+        [Fact]
+        public async Task Metering_LocalOverheatingThatIsNotANumberIsNotTakenAsZero()
+        {
+            var client = await _site.Admin();
+            var span = await SiteData.Span(client, await SiteData.Line(client, "S-409"), 1, "1", "2");
+            await Post(client, "/MeteringConditionPoint/EditRow", ("SpanId", span), ("DateMetering", "15.06.2021"), ("AirTemperature", "20"), ("Curent", "100"), ("LocalOverheating", "нет"),
+                ("TypeAirPolutionId", "e2a2dbc7-30ba-41ef-8c14-6ab369bf6869"), ("Points[0].Distance", "150"), ("Points[0].Height", "15"), ("Points[0].Altitude", "100"));
+
+            Assert.Contains("\"localOverheating\":null", await Rows(client, "MeteringConditionPoint", span, "0"));
+        }
     }
 }

@@ -162,5 +162,20 @@ namespace SYVIRO.Tests
             var mail = File.ReadAllText(Assert.Single(mails));
             Assert.Contains("To: support@localhost", mail);
         }
+
+        [Fact]
+        public async Task SendErrorMsg_ToAMistypedRecipientIsNotReportedAsSent()
+        {
+            var client = await _site.Admin();
+            await SiteFixture.Post(client, "/SettingSite/SaveSettingSiteValue", ("data[Emails]", "support"));
+            try
+            {
+                Assert.Contains("\"success\":false", await SiteFixture.Post(client, "/User/SendErrorMsg", ("msg", "Не считается пролёт")));
+            }
+            finally
+            {
+                await SiteFixture.Post(client, "/SettingSite/SaveSettingSiteValue", ("data[Emails]", "support@localhost"));
+            }
+        }
     }
 }

@@ -21,9 +21,9 @@ namespace SYVIRO.Controllers
 			_roleManager = role;
 			if (_roleManager.Roles.Count() == 0)
 			{
-				_roleManager.CreateAsync(new ApplicationRole { Id = Guid.NewGuid(), Name = "Admin",DisplayName = "Администратор" });
-				_roleManager.CreateAsync(new ApplicationRole { Id = Guid.NewGuid(), Name = "Calculator" ,DisplayName = "Расчётчик"});
-				_roleManager.CreateAsync(new ApplicationRole { Id = Guid.NewGuid(), Name = "Estimator", DisplayName = "Замерщик" });
+				_roleManager.CreateAsync(new ApplicationRole { Id = Guid.NewGuid(), Name = "Admin",DisplayName = "Администратор" }).GetAwaiter().GetResult();
+				_roleManager.CreateAsync(new ApplicationRole { Id = Guid.NewGuid(), Name = "Calculator" ,DisplayName = "Расчётчик"}).GetAwaiter().GetResult();
+				_roleManager.CreateAsync(new ApplicationRole { Id = Guid.NewGuid(), Name = "Estimator", DisplayName = "Замерщик" }).GetAwaiter().GetResult();
 			}
 		}
 

@@ -80,7 +80,7 @@ namespace SYVIRO.Controllers
                             items = items.OrderBy(x => x.Dc.Name);
                             break;
                         case "roleName":
-                            items = items.OrderBy(x => x.Roles);
+                            items = items.OrderBy(x => x.Roles.FirstOrDefault()?.RoleId);
                             break;
                         case "isBlock":
                             items = items.OrderBy(x => x.LockoutEnabled);
@@ -213,7 +213,7 @@ namespace SYVIRO.Controllers
                 else
                 {
                     var model = _db.Users.Include(x => x.Roles).FirstOrDefault(x => x.Id == obj.Id);
-                    var oldRole = model.Roles.FirstOrDefault();
+                    var oldRole = model?.Roles.FirstOrDefault();
                     if (model.IsNotNull())
                     {
                         if (model.IsChange(obj))
@@ -224,12 +224,15 @@ namespace SYVIRO.Controllers
                             await _userManager.UpdateNormalizedUserNameAsync(model);
                         }
 
-                        if (oldRole.IsNotNull() && model.IsNotNull() && role.IsNotNull() && role.Id != oldRole.RoleId)
+                        if (model.IsNotNull() && role.IsNotNull() && role.Id != oldRole?.RoleId)
                         {
-                            var tmpRole = _db.Roles.FirstOrDefault(x => x.Id == oldRole.RoleId);
-                            // иначе UserManager при сохранении пользователя вернёт старую роль
-                            model.Roles.Remove(oldRole);
-                            await _userManager.RemoveFromRoleAsync(model, tmpRole.Name);
+                            if (oldRole.IsNotNull())
+                            {
+                                var tmpRole = _db.Roles.FirstOrDefault(x => x.Id == oldRole.RoleId);
+                                // иначе UserManager при сохранении пользователя вернёт старую роль
+                                model.Roles.Remove(oldRole);
+                                await _userManager.RemoveFromRoleAsync(model, tmpRole.Name);
+                            }
 
                             if (role.IsNotNull() && model.IsNotNull())
                             {

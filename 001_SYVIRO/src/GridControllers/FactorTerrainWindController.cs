@@ -210,7 +210,7 @@ namespace SYVIRO.Controllers
                 }
 
                 if (_db.CorrectionFactorWinds
-                       .Any(x => (x.Height + "").ToLower() == nameObj.ToLower() && x.TypeTerrainForWindId == typeTerrainId.Value && x.Id != id.Value))
+                       .Any(x => (x.Height + "").ToLower() == nameObj.ToLower() && (!typeTerrainId.HasValue || x.TypeTerrainForWindId == typeTerrainId) && x.Id != id.Value))
                     return StatusCode(409);
                 return Ok();
             }

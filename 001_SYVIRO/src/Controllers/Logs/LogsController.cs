@@ -60,7 +60,7 @@ namespace SYVIRO.Controllers
                                 DateTime d;
                                 if (DateTime.TryParse(searchText, out d))
                                 {
-                                    iQuery = iQuery.Where(x => x.DateLog >= d && x.DateLog < d.AddDays(1));
+                                    iQuery = iQuery.Where(x => x.DateLog >= d.ToUniversalTime() && x.DateLog < d.AddDays(1).ToUniversalTime());
                                 }
                             }
                             break;

@@ -37,7 +37,8 @@ namespace SYVIRO.Data.Binders
 
                     double result = 0;
                     success = double.TryParse(modelState, out result);
-                    bindingContext.Result = ModelBindingResult.Success(Convert.ChangeType(result, _type));
+                    if (success)
+                        bindingContext.Result = ModelBindingResult.Success(Convert.ChangeType(result, _type));
                 }
 
                 if (success)

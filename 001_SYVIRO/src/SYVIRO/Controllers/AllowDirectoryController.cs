@@ -158,7 +158,7 @@ namespace SYVIRO.Controllers
 
 							using (var fileStream = item.OpenReadStream())
 							{
-								fileStream.Read(binary, 0, binary.Length);
+								fileStream.ReadExactly(binary, 0, binary.Length);
 							}
 
 							file.Content = binary;

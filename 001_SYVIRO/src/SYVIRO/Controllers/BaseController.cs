@@ -110,6 +110,12 @@ namespace SYVIRO.Controllers
             GetViewData();
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            SiteSettings.ChangeSiteSetting -= OnChange;
+            base.Dispose(disposing);
+        }
+
         void GetViewData()
         {
             if (!ViewData.ContainsKey("SiteName"))

@@ -230,6 +230,8 @@ namespace SYVIRO.Controllers
                 Claim claim = _db.Claims.FirstOrDefault(x => x.Id == obj.Id);
                 if (claim != null)
                 {
+                    if ((!claim.UserId.Equals(GetCurrentUser().Id) && !User.IsInRole(ERoles.Admin.GetDescription())) || claim.ClaimStatusId == ClaimStatus.ClaimStatusClosed)
+                        return Error("Вы не можете изменить данную заявку");
                     claim.ClaimCategoryId = obj.ClaimCategoryId;
                     claim.Title = obj.Title;
                     claim.Content = obj.Content;
@@ -272,6 +274,8 @@ namespace SYVIRO.Controllers
                 Claim claim = _db.Claims.FirstOrDefault(x => x.Id == id);
                 if (claim != null)
                 {
+                    if (!claim.UserId.Equals(GetCurrentUser().Id) && !User.IsInRole(ERoles.Admin.GetDescription()))
+                        return Error("Вы не можете удалить данную заявку");
                     var claim1 = _db.Claims
                                 .Include(x => x.ClaimStatus)
                                 .Include(x => x.ClaimCategory)
@@ -454,6 +458,8 @@ namespace SYVIRO.Controllers
                 var claim = _db.Claims.FirstOrDefault(c => c.Id == claimId);
                 if (claim == null)
                     return Error("Заявка не найдена");
+                if ((!claim.UserId.Equals(GetCurrentUser().Id) && !User.IsInRole(ERoles.Admin.GetDescription())) || claim.ClaimStatusId == ClaimStatus.ClaimStatusClosed)
+                    return Error("Вы не можете удалить вложение данной заявки");
 
                 var claimClaimAttachment = _db.ClaimClaimAttachments
                                             .Where(c => c.ClaimId == claimId && c.ClaimAttachmentId == attachmentId)
@@ -517,6 +523,8 @@ namespace SYVIRO.Controllers
                 ClaimCommentary comment = _db.ClaimCommentaries.FirstOrDefault(x => x.Id == obj.Id);
                 if (comment != null)
                 {
+                    if (comment.UserId != GetCurrentUser().Id || comment.ClaimId != claim.Id)
+                        return Error("Вы не можете изменить данный комментарий");
                     comment.Date = DateTime.Now.ToLocalTime();
                     comment.Content = obj.Content;
                 }
@@ -553,6 +561,8 @@ namespace SYVIRO.Controllers
                 ClaimCommentary comment = _db.ClaimCommentaries.Where(x => x.Id == commentId).FirstOrDefault();
                 if (comment == null)
                     return Error("Комментарий не найден");
+                if (comment.UserId != GetCurrentUser().Id || comment.ClaimId != claim.Id)
+                    return Error("Вы не можете удалить данный комментарий");
                 _db.ClaimCommentaries.Remove(comment);
                 claim.DateChange = DateTime.UtcNow;
                 _db.SaveChanges();

@@ -39,6 +39,7 @@ namespace SYVIRO.Controllers
 
             if (obj.Id.IsEmpty())
                 obj.Id = Guid.NewGuid();
+            obj.MeteringConditionsId = meteringId.Value;
             _db.PointBuildingSpan.Add(obj);
         }
         public override ActionResult EditRow(MeteringConditionPoint obj)
@@ -70,7 +71,7 @@ namespace SYVIRO.Controllers
                     meteringCondition.PointBuildingSpans.Add(pb);
 
                     pb = obj.PointH2;
-                    if (pb.IsNotNull() && pb.Id.IsNotEmpty())
+                    if (pb.IsNotNull() && !pb.IsEmpty())
                     {
                         pb.Id = Guid.NewGuid();
                         meteringCondition.PointBuildingSpans.Add(pb);
@@ -81,8 +82,9 @@ namespace SYVIRO.Controllers
                 else
                 {
                     var item = _db.MeteringConditions.Include(x=>x.PointBuildingSpans).FirstOrDefault(x => x.Id == obj.Id);
-                    if (item.IsNotNull())
-                        item.Update(obj);
+                    if (item.IsNull())
+                        return Error("Замер не найден");
+                    item.Update(obj);
 
                     UpdatePoint(obj.PointH1, obj.Id);
 

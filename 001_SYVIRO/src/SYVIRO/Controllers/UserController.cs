@@ -87,7 +87,7 @@ namespace SYVIRO.Controllers
                     $"Пользователь: {WebUtility.HtmlEncode(user.GetUserName())} </br>\n\t\t\t\t\t" +
                         $"Диспетчерский Центр: {WebUtility.HtmlEncode(user.Dc.Name)} </br>\n\t\t\t\t\t" +
                         $"Описание ошибки: {WebUtility.HtmlEncode(msg)}";
-                _emailSender.SendEmailAsync(SiteSettings.Emails, "Сообщение об ошибке в системе МВЛ", text);
+                _emailSender.SendEmailAsync(SiteSettings.Emails, "Сообщение об ошибке в системе МВЛ", text).GetAwaiter().GetResult();
                 return Success("Ваше сообщение отправлено! Спасибо за отзыв!");
             }
             catch (Exception e)
