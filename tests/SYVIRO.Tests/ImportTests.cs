@@ -97,6 +97,28 @@ namespace SYVIRO.Tests
         }
 
         [Fact]
+        public async Task Wires_RepeatedRowWithoutDiameter_KeepsTheComputedDiameter()
+        {
+            var client = await _site.Admin();
+            const string header = "Name|Type|SquareAl|SquareAlRated|SquareSteel|SquareSteelRated|Diametr|Resistivity";
+            await Upload(client, "UploadWireFile", "wire.xlsx", Workbook(header, "АС 35/6 IMP-D|АС|36.9|35|6.15|6||0.79"), ("type", "wire"));
+            Assert.Contains("Отредактировано: 1", await Upload(client, "UploadWireFile", "wire.xlsx", Workbook(header, "АС 35/6 IMP-D|АС|36.9|35|6.15|6||0.77"), ("type", "wire")));
+            using var db = new MVLContext();
+            Assert.Equal(0.74f, db.Wires.Single(x => x.Name == "АС 35/6 IMP-D").Diameter);
+        }
+
+        [Fact]
+        public async Task Wires_AfterAFailedUnpolledImport_NextImportStarts()
+        {
+            var client = await _site.Admin();
+            // текстовый файл без строки заголовка - импорт завершается ошибкой, его прогресс никто не запрашивает
+            await client.PostAsync("/Import/UploadWireFile", new MultipartFormDataContent { { new StringContent("wire"), "type" }, { new ByteArrayContent(Encoding.UTF8.GetBytes("Провода\r\n")), "file", "short.txt" } });
+            for (var i = 0; i < 40 && !(await client.GetStringAsync("/Import/AllowImport?typeImport=wire")).Contains("\"success\":true"); i++) await Task.Delay(250);
+            Assert.Contains("Добавлено записей в справочник: 1", await Upload(client, "UploadWireFile", "wire.xlsx",
+                Workbook("Name|Type|SquareAl|SquareAlRated|SquareSteel|SquareSteelRated|Diametr", "АС 46/8 IMP-F|АС|46|46|8|8|0.95"), ("type", "wire")));
+        }
+
+        [Fact]
         public async Task Uploads_WithoutFileOrTypeOrLine_AreRefused()
         {
             var client = await _site.Admin();
@@ -125,6 +147,24 @@ namespace SYVIRO.Tests
         }
 
         [Fact]
+        public async Task AllowDistances_AllRowsImported_ReportTheResult()
+        {
+            var client = await _site.Admin();
+            await Post(client, "/TypeTerrain/EditRow", ("SortNumber", "1"), ("Name", "Пашня IMP-ALL"), ("IsDel", "false"));
+            var result = await Upload(client, "UploadAllowDistanceFile", "distances.xlsx", Workbook("Across|PointPue|TypeText|150|750", "Пересечение|2.5.112|Пашня IMP-ALL|7|12"),
+                ("type", "allowDistance"), ("isImportVoltage", "true"));
+            Assert.Contains("Импорт завершен. Добавлено записей в справочник: 2; Отредактировано: 0; Не удалось обработать: 0", result);
+        }
+
+        [Fact]
+        public async Task AllowDistances_WithoutVoltageColumns_ImportEnds()
+        {
+            var client = await _site.Admin();
+            var result = await Upload(client, "UploadAllowDistanceFile", "distances.xlsx", Workbook("Across|PointPue|TypeText", "Пересечение|2.5.111|Пролет до 150 м"), ("type", "allowDistance"));
+            Assert.Contains("Импорт завершен. Добавлено записей в справочник: 0; Отредактировано: 0; Не удалось обработать: 0", result);
+        }
+
+        [Fact]
         public async Task Lines_IntoDepartments_IgnoreSettingSkipsALine()
         {
             var client = await _site.Admin();
@@ -149,6 +189,28 @@ namespace SYVIRO.Tests
             var line = db.Lines.Include(x => x.Dcs).Include(x => x.VoltageClass).Single(x => x.UniqueLineID == "IMP-1");
             Assert.Equal(("Усть-Лесная", "Полевая", 110f, ETypeLineEqConnection.StraightStraight), (line.NameFrom, line.NameTo, line.VoltageClass.Name, line.TypeEquipmentConnection));
             Assert.Equal("Новое ПМЭС импорта", db.Dcs.Single(x => x.Id == line.Dcs.Single().DcID).Name);
+        }
+
+        [Fact]
+        public async Task Lines_SameLineTwiceInAFile_AddedOnce()
+        {
+            var client = await _site.Admin();
+            await Upload(client, "UploadLineFile", "lines.xlsx", Workbook("Number|Name|Id|MES|PMES|VoltageClass",
+                "1|ВЛ 35 кВ Дважды - Одна|IMP-TWICE|Исполнительный аппарат|ПМЭС повтора|35", "2|ВЛ 35 кВ Дважды - Одна|IMP-TWICE|Исполнительный аппарат|ПМЭС повтора|35"),
+                ("type", "line"), ("isImportDc", "true"), ("isImportVoltage", "true"));
+            using var db = new MVLContext();
+            Assert.Equal(1, db.Lines.Count(x => x.UniqueLineID == "IMP-TWICE"));
+        }
+
+        [Fact]
+        public async Task Lines_RowWithoutVoltageClass_CountedAsErrorOthersSaved()
+        {
+            var client = await _site.Admin();
+            var result = await Upload(client, "UploadLineFile", "lines.xlsx", Workbook("Number|Name|Id|MES|PMES|VoltageClass",
+                "1|ВЛ 35 кВ Без - Напряжения|IMP-NOV|Исполнительный аппарат|ПМЭС напряжения|нет", "2|ВЛ 35 кВ С - Напряжением|IMP-V35|Исполнительный аппарат|ПМЭС напряжения|35"),
+                ("type", "line"), ("isImportDc", "true"), ("isImportVoltage", "true"));
+            Assert.Contains("Добавлено записей в справочник: 1; Отредактировано: 0; Не удалось обработать: 1", result);
+            Assert.Contains("Не удалось связать линию ВЛ 35 кВ Без - Напряжения с классом напряжения НЕТ", result);
         }
 
         [Fact]
@@ -254,6 +316,26 @@ namespace SYVIRO.Tests
             db.ChangeTracker.Clear();
             span = db.Spans.Include(x => x.MeteringConditions).ThenInclude(x => x.PointBuildingSpans).Single(x => x.LineId == Guid.Parse(data.Line));
             Assert.Equal((260f, 15f), (span.LengthSpan, span.MeteringConditions.Single().PointBuildingSpans.Single().Height));
+        }
+
+        [Fact]
+        public async Task DelphiDatabaseExport_RepeatedWithAnotherWire_SpanGetsTheWire()
+        {
+            var client = await _site.Admin();
+            var data = await SiteData.Line(client, "IMP-DBW");
+            var wires = new string[2];
+            for (var i = 0; i < 2; i++)
+            {
+                wires[i] = Id(await Post(client, "/Wire/EditRow", ("Name", $"АС {43 + i}/{7 + i}"), ("TypeWireId", "0f7d2598-88c5-4a6e-bb43-7b30a2cd91e5"), ("SquareAluminiumRated", $"{43 + i}"),
+                    ("SquareSteelRated", $"{7 + i}"), ("SquareAluminium", $"{43 + i}"), ("SquareSteel", $"{7 + i}"), ("Diameter", "0,9"), ("Resistivity20", "0,6"), ("SpecificMassAluminium", "120"),
+                    ("SpecificMassSteel", "60"), ("BrakingForce", "15000"), ("EmergencyHeatingTemperature", "90"), ("PermissibleHeatingTemperature", "70"), ("NumberOfCoils", "2")));
+            }
+            const string header = "Span|Phase|WireBrand|SquareAl|SquareSteel|LengthSpan|HeightSupport1|HeightSupport2|IceRegion|WindRegion|TypeTerrain|DateMetering|Current|AirTemperature|Height";
+            await Upload(client, "UploadDelphiDbFile", "db.xlsx", Workbook(header, "1-2|A|АС|43|7|250|28|28|II|I|Местность IMP-DBW|05.06.2026|150|18|14"), ("type", "delphiDb"), ("lineId", data.Line + "_dc"));
+            Assert.Contains("Отредактировано: 1", await Upload(client, "UploadDelphiDbFile", "db.xlsx", Workbook(header, "1-2|A|АС|44|8|250|28|28|II|I|Местность IMP-DBW|05.06.2026|150|18|14"),
+                ("type", "delphiDb"), ("lineId", data.Line + "_dc")));
+            using var db = new MVLContext();
+            Assert.Equal(Guid.Parse(wires[1]), db.Spans.Single(x => x.LineId == Guid.Parse(data.Line)).WireId);
         }
     }
 }

@@ -208,7 +208,7 @@ namespace SYVIRO.Data.Import
                             newWire.SquareAluminiumRated = wire["SquareAlRated"].ToFloat();
                             newWire.SquareSteel = wire["SquareSteel"].ToFloat();
                             newWire.SquareSteelRated = wire["SquareSteelRated"].ToFloat();
-                            newWire.Diameter = wire["Diametr"].ToFloat();
+                            newWire.Diameter = wire["Diametr"].GetClearText().IsEmpty() ? CalcDiametrWire(newWire.SquareAluminium, newWire.SquareSteel) : wire["Diametr"].ToFloat();
                             newWire.Resistivity20 = wire["Resistivity"].ToFloat();
                             newWire.PermissibleHeatingTemperature = wire["Ddtn"].ToFloat(70);
                             newWire.EmergencyHeatingTemperature = wire["Adtn"].ToFloat(90);
@@ -298,7 +298,6 @@ namespace SYVIRO.Data.Import
 
                             if (wire["Diametr"].GetClearText().IsEmpty())
                             {
-                                newWire.Diameter = CalcDiametrWire(newWire.SquareAluminium, newWire.SquareSteel);
                                 tProgress.MessageLog.AddLog(0, "Для провода " + newWireName +
                                   " не указан диаметр провода, диаметр будет рассчитан по формуле автоматически: " +
                                   newWire.Diameter.ToString() + ", строка " + row.ToString() + ";", ETypeMessageUser.Message);

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using Microsoft.AspNetCore.Mvc;
@@ -22,7 +23,7 @@ namespace SYVIRO.Controllers
 {
     public class ImportController : BaseController
     {
-        private static IDictionary<Guid, TaskProgress> _tasks = new Dictionary<Guid, TaskProgress>();
+        private static IDictionary<Guid, TaskProgress> _tasks = new ConcurrentDictionary<Guid, TaskProgress>();
 
         public ImportController(MVLContext context, IViewRenderService service, IMemoryCache cache) : base(context, service, cache)
         {
@@ -37,7 +38,7 @@ namespace SYVIRO.Controllers
                     return Error("Не получен тип импорта");
                 }
                 var typeImport = (string)Request.Form["type"] ?? "";
-                var anotherTask = _tasks.Values.FirstOrDefault(x => x.Type.ToLower() == typeImport.ToLower() && x.Progress < 100);
+                var anotherTask = _tasks.Values.FirstOrDefault(x => x.Type.ToLower() == typeImport.ToLower() && x.Progress < 100 && !x.IsError);
                 if (anotherTask != null)
                 {
                     return Error($"Уже запущен импорт другим пользователем, дождитесь его окончания. Прогресс выполнения: {anotherTask.Progress}%");
@@ -70,7 +71,7 @@ namespace SYVIRO.Controllers
                 });
                 _db.SaveChanges();
                 Task<string> task = null;
-                if (lines.IsNotNull())
+                if (lines.IsNotNull() && lines.Length > 0)
                 {
                     task = Data.Import.Import.AddWires(lines, taskId, taskProgress, progress);
                 }
@@ -117,7 +118,7 @@ namespace SYVIRO.Controllers
                 {
                     isDcLine = bool.Parse((string)Request.Form["isImportDc"] ?? "");
                 }
-                var anotherTask = _tasks.Values.FirstOrDefault(x => x.Type.ToLower() == typeImport.ToLower() && x.Progress < 100);
+                var anotherTask = _tasks.Values.FirstOrDefault(x => x.Type.ToLower() == typeImport.ToLower() && x.Progress < 100 && !x.IsError);
                 if (anotherTask != null)
                 {
                     return Error($"Уже запущен импорт другим пользователем, дождитесь его окончания. Прогресс выполнения: {anotherTask.Progress}%");
@@ -179,7 +180,7 @@ namespace SYVIRO.Controllers
                     }
 
                     var typeImport = (string)Request.Form["type"] ?? "";
-                    var anotherTask = _tasks.Values.FirstOrDefault(x => x.Type.ToLower() == typeImport.ToLower() && x.Progress < 100);
+                    var anotherTask = _tasks.Values.FirstOrDefault(x => x.Type.ToLower() == typeImport.ToLower() && x.Progress < 100 && !x.IsError);
                     if (anotherTask != null)
                     {
                         return Error($"Уже запущен импорт другим пользователем, дождитесь его окончания. Прогресс выполнения: {anotherTask.Progress}%");
@@ -239,7 +240,7 @@ namespace SYVIRO.Controllers
                     }
 
                     var typeImport = (string)Request.Form["type"] ?? "";
-                    var anotherTask = _tasks.Values.FirstOrDefault(x => x.Type.ToLower() == typeImport.ToLower() && x.Progress < 100);
+                    var anotherTask = _tasks.Values.FirstOrDefault(x => x.Type.ToLower() == typeImport.ToLower() && x.Progress < 100 && !x.IsError);
                     if (anotherTask != null)
                     {
                         return Error($"Уже запущен импорт другим пользователем, дождитесь его окончания. Прогресс выполнения: {anotherTask.Progress}%");
@@ -314,7 +315,7 @@ namespace SYVIRO.Controllers
                 }
 
                 var typeImport = (string)Request.Form["type"] ?? "";
-                var anotherTask = _tasks.Values.FirstOrDefault(x => x.Type.ToLower() == typeImport.ToLower() && x.Progress < 100);
+                var anotherTask = _tasks.Values.FirstOrDefault(x => x.Type.ToLower() == typeImport.ToLower() && x.Progress < 100 && !x.IsError);
                 if (anotherTask != null)
                 {
                     return Error($"Уже запущен импорт другим пользователем, дождитесь его окончания. Прогресс выполнения: {anotherTask.Progress}%");
@@ -386,7 +387,7 @@ namespace SYVIRO.Controllers
                 }
 
                 var typeImportCommand = (string)Request.Form["type"] ?? "";
-                var anotherTask = _tasks.Values.FirstOrDefault(x => x.Type.ToUpper() == typeImportCommand.ToUpper() && x.Progress < 100 && x.AreaID == lineId);
+                var anotherTask = _tasks.Values.FirstOrDefault(x => x.Type.ToUpper() == typeImportCommand.ToUpper() && x.Progress < 100 && !x.IsError && x.AreaID == lineId);
                 if (anotherTask != null)
                 {
                     return Error($"Уже запущен импорт другим пользователем, дождитесь его окончания. Прогресс выполнения: {anotherTask.Progress}%");
@@ -491,7 +492,7 @@ namespace SYVIRO.Controllers
                     return Error("Не получен тип импорта");
                 }
                 var typeImport = (string)Request.Form["type"] ?? "";
-                var anotherTask = _tasks.Values.FirstOrDefault(x => x.Type.ToLower() == typeImport.ToLower() && x.Progress < 100);
+                var anotherTask = _tasks.Values.FirstOrDefault(x => x.Type.ToLower() == typeImport.ToLower() && x.Progress < 100 && !x.IsError);
                 var isImportVoltage = true;
                 if (Request.Form.ContainsKey("isImportVoltage"))
                 {
@@ -655,11 +656,11 @@ namespace SYVIRO.Controllers
 
         private void Progress_ProgressChanged(object sender, TaskProgress e)
         {
-            if(!_tasks.ContainsKey(e.TaskID))
+            if(!_tasks.TryGetValue(e.TaskID, out var task))
             {
                 return;
             }
-            _tasks[e.TaskID].Progress = e.Progress;
+            task.Progress = e.Progress;
         }
     }
 }

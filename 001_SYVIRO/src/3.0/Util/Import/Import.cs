@@ -95,7 +95,7 @@ namespace SYVIRO.Data.Import
                             if(lineName.IsEmpty() || psName.IsEmpty()) // если не указано наименование линии и/или подстанции
                             {
                                 Logger.AddLogImportAsync("Ошибка, при импорте КО для ПС в строке " + num + " не указано наименование линии и/или подстанции (ПС)", ETypeImport.ApplyFile, EResultImport.Error, updateToken);
-                                tProgress.MessageLog.AddLog(0, "Не указано наименование линии и/или подстанции (ПС), строка " + num + ";");
+                                tProgress?.MessageLog.AddLog(0, "Не указано наименование линии и/или подстанции (ПС), строка " + num + ";");
                                 countError++;
                                 continue;
 
@@ -106,7 +106,7 @@ namespace SYVIRO.Data.Import
                                 if (codeWorkplaceEquipment.IsEmpty() || !codeWorkplaceEquipment.ToUpper().Contains("PS")) // если не указано код техничесского местоположения ИЛИ это не привязано к месту ПС
                                 {
                                     Logger.AddLogImportAsync("Ошибка, при импорте КО для ПС " + lineName + "не указан код технического места оборудования " + codeWorkplaceEquipment, ETypeImport.ApplyFile, EResultImport.Error, updateToken);
-                                    tProgress.MessageLog.AddLog(0, "Не указан код технического места оборудования " + codeWorkplaceEquipment +" для оборудования " + nameType + " ПС " + lineName +", строка " + num +";");
+                                    tProgress?.MessageLog.AddLog(0, "Не указан код технического места оборудования " + codeWorkplaceEquipment +" для оборудования " + nameType + " ПС " + lineName +", строка " + num +";");
                                     countError++;
                                     continue;
                                 }
@@ -116,7 +116,7 @@ namespace SYVIRO.Data.Import
                             if (typeEquipmentId != MvlHelper.GuideHelper.TypeTerminalEquipment.Bus && typeEquipmentId != MvlHelper.GuideHelper.TypeTerminalEquipment.Tire && nameDis.IsEmpty()) // если это не ошиновка
                             {
                                 Logger.AddLogImportAsync("Ошибка, при импорте КО для ПС " + lineName + "не указано диспетчерское наименование оборудования", ETypeImport.ApplyFile, EResultImport.Error, updateToken);
-                                tProgress.MessageLog.AddLog(0, "Не указано диспетчерское наименование оборудования для оборудования " + nameType + " ПС " + lineName +", строка " + num + ";");
+                                tProgress?.MessageLog.AddLog(0, "Не указано диспетчерское наименование оборудования для оборудования " + nameType + " ПС " + lineName +", строка " + num + ";");
                                 countError++;
                                 continue;
                             }
@@ -143,7 +143,7 @@ namespace SYVIRO.Data.Import
                             if (terminal.IsNull() && wire.IsNull())
                             {
                                 Logger.AddLogImportAsync("Ошибка, при импорте КО для ПС " + lineName + "не удалось связать с оборудованием " + nameType, ETypeImport.ApplyFile, EResultImport.Error, updateToken);
-                                tProgress.MessageLog.AddLog(0, "Не удалось связать КО " + nameType + " с ПС " + nameType +", строка " + num +";");
+                                tProgress?.MessageLog.AddLog(0, "Не удалось связать КО " + nameType + " с ПС " + nameType +", строка " + num +";");
                                 countError++;
                                 continue;
                             }
@@ -175,7 +175,7 @@ namespace SYVIRO.Data.Import
                                 var check = false;
                                 foreach (var lineDc in line.Dcs)
                                 {
-                                    check = dcIds.Any(x => x == lineDc.DcID);
+                                    check = dcIds == null || dcIds.Any(x => x == lineDc.DcID);
                                     if (check)
                                     {
                                         break;
@@ -193,7 +193,7 @@ namespace SYVIRO.Data.Import
                             if (lineInf.IsNull())
                             {
                                 Logger.AddLogImportAsync("Ошибка при импорте КО для линии " + lineName + ", не удалось найти линию", ETypeImport.ApplyFile, EResultImport.Error, updateToken);
-                                tProgress.MessageLog.AddLog(0, "Не удалось связать КО " + lineName + " с ПС, строка " + num + ";");
+                                tProgress?.MessageLog.AddLog(0, "Не удалось связать КО " + lineName + " с ПС, строка " + num + ";");
                                 countError++;
                                 continue;
                             }
@@ -206,7 +206,7 @@ namespace SYVIRO.Data.Import
                             if (codeWorkplaceEquipment.IsNotEmpty() && equqpments.Any(x => x.CodeWorkplace?.ToUpper() == codeWorkplaceEquipment.ToUpper() && x.LineId != lineInf.Id)) // обнаружен дубликат кода технического места
                             {
                                 Logger.AddLogImportAsync("Ошибка, при импорте КО для ПС " + lineName + "обнаружен дубликат кода места технического оборудования " + codeWorkplaceEquipment, ETypeImport.ApplyFile, EResultImport.Error, updateToken);
-                                tProgress.MessageLog.AddLog(0, "Дубликат кода технического места " + codeWorkplaceEquipment + " для ПС " + lineName + ", строка " + num + ";");
+                                tProgress?.MessageLog.AddLog(0, "Дубликат кода технического места " + codeWorkplaceEquipment + " для ПС " + lineName + ", строка " + num + ";");
                                 countError++;
                                 continue;
                             }

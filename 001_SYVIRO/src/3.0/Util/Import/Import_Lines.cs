@@ -87,6 +87,7 @@ namespace SYVIRO.Data.Import
                             line.OldLineName = lineName;
                             line.NameFrom = nameFrom ?? "";
                             line.NameTo = nameTo ?? "";
+                            line.PmesCode = codeP;
                             if (line.PmesCode.IsEmpty())
                             {
                                 line.UniqueLineID = codeLine + "_" + line.Name + "_Pgi:" + dPId + "_Uni:" + uniqueLineId + "_" + Guid.NewGuid();
@@ -104,7 +105,7 @@ namespace SYVIRO.Data.Import
                             if (nameDP?.IsEmpty() == true || nameFrom?.IsEmpty() == true || nameTo?.IsEmpty() == true || (lineName.IsEmpty() && uniqueLineId.IsEmpty()))
                             {
                                 Logger.AddLogImportAsync("Ошибка при импорте КО для линии " + lineName + ", указано не полное наименование диспетчерского имени, подстанции или ид линии", ETypeImport.ApplyFile, EResultImport.Error, updateToken);
-                                tProgress.MessageLog.AddLog(0, "Указано не полное наименование диспетчерского имени, подстанции или ид линии " + lineName + ", строка " + num + ";");
+                                tProgress?.MessageLog.AddLog(0, "Указано не полное наименование диспетчерского имени, подстанции или ид линии " + lineName + ", строка " + num + ";");
                                 countError++;
                                 continue;
                             }
@@ -112,7 +113,7 @@ namespace SYVIRO.Data.Import
                             if (line.NameFrom.ToUpper() == line.NameTo.ToUpper())
                             {
                                 Logger.AddLogImportAsync("Ошибка при импорте КО для линии " + lineName + ", Подстанция \"от\" совпадает с подстанцией \"до\"", ETypeImport.ApplyFile, EResultImport.Error, updateToken);
-                                tProgress.MessageLog.AddLog(0, "Подстанция \"от\" совпадает с подстанцией \"до\" для линии " + lineName + ", строка " + num + ";");
+                                tProgress?.MessageLog.AddLog(0, "Подстанция \"от\" совпадает с подстанцией \"до\" для линии " + lineName + ", строка " + num + ";");
                                 countError++;
                                 continue;
                             }
@@ -121,7 +122,7 @@ namespace SYVIRO.Data.Import
                             if (line.AssociationId.IsNull())
                             {
                                 Logger.AddLogImportAsync("Ошибка при импорте КО для линии " + lineName + ", Не задана ассоциация ДП ОДУ", ETypeImport.ApplyFile, EResultImport.Error, updateToken);
-                                tProgress.MessageLog.AddLog(0, "Не задана ассоциация ДП ОДУ для линии " + lineName + ", строка " + num + ";");
+                                tProgress?.MessageLog.AddLog(0, "Не задана ассоциация ДП ОДУ для линии " + lineName + ", строка " + num + ";");
                                 countError++;
                                 continue;
                             }
@@ -178,7 +179,6 @@ namespace SYVIRO.Data.Import
                                         if (line.Dcs.Count <= 0 || countDuplicatePGIID <= 0)
                                         {
                                             line.Dcs.Add(new DcLine() { Code = codeLine, DcID = dcIds[0] });
-                                            context.DcLine.Add(new DcLine() { Code = codeLine, DcID = dcIds[0], LineId = line.Id });
                                             Logger.AddLogImportAsync("Добавлено dc-line в " + codeLine + " " + line.PmesCode, ETypeImport.ApplyFile, EResultImport.Success, updateToken);
                                         }
                                         else
@@ -207,8 +207,6 @@ namespace SYVIRO.Data.Import
 
                                     line.LinesStationsInfo = GetLinesStationsInfo(line, line.PmesCode, line.UniqueLineID, line.NameFrom, line.NameTo, line.VoltageClassId);
                                     context.LinesStationsInfo.AddRange(line.LinesStationsInfo);
-
-                                    context.DcLine.Add(new DcLine() { Code = codeLine, DcID = dcIds[0], LineId = line.Id });
                                 }
                                 context.Lines.Add(line);
                                 Logger.AddLogImportAsync("Линия успешно добавлена " + codeLine + (line.PmesCode.IsNull() ? " без кода pmes" : ""), ETypeImport.ApplyFile, EResultImport.Success, updateToken);

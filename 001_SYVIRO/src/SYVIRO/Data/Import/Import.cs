@@ -77,7 +77,7 @@ namespace SYVIRO.Data.Import
                                 Count = x.Count()
                             })
                             .ToList();
-                        slen = list.Where(x => x.Key.IsNotEmpty()).Sum(x => x.Count);
+                        slen = list.Count;
                         var countLine = db.Lines.Count();
                         foreach (var span in list)
                         {

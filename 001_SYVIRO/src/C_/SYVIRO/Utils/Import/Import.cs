@@ -137,7 +137,8 @@ namespace SYVIRO.Data.Import
 									else
 									{
 										bar.Id = Guid.NewGuid();
-										bar.SpanId = span.Id;
+										bar.SpanId = existSpan?.Id ?? span.Id;
+										if (existSpan != null) context.Barriers.Add(bar);
 									}
 								}
 
@@ -152,7 +153,8 @@ namespace SYVIRO.Data.Import
 									else
 									{
 										r.Id = Guid.NewGuid();
-										r.SpanId = span.Id;
+										r.SpanId = existSpan?.Id ?? span.Id;
+										if (existSpan != null) context.Reliefs.Add(r);
 									}
 								}
 
@@ -237,6 +239,7 @@ namespace SYVIRO.Data.Import
 									existSpan.IndexAreaDownWind = span.IndexAreaDownWind;
 									existSpan.IndexAreaIce = span.IndexAreaIce;
 									existSpan.TypeTerrainId = span.TypeTerrainId;
+									existSpan.WireId = span.WireId;
 									Logger.AddLogImportAsync(messageText: $"Пролет {span.GetName()} успешно обновлен",
 										typeImport: ETypeImport.Lines,
 										resultImport: EResultImport.Success, updateToken: updateToken);

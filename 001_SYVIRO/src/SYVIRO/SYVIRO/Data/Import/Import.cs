@@ -106,7 +106,9 @@ namespace SYVIRO.Data.Import
 
                                 Line oldLine = null;
 
-                                if (maxLines > 0)
+                                // линия могла встретиться выше в этом же файле
+                                oldLine = db.Lines.Local.FirstOrDefault(x => (x.UniqueLineID == modelLine.UniqueLineID || x.Name == modelLine.Name));
+                                if (oldLine == null && maxLines > 0)
                                 {
                                     oldLine = db.Lines.FirstOrDefault(x => (x.UniqueLineID == modelLine.UniqueLineID || x.Name == modelLine.Name));
                                 }
@@ -244,6 +246,7 @@ namespace SYVIRO.Data.Import
                                         }
                                         Logger.AddLogImportAsync("Ошибка при импорте " + modelLine.Name + ", не удалось связать с классом напряжения " + voltage, ETypeImport.Line, EResultImport.Error, updateToken);
                                         tProgress.MessageLog.AddLog(0, "Не удалось связать линию " + modelLine.Name + " с классом напряжения " + voltage + ";", ETypeMessageUser.Error);
+                                        isError = true;
                                     }
                                 }
                                 else if (vClass == null)

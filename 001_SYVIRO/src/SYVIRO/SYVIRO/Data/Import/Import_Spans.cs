@@ -131,7 +131,7 @@ namespace SYVIRO.Data.Import
                                     IsM2 = isM2 == 1 ? true : false,
                                 };
 
-                                if (rx == rNumberPPAny)
+                                if (countIncorrectCoord > 0 || !rx.IsMatch(modelSpan.NumberPP))
                                 {
                                     if (countIncorrectCoord == 0)
                                     {

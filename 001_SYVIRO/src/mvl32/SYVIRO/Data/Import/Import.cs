@@ -284,7 +284,12 @@ namespace SYVIRO.Data.Import
 
 						if (progress != null)
 						{
-							tProgress.Progress = (editCount + addCount + errorCount + notChange)*100/count;
+							tProgress.Progress = (editCount + addCount + errorCount + notChange)*100/Math.Max(count, 1);
+							if (tProgress.Progress >= 100)
+							{
+								tProgress.Result =
+									$"Импорт завершен. Добавлено записей в справочник: {addCount}; Отредактировано: {editCount}; Не удалось обработать: {errorCount}; Не изменились: {notChange}";
+							}
 							progress.Report(tProgress);
 						}
 					}
