@@ -179,6 +179,7 @@ namespace SYVIRO.Data.Import
                                         if (line.Dcs.Count <= 0 || countDuplicatePGIID <= 0)
                                         {
                                             line.Dcs.Add(new DcLine() { Code = codeLine, DcID = dcIds[0] });
+                                            context.DcLine.Add(line.Dcs.Last());
                                             Logger.AddLogImportAsync("Добавлено dc-line в " + codeLine + " " + line.PmesCode, ETypeImport.ApplyFile, EResultImport.Success, updateToken);
                                         }
                                         else
@@ -207,6 +208,8 @@ namespace SYVIRO.Data.Import
 
                                     line.LinesStationsInfo = GetLinesStationsInfo(line, line.PmesCode, line.UniqueLineID, line.NameFrom, line.NameTo, line.VoltageClassId);
                                     context.LinesStationsInfo.AddRange(line.LinesStationsInfo);
+
+                                    context.DcLine.Add(line.Dcs.Last());
                                 }
                                 context.Lines.Add(line);
                                 Logger.AddLogImportAsync("Линия успешно добавлена " + codeLine + (line.PmesCode.IsNull() ? " без кода pmes" : ""), ETypeImport.ApplyFile, EResultImport.Success, updateToken);
