@@ -1,4 +1,5 @@
 using System.Globalization;
+using System.Linq;
 using System.Net.Http;
 using System.Text.Json;
 using System.Text.RegularExpressions;
@@ -88,6 +89,28 @@ namespace SYVIRO.Tests
 
             Assert.True(double.Parse(Regex.Match(result, "\"overloadCurrent\":([0-9.]+)").Groups[1].Value, CultureInfo.InvariantCulture) > 100);
             Assert.Contains("меньше температуры воздуха", await client.GetStringAsync($"/Calculation/GetOverloadCalcSpan?spanId={_calc.Span}&time=20&temperature=10&conditionId=00000000-0000-0000-0000-000000000000"));
+        }
+
+        [Fact]
+        public async Task SpanOverload_WithoutAChosenCondition_UsesTheSpanMetering()
+        {
+            var client = await _calc.Prepare(_site);
+            var result = await client.GetStringAsync($"/Calculation/GetOverloadCalcSpan?spanId={_calc.Span}&time=20&temperature=90");
+
+            Assert.True(double.Parse(Regex.Match(result, "\"overloadCurrent\":([0-9.]+)").Groups[1].Value, CultureInfo.InvariantCulture) > 100);
+        }
+
+        [Fact]
+        public async Task LineCalculation_OfAUserRemovedMeanwhile_ExplainsWhy()
+        {
+            var client = await _calc.Prepare(_site);
+            var user = await _site.User("calc-removed");
+            using (var db = new SYVIRO.Models.MVLContext())
+            {
+                await Post(client, "/SettingUser/RemoveRow", ("id", db.Users.First(x => x.UserName == "calc-removed").Id.ToString()));
+            }
+
+            Assert.Contains("Не удалось получить данные о линии", await user.GetStringAsync($"/Calculation/GetViewCalculateLine?lineId={_calc.Data.Line}&isUsedAltitude=true"));
         }
 
         [Fact]

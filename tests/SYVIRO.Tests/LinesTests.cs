@@ -126,6 +126,53 @@ namespace SYVIRO.Tests
         }
 
         [Fact]
+        public async Task LineRow_ForEditingCountsItsSpans()
+        {
+            var client = await _site.Admin();
+            var data = await SiteData.Line(client, "L-601");
+            await SiteData.Span(client, data, 1, "1", "2");
+            await SiteData.Span(client, data, 2, "2", "3");
+
+            Assert.Contains("\"span\":2", await client.GetStringAsync($"/Line/LoadLineRow?lineId={data.Line}"));
+        }
+
+        private static async Task<(string Line, string Element)> EquipmentAtTheEnd(HttpClient client, string number)
+        {
+            var data = await SiteData.Line(client, number);
+            return (data.Line, Id(await Post(client, "/LineEquipment/EditRow", ("LineId", data.Line), ("Position", "2"), ("Group", "1"),
+                ("EquipmentTypeId", "966fa288-e188-4deb-a8ad-45f11571db3e"), ("EquipmentId", data.Wire), ("Count", "1"), ("IsWork", "true"))));
+        }
+
+        [Fact]
+        public async Task LineEquipment_RowsCarryTheirEnd()
+        {
+            var client = await _site.Admin();
+            var (line, _) = await EquipmentAtTheEnd(client, "E-202");
+
+            Assert.Contains("\"position\":2", await client.GetStringAsync($"/LineEquipment/LoadLineEquipment?lineId={line}&number=2&group=1"));
+        }
+
+        [Fact]
+        public async Task EquipmentTypes_ForAnElementNoLongerAtThisEnd_AreStillListed()
+        {
+            var client = await _site.Admin();
+            var (line, element) = await EquipmentAtTheEnd(client, "E-203");
+
+            Assert.Contains("\"success\":true", await client.GetStringAsync($"/LineEquipment/GetAllowableTypeEquipment?lineId={line}&number=1&group=1&idElement={element}"));
+        }
+
+        [Fact]
+        public async Task LineEquipment_RemovedMeanwhile_IsNotReportedAsSaved()
+        {
+            var client = await _site.Admin();
+            var (line, element) = await EquipmentAtTheEnd(client, "E-204");
+            await Post(client, "/LineEquipment/RemoveRow", ("id", element));
+
+            Assert.Contains("\"success\":false", await Post(client, "/LineEquipment/EditRow", ("Id", element), ("LineId", line), ("Position", "2"), ("Group", "1"),
+                ("EquipmentTypeId", "966fa288-e188-4deb-a8ad-45f11571db3e"), ("Count", "2"), ("IsWork", "true")));
+        }
+
+        [Fact]
         public async Task DepartmentUser_SeesOnlyTheLinesOfHisSubtree()
         {
             var admin = await _site.Admin();

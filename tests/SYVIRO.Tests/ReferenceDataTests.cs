@@ -85,6 +85,17 @@ namespace SYVIRO.Tests
         }
 
         [Fact]
+        public async Task TerminalEquipment_RemovedMeanwhile_HasAnEmptyCurrentsTable()
+        {
+            var client = await _site.Admin();
+            var id = Id(await Post(client, "/Terminal/EditRow", ("Name", "ВГТ-110 удалённый"), ("A", "2000"), ("VoltageClassId", await Voltage(client, "113")),
+                ("TypeTerminalEquipmentId", "9a0c2925-eaa5-4e41-8b91-7a01a1ea37fb")));
+            await Post(client, "/Terminal/RemoveRow", ("id", id));
+
+            Assert.Matches("\"name\":\"ДДТН\",\"time\":\"Без ограничения по времени\",\"timeId\":12,\"tempM20\":0", await client.GetStringAsync($"/Terminal/LoadCurrentTemperatureRows?terminalId={id}"));
+        }
+
+        [Fact]
         public async Task AllowableDistances_ShowTheirNormTexts()
         {
             var client = await _site.Admin();

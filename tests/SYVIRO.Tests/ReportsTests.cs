@@ -75,6 +75,18 @@ namespace SYVIRO.Tests
         }
 
         [Fact]
+        public async Task LineEndEquipmentReport_OfBothKinds_KeepsTheShortSheet()
+        {
+            var client = await _calc.Prepare(_site);
+            var terminals = await client.GetStringAsync($"/Calculation/GetViewTerminalEquipment?lineId={_calc.Data.Line}&pue=true");
+            var terminalId = Regex.Match(terminals, "terminalId=([0-9a-f-]{36})").Groups[1].Value;
+
+            var both = await client.GetByteArrayAsync($"/Excel/GetTerminalEquipmentReport?terminalId={terminalId}&type=both");
+            Assert.Equal("Краткий отчет", Sheet(both).Name);
+            Assert.StartsWith("Отчет по", Sheet(both, 2).Name);
+        }
+
+        [Fact]
         public async Task UserGuide_IsAPdf()
         {
             var client = await _site.Admin();

@@ -85,6 +85,42 @@ namespace SYVIRO.Tests
         }
 
         [Fact]
+        public async Task Span_RemovedMeanwhile_IsNotReportedAsSaved()
+        {
+            var client = await _site.Admin();
+            var data = await SiteData.Line(client, "S-406");
+            var span = await SiteData.Span(client, data, 1, "1", "2");
+            await Post(client, "/Span/RemoveRow", ("id", span));
+
+            Assert.Contains("\"success\":false", await Post(client, "/Span/EditRow", ("Id", span), ("LineId", data.Line), ("SortNumber", "1"), ("NumberSupport1", "1"),
+                ("NumberSupport2", "2"), ("LengthSpan", "285"), ("WireId", data.Wire), ("CountWire", "1"), ("TypeTerrainId", data.Terrain)));
+        }
+
+        [Fact]
+        public async Task Barrier_RemovedMeanwhile_IsNotReportedAsSaved()
+        {
+            var client = await _site.Admin();
+            var span = await SiteData.Span(client, await SiteData.Line(client, "S-407"), 1, "1", "2");
+            var type = Id(await Post(client, "/TypeBarrier/EditRow", ("SortNumber", "1"), ("Name", "Дорога S-407"), ("IsDel", "false")));
+            var barrier = Id(await Post(client, "/Barrier/EditRow", ("SpanId", span), ("TypeBarrierId", type), ("DistanceBarrier", "120"), ("HeightBarrier", "1"), ("Altitude", "100")));
+            await Post(client, "/Barrier/RemoveRow", ("id", barrier));
+
+            Assert.Contains("\"success\":false", await Post(client, "/Barrier/EditRow", ("Id", barrier), ("SpanId", span), ("TypeBarrierId", type),
+                ("DistanceBarrier", "120"), ("HeightBarrier", "4,5"), ("Altitude", "100")));
+        }
+
+        [Theory]
+        [InlineData("/Span/LoadRows?sidx=number&lineId=")]
+        [InlineData("/Barrier/LoadRows?sidx=distance&spanId=")]
+        [InlineData("/Line/LoadRows?sidx=sortNum&dcLineId=")]
+        public async Task Rows_RequestedWithoutASortOrder_ReportTheFailure(string url)
+        {
+            var client = await _site.Admin();
+
+            Assert.Contains("\"success\":false", await client.GetStringAsync(url + System.Guid.NewGuid()));
+        }
+
+        [Fact]
         public async Task Barrier_ShowsTheAllowableDistanceOfItsVoltageClass()
         {
             var client = await _site.Admin();

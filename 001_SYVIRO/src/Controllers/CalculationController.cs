@@ -115,9 +115,9 @@ namespace SYVIRO.Controllers
                     }
                 }
 
-                if (temperature < condition.AirTemperature)
+                if (temperature < (condition ?? span.Condition).AirTemperature)
                 {
-                    return Error($"Заданная температура провода {temperature} меньше температуры воздуха {condition.AirTemperature} расчётных условий");
+                    return Error($"Заданная температура провода {temperature} меньше температуры воздуха {(condition ?? span.Condition).AirTemperature} расчётных условий");
                 }
                 if (time < 1)
                 {
@@ -522,17 +522,17 @@ namespace SYVIRO.Controllers
             try
             {
                 LineCalcView resView = GetCalculatedLine(lineId, isUsedAltitude);
-                foreach (var span in resView.SpanCalcViews)
-                {
-                    span.Imdd = float.Parse(span.Imdd.ToString("0.0"));
-                    span.Tpro = (float)System.Math.Round(span.Tpro, 1);
-                }
                 if (resView.IsNull())
                 {
                     return Json(RenderPartialViewToString("_LayoutErrorDlg", new ErrorMessage
                     {
                         ErrorInfo = "Не удалось получить данные о линии"
                     }));
+                }
+                foreach (var span in resView.SpanCalcViews)
+                {
+                    span.Imdd = float.Parse(span.Imdd.ToString("0.0"));
+                    span.Tpro = (float)System.Math.Round(span.Tpro, 1);
                 }
                 if (UserProvider.IsNotNull())
                 {
@@ -721,17 +721,17 @@ namespace SYVIRO.Controllers
                     .Select(x=>x.Id).ToArray();
 
                 var resTerms = GetCalculatedGrLine(lineIds);
-                foreach (var r in resTerms)
-                {
-                    r.Rows = r.Rows.Where(row => row.Temperature != ETemperatureTerminal.Min45).ToList();
-                    r.MinValues = r.MinValues.Where(row => row.Temperature != ETemperatureTerminal.Min45).ToList();
-                }
                 if (resTerms.IsNull())
                 {
                     return Json(RenderPartialViewToString("_LayoutErrorDlg", new ErrorMessage
                     {
                         ErrorInfo = "Не удалось расчитать токи по группе линий"
                     }));
+                }
+                foreach (var r in resTerms)
+                {
+                    r.Rows = r.Rows.Where(row => row.Temperature != ETemperatureTerminal.Min45).ToList();
+                    r.MinValues = r.MinValues.Where(row => row.Temperature != ETemperatureTerminal.Min45).ToList();
                 }
                 for (int i = 0; i < resTerms.Length; i++)
                 {

@@ -123,7 +123,7 @@ namespace SYVIRO.Controllers
             catch (Exception e)
             {
                 Logger.AddLogAsync(e).GetAwaiter().GetResult();
-                return Json(e.Message);
+                return Error(e);
             }
         }
 
@@ -278,7 +278,7 @@ namespace SYVIRO.Controllers
         {
             try
             {
-                Line line = _db.Lines.AsNoTracking().Include(x => x.Dcs).Include(x => x.VoltageClass).FirstOrDefault(x => x.Id == lineId);
+                Line line = _db.Lines.AsNoTracking().Include(x => x.Dcs).Include(x => x.VoltageClass).Include(x => x.Spans).FirstOrDefault(x => x.Id == lineId);
                 if (line == null)
                 {
                     return Error("Не найдена линия для редактирования");

@@ -51,6 +51,7 @@ namespace SYVIRO.Controllers
                     IsWork = x.IsWork,
                     DcName = x.Name,
                     Count = x.Count,
+                    Position = x.Position,
                     Current = x.TerminalEquipmentId.HasValue ? x.TerminalEquipment.A.ToString() : ""
                 }).OrderBy(x => x.Position).ThenBy(x => x.EquipmentTypeName));
             }
@@ -116,8 +117,8 @@ namespace SYVIRO.Controllers
                     }
                 }
 
-                if (idElement != null && idElement.Value.IsNotEmpty()
-                   && !items.Any(x => x.Id == idElement))
+                if (current != null
+                   && !items.Any(x => x.Id == current.EquipmentTypeId))
                 {
                     var elem = allData.FirstOrDefault(x => x.Id == idElement);
 
@@ -201,6 +202,10 @@ namespace SYVIRO.Controllers
                         equip.Name = obj.DcName;
                         equip.IsWork = obj.IsWork;
                         equip.TypeTerminalEquipmentId = obj.EquipmentTypeId;
+                    }
+                    else
+                    {
+                        return Error("Не найдено оборудование для редактирования");
                     }
                 }
 

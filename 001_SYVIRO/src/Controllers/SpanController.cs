@@ -191,7 +191,7 @@ namespace SYVIRO.Controllers
             }
             catch (Exception ex)
             {
-                return Json(ex.Message);
+                return Error(ex);
             }
         }
 
@@ -232,6 +232,10 @@ namespace SYVIRO.Controllers
                     if (model.IsNotNull())
                     {
                         model.Update(obj, false);
+                    }
+                    else
+                    {
+                        return Error("Не найден пролет для редактирования");
                     }
                 }
                 ReOrderSortNum(obj);
@@ -349,7 +353,7 @@ namespace SYVIRO.Controllers
             }
             catch (Exception ex)
             {
-                return Json(ex.Message);
+                return Error(ex);
             }
         }
     }

@@ -182,12 +182,12 @@ namespace SYVIRO.Controllers
                         {
                             if (time == ETimeTerminal.NoTimelimit)
                             {
-                                var order = new DTN(loadP.Where(x => x.Time == time), "ДДТН", time, terminal.A);
+                                var order = new DTN(loadP.Where(x => x.Time == time), "ДДТН", time, terminal?.A ?? 0);
                                 list.Add(order);
                             }
                             else
                             {
-                                var order = new DTN(loadA.Where(x => x.Time == time), "АДТН", time, terminal.A);
+                                var order = new DTN(loadA.Where(x => x.Time == time), "АДТН", time, terminal?.A ?? 0);
                                 list.Add(order);
                             }
                         }

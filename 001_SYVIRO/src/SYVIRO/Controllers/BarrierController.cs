@@ -169,7 +169,7 @@ namespace SYVIRO.Controllers
             catch (Exception ex)
             {
                 Logger.AddLogAsync(ex);
-                return Json(ex.Message);
+                return Error(ex);
             }
         }
 
@@ -194,6 +194,10 @@ namespace SYVIRO.Controllers
                     if (item.IsNotNull())
                     {
                         item.Update(obj);
+                    }
+                    else
+                    {
+                        return Error("Не найдено препятствие для редактирования");
                     }
                 }
                 _db.SaveChanges();

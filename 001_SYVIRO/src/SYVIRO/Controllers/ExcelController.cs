@@ -964,13 +964,16 @@ namespace SYVIRO.Controllers
                 if (resFile.Exists)
                     resFile.Delete();
 
+                ExcelPackage templatePackage = null;
                 ExcelWorksheet templateSheet = null;
                 if (isLine)
                 {
                     // лист-шаблон копируется в книгу отчёта, поэтому его пакет не закрывается раньше
-                    templateSheet = new ExcelPackage(templateFile).Workbook.Worksheets[1];
+                    templatePackage = new ExcelPackage(templateFile);
+                    templateSheet = templatePackage.Workbook.Worksheets[1];
                 }
 
+                using (templatePackage)
                 using (ExcelPackage xlPackage = new ExcelPackage(resFile, templateFile))
                 {
                     var wb = xlPackage.Workbook;
@@ -1166,7 +1169,7 @@ namespace SYVIRO.Controllers
                                         if (all != 0)
                                             worksheet = workbook.Worksheets.Add($"Отчет по {item.Name}", worksheet0);
 
-                                        workbook.Worksheets[all + 1].Name = $"Отчет по {item.Name}";
+                                        worksheet.Name = $"Отчет по {item.Name}";
                                     }
 
                                     int row = 5;

@@ -34,12 +34,12 @@ namespace SYVIRO.Controllers
                         isDel = x.IsDel
                     })
                     .OrderBy(x => x.displayName);
-                return Json(items);
+                return Json(items.ToArray());
             }
             catch (Exception ex)
             {
                 Logger.AddLogAsync(ex).GetAwaiter().GetResult();
-                return Json("Ошибка");
+                return Error("Ошибка");
             }
         }
 
