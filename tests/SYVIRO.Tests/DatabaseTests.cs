@@ -73,10 +73,23 @@ namespace SYVIRO.Tests
         [Fact]
         public async Task LoggerAddLog_WritesErrorLogRow()
         {
-            await Logger.AddLogAsync(new InvalidOperationException("Проверка журнала ошибок"));
+            Assert.True(await Logger.AddLogAsync(new InvalidOperationException("Проверка журнала ошибок")));
 
             using var db = new MVLContext();
             Assert.True(db.Logs.Any(x => x.MessageLog == "Проверка журнала ошибок"));
+        }
+
+        [Fact]
+        public async Task LoggerAddLogImport_ReportsTheWrittenRow()
+        {
+            var token = Guid.NewGuid();
+            using (var db = new MVLContext())
+            {
+                db.HistoryImports.Add(new DbCustomLogger.Models.HistoryImport { UpdateToken = token, ImportDate = DateTime.Now, UserName = "admin" });
+                db.SaveChanges();
+            }
+
+            Assert.True(await Logger.AddLogImportAsync("Провод успешно добавлен", Models.Enums.ETypeImport.Import, Models.Enums.EResultImport.OK, token));
         }
     }
 }

@@ -97,6 +97,19 @@ namespace SYVIRO.Tests
         }
 
         [Fact]
+        public async Task Wire_ReimportedWithAnotherPermissibleTemperature_IsUpdated()
+        {
+            var client = await _site.Admin();
+            const string header = "Name|Type|SquareAl|SquareAlRated|SquareSteel|SquareSteelRated|Diametr|Resistivity|MassAl|MassSteel|BrakingForce|Ddtn|Adtn";
+            await Upload(client, "UploadWireFile", "wires.xlsx", Workbook(header, "Импорт АС 95/16|АС|95.4|95|15.9|16|1.35|0.306|261|124|33369|70|90"), ("type", "wire"));
+
+            Assert.Contains("Отредактировано: 1", await Upload(client, "UploadWireFile", "wires.xlsx",
+                Workbook(header, "Импорт АС 95/16|АС|95.4|95|15.9|16|1.35|0.306|261|124|33369|80|90"), ("type", "wire")));
+            using var db = new MVLContext();
+            Assert.Equal(80, db.Wires.Single(x => x.Name == "Импорт АС 95/16").PermissibleHeatingTemperature);
+        }
+
+        [Fact]
         public async Task Uploads_WithoutFileOrTypeOrLine_AreRefused()
         {
             var client = await _site.Admin();

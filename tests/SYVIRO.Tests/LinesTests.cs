@@ -87,6 +87,13 @@ namespace SYVIRO.Tests
         }
 
         [Fact]
+        public void Line_ImportedWithAnotherVoltageClass_IsAChange()
+        {
+            var imported = new Line { Name = "ВЛ 110 кВ А - Б", VoltageClassId = Guid.NewGuid() };
+            Assert.True(imported.IsChange(new Line { Name = "ВЛ 110 кВ А - Б", VoltageClassId = Guid.NewGuid() }, true));
+        }
+
+        [Fact]
         public async Task LineSortNumber_IsNextAfterTheLargestInTheDepartment()
         {
             var client = await _site.Admin();

@@ -2,6 +2,10 @@ using System;
 using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
+using SYVIRO.Models;
+using SYVIRO.Models.BussinessModels;
+using SYVIRO.Models.ContractModels;
+using SYVIRO.Models.Enums;
 using Xunit;
 using static SYVIRO.Tests.SiteFixture;
 
@@ -50,6 +54,20 @@ namespace SYVIRO.Tests
         }
 
         [Fact]
+        public void Wire_OnlySurfaceTypeChanged_IsAChange()
+        {
+            var wire = new Wire { Name = "АС-240/32", SurfaceType = Calculate.Enums.ESurfaceTypeWire.Solid };
+            Assert.True(wire.IsChange(new Wire { Name = "АС-240/32", SurfaceType = Calculate.Enums.ESurfaceTypeWire.Stranded }));
+        }
+
+        [Fact]
+        public void WireCoefficients_TemperaturesWithCommaAreInterpolated()
+        {
+            var wire = new WireContract(new Wire { CoeffBr = "[{\"temper\":\"20,0\",\"br\":\"0,004\"},{\"temper\":\"90,0\",\"br\":\"0,005\"}]" });
+            Assert.Equal(0.0045f, wire.Br(55), 6);
+        }
+
+        [Fact]
         public async Task Wire_IsChangedOnlyByTheAdministrator()
         {
             var client = await _site.User("calculator1");
@@ -82,6 +100,26 @@ namespace SYVIRO.Tests
             Assert.Contains("\"description\":\"Элегазовый\"", rows);
             await Post(client, "/Terminal/RemoveRow", ("id", id));
             Assert.DoesNotContain(id, await client.GetStringAsync($"/Terminal/LoadTerminalRows?sidx=name&sord=asc&page=1&rows=20&searchType=9a0c2925-eaa5-4e41-8b91-7a01a1ea37fb"));
+        }
+
+        [Fact]
+        public void TerminalEquipment_ImportedWithTheSameNameAndOtherCurrent_IsAChange()
+        {
+            var voltage = Guid.NewGuid();
+            var type = Guid.NewGuid();
+            var imported = new TerminalEquipment { Name = "ВГТ-110", A = 2500, VoltageClassId = voltage, TypeTerminalEquipmentId = type };
+            Assert.True(imported.IsChange(new TerminalEquipment { Name = "ВГТ-110", A = 2000, VoltageClassId = voltage, TypeTerminalEquipmentId = type }, true));
+        }
+
+        [Fact]
+        public void TerminalCurrents_UpdatedWithoutContext_ChangeTheEquipmentCurrents()
+        {
+            var terminal = new TerminalEquipment { Id = Guid.NewGuid(), A = 2000 };
+            terminal.CurrentLoads.Add(new CurrentLoad { Temperature = ETemperatureTerminal.Temp40, Time = ETimeTerminal.NoTimelimit, Type = ETypeTerminalCurrent.Ddtn, Current = 1800 });
+
+            DTN.Update<CurrentLoad>(terminal, ETypeTerminalCurrent.Ddtn, new DTN { TimeId = (int)ETimeTerminal.NoTimelimit, Temp40 = 2000, Temp20 = 2100 });
+            var current = Assert.Single(terminal.CurrentLoads);
+            Assert.Equal((ETemperatureTerminal.Temp20, 2100f), (current.Temperature, current.Current));
         }
 
         [Fact]

@@ -1,6 +1,7 @@
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using SYVIRO.Models;
 using Xunit;
 using static SYVIRO.Tests.SiteFixture;
 
@@ -82,6 +83,19 @@ namespace SYVIRO.Tests
             Assert.DoesNotContain(middle, rows);
             Assert.Contains($"\"id\":\"{last}\",\"sortNumber\":2", rows);
             Assert.Contains("ПМЭС S-401", await client.GetStringAsync($"/Span/LoadHistoryLine?lineId={data.Line}"));
+        }
+
+        [Fact]
+        public void Span_OnlySupportNumbersChanged_IsAChange()
+        {
+            Assert.True(new Span { NumberSupport1 = "1а", NumberSupport2 = "2а" }.IsChange(new Span { NumberSupport1 = "1", NumberSupport2 = "2" }));
+        }
+
+        [Fact]
+        public void Span_OnlyWindTerrainChanged_IsAChange()
+        {
+            Assert.True(new Span { TypeTerrainForWindId = MvlHelper.GuideHelper.TypeTerrainWind.Pue7.Plain }
+                .IsChange(new Span { TypeTerrainForWindId = MvlHelper.GuideHelper.TypeTerrainWind.Pue6.Plain }));
         }
 
         [Fact]

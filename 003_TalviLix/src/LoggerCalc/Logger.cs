@@ -26,7 +26,7 @@ namespace SYVIRO
                             messageLog = messageLog.Substring(0, 4000);
                         var addingLog = db.Logs.Add(new CustomLog { EventLogType = LogEventEnum.Exception, ExceptionStackTrace = ex.StackTrace, MessageLog = messageLog, ControllerName = ex.Source });
                         db.SaveChanges();
-                        return addingLog.State == EntityState.Added;
+                        return addingLog.State == EntityState.Unchanged;
                     }
                 }
                 catch (Exception)
@@ -54,7 +54,7 @@ namespace SYVIRO
                     });
 
                     await db.SaveChangesAsync();
-                    return res.State == EntityState.Added;
+                    return res.State == EntityState.Unchanged;
                 }
             }
             catch (Exception)

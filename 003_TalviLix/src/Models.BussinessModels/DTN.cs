@@ -254,7 +254,7 @@ namespace SYVIRO.Models.BussinessModels
                 {
                     if (t.Value.Value == terminal.A && currentOld.IsNotNull())
                     {
-                        db.CurrentsLoad.Remove(currentOld);
+                        if (db != null) db.CurrentsLoad.Remove(currentOld); else terminal.CurrentLoads.Remove(currentOld);
                     }
                     else if (t.Value.Value == terminal.A)
                         continue;
@@ -269,7 +269,7 @@ namespace SYVIRO.Models.BussinessModels
                             TerminalEquipmentId = terminal.Id,
                             Current = t.Value.Value
                         };
-                        db.CurrentsLoad.Add((CurrentLoad)currentNew);
+                        if (db != null) db.CurrentsLoad.Add((CurrentLoad)currentNew); else terminal.CurrentLoads.Add(currentNew);
                     }
                     else
                     {

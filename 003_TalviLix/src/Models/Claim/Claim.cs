@@ -31,7 +31,7 @@ namespace SYVIRO.Models
         /// <summary>
         /// Id пользователя
         /// </summary>
-        [ForeignKey("ApplicationUser")]
+        [ForeignKey("User")]
         public Guid UserId { get; set; }
         /// <summary>
         /// Id категории заявки

@@ -20,7 +20,7 @@ namespace SYVIRO.Models
         /// <summary>
         /// Идентификатор пользователя
         /// </summary>
-        [ForeignKey("ApplicationUser")]
+        [ForeignKey("User")]
         public Guid UserId { get; set; }
 
         /// <summary>

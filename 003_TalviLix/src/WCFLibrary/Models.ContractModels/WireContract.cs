@@ -201,7 +201,7 @@ namespace SYVIRO.Models.ContractModels
                         }
                         listbr.Add(new BrItem()
                         {
-                            T = Single.Parse(i.temper, nfi),
+                            T = Single.Parse(i.temper.Replace(',', '.'), nfi),
                             B = b
                         });
 

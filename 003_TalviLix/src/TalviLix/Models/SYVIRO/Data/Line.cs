@@ -126,7 +126,7 @@ namespace SYVIRO.Models
 
             if (isImport)
             {
-                isCh = TypeEquipmentConnection != oldEntity.TypeEquipmentConnection;
+                isCh = isCh || TypeEquipmentConnection != oldEntity.TypeEquipmentConnection;
             }
 
 

@@ -205,7 +205,10 @@ namespace SYVIRO.Models
             IndexAreaIce != oldEntity.IndexAreaIce ||
             IndexAreaDownWind != oldEntity.IndexAreaDownWind ||
             OrientationSpan != oldEntity.OrientationSpan ||
-            TemperatureNormingValue != oldEntity.TemperatureNormingValue;
+            TemperatureNormingValue != oldEntity.TemperatureNormingValue ||
+            NumberSupport1 != oldEntity.NumberSupport1 ||
+            NumberSupport2 != oldEntity.NumberSupport2 ||
+            TypeTerrainForWindId != oldEntity.TypeTerrainForWindId;
 
             if (isCh || isImport)
             {

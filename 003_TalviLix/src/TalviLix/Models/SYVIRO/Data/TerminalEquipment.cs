@@ -100,7 +100,8 @@ namespace SYVIRO.Models
             {
                 if (isImport)
                 {
-                    isCh = isCh && oldEntity.Name.ToUpper() != Name.ToUpper();
+                    isCh = isCh && (oldEntity.VoltageClassId != VoltageClassId || oldEntity.A != A ||
+                        oldEntity.TypeTerminalEquipmentId != TypeTerminalEquipmentId || oldEntity.Name.ToUpper() != Name.ToUpper());
                 }
 
                 return isCh;

@@ -169,14 +169,15 @@ namespace SYVIRO.Models
                 || Ksurface != oldEntity.Ksurface
                 || Resistivity20 != oldEntity.Resistivity20
                 || SpecificMassAluminium != oldEntity.SpecificMassAluminium
-                || SpecificMassSteel != oldEntity.SpecificMassSteel;
+                || SpecificMassSteel != oldEntity.SpecificMassSteel
+                || SurfaceType != oldEntity.SurfaceType;
 
             if (isImport || isCh)
             {
                 return isCh;
             }
 
-            return isCh || Name != oldEntity.Name;
+            return isCh || Name != oldEntity.Name || PermissibleHeatingTemperature != oldEntity.PermissibleHeatingTemperature;
         }
     }
 }
