@@ -1,6 +1,7 @@
 using System.Net.Http;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using SYVIRO.Models;
 using Xunit;
 using static SYVIRO.Tests.SiteFixture;
 
@@ -118,6 +119,19 @@ namespace SYVIRO.Tests
             var client = await _site.Admin();
 
             Assert.Contains("\"success\":false", await client.GetStringAsync(url + System.Guid.NewGuid()));
+        }
+
+        [Fact]
+        public void Span_OnlySupportNumbersChanged_IsAChange()
+        {
+            Assert.True(new Span { NumberSupport1 = "1а", NumberSupport2 = "2а" }.IsChange(new Span { NumberSupport1 = "1", NumberSupport2 = "2" }));
+        }
+
+        [Fact]
+        public void Span_OnlyWindTerrainChanged_IsAChange()
+        {
+            Assert.True(new Span { TypeTerrainForWindId = MvlHelper.GuideHelper.TypeTerrainWind.Pue7.Plain }
+                .IsChange(new Span { TypeTerrainForWindId = MvlHelper.GuideHelper.TypeTerrainWind.Pue6.Plain }));
         }
 
         [Fact]
