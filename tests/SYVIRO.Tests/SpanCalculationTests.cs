@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using MvlHelper;
 using SYVIRO.Calculate;
@@ -124,6 +125,189 @@ namespace SYVIRO.Tests
             finally
             {
                 CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void TerminalEquipmentByPue_ReadsTheTemperatureCoefficientUnderADotCulture()
+        {
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("en-US");
+            try
+            {
+                var line = new LineContract { Name = "ВЛ 110 кВ", From = "А", To = "Б", VoltageClassName = "110" };
+                line.Spans.Add(Contract(Span300(Wire240()), wireHeightAtMiddle: 15));
+
+                var result = Api().CalculateTerminalEquipment(line, ECalculateMinCurrentMode.Pue);
+
+                // коэффициент 0.81 из таблицы не должен читаться как 81 при точке - десятичном разделителе
+                var wireRows = result.Terminals.Where(x => x.Type == ETypeTerminal.WireSpan && x.SpanName == "1-2").ToList();
+                Assert.Equal(605 * 0.81, wireRows.First(x => x.Temperature == ETemperatureTerminal.Temp40).Current, 1);
+            }
+            finally
+            {
+                CultureInfo.CurrentCulture = culture;
+            }
+        }
+
+        [Fact]
+        public void SpanMech_AtAHotterWire_UsesTheSteelAluminiumExpansionCoefficient()
+        {
+            var span = Contract(Span300(Wire240()), wireHeightAtMiddle: 15);
+            var result = Api().CalculateMechAll(70, span);
+
+            // уравнение состояния: σ - Eγ²L²/(24σ²) = σ0 - Eγ²L²/(24σ0²) - αE(t - t0),
+            // α = (αст·Eст + n·αал·Eал)/(Eст + n·Eал), n = 240/32
+            double n = 240 / 32.0, e = 8450, gamma = 9.81 * 921 / (1000 * 272.0), l = 300;
+            double alfa = (12e-6 * 20000 + n * 23e-6 * 6300) / (20000 + n * 6300);
+            double sigm0 = gamma * l * l / (8 * 5);
+            double right = sigm0 - e * gamma * gamma * l * l / (24 * sigm0 * sigm0) - alfa * e * (70 - 20);
+            double lo = 1, hi = sigm0;
+            for (int i = 0; i < 100; i++)
+            {
+                double mid = (lo + hi) / 2;
+                if (mid - e * gamma * gamma * l * l / (24 * mid * mid) > right) hi = mid; else lo = mid;
+            }
+            Assert.Equal(lo, result.Sigm0, 1);
+        }
+
+        /// <summary>Расчёт старого API в отдельной задаче: зацикливание подбора напряжения - провал, а не зависание</summary>
+        private static T Finished<T>(Func<T> calculation)
+        {
+            var task = Task.Run(calculation);
+            Assert.True(task.Wait(TimeSpan.FromSeconds(30)), "подбор напряжения по стреле не закончился");
+            return task.Result;
+        }
+
+        [Fact]
+        public void LegacyCurrentMaximum_CountsTheSolarHeatWithTheSineOfTheSunAngle()
+        {
+            var span = Contract(Span300(Wire240()), wireHeightAtMiddle: 15);
+            ((Condition)span.Condition).TypeAirPolution = ETypeAir.Other;
+            var withoutSun = CalculateAPI.CurrentMaximum(span);
+            ((Condition)span.Condition).TypeAirPolution = ETypeAir.Sunny;
+            var withSun = CalculateAPI.CurrentMaximum(span);
+
+            // I² = (Pv - Pc)/Rn: разность квадратов токов даёт нагрев солнцем Pc = 0,6·d·Wp·sin ψ / 100 (июнь, высота до 150 м)
+            double hc = 113.5 - 60;
+            double wp = 250.874 + 27.637 * hc - 0.3394 * hc * hc + 0.0014435 * hc * hc * hc;
+            double psi = Math.Acos(Math.Cos(hc * Math.PI / 180) * Math.Cos(180 * Math.PI / 180));
+            double rn = span.Wire.Resistivity20 / 1000 * (1 + span.Wire.B * (90 - 20));
+            Assert.Equal(0.6 * 2.16 * wp * Math.Sin(psi) / 100, (withoutSun * withoutSun - withSun * withSun) * rn, 1);
+        }
+
+        [Fact]
+        public void LegacyTension_OfAMeasuredSag_IsFoundAndFinishes()
+        {
+            var span = Contract(Span300(Wire240()), wireHeightAtMiddle: 15, airTemperature: 25);
+
+            // σ0 = γ·L²/(8·f) в кгс/мм² (γ = m/(1000·S)) при той же температуре
+            Assert.Equal(921 / (1000 * 272.0) * 300 * 300 / (8 * 5), Finished(() => CalculateAPI.GetTensionWire(25, span)).Value, 1);
+        }
+
+        [Fact]
+        public void LegacyTension_OfAnInclinedSpan_IsThatOfItsMidSpanSag()
+        {
+            var inclined = Span300(Wire240());
+            inclined.Altitude2 = 110;
+            var span = Contract(inclined, wireHeightAtMiddle: 15, airTemperature: 25);
+
+            // стрела 5 м посередине наклонного пролёта (земля посередине на 105 м) даёт то же σ0 = γ·L²/(8·f)
+            Assert.Equal(921 / (1000 * 272.0) * 300 * 300 / (8 * 5), Finished(() => CalculateAPI.GetTensionWire(25, span)).Value, 1);
+        }
+
+        [Fact]
+        public void LegacyMech_OnFlatGroundWithoutReliefPoints_GivesTheClearanceUnderTheLowestPoint()
+        {
+            var span = Contract(Span300(Wire240()), wireHeightAtMiddle: 15, airTemperature: 25);
+
+            var result = Finished(() => CalculateAPI.CalculateMechAll(25, span));
+
+            // ровная земля от опоры до опоры: наименьший габарит - высота подвеса без стрелы провеса
+            Assert.Equal(20 - result.SagMax, result.HgroundMin, 1);
+        }
+
+        [Fact]
+        public void LegacyTension_MeasuredInWind_IsBroughtToTheWindlessLoad()
+        {
+            var span = Contract(Span300(Wire240()), wireHeightAtMiddle: 15, airTemperature: 25);
+            ((Condition)span.Condition).WindSpeed = 25;
+
+            // γ ветра = 0,625·10⁻⁴·α·Cx·kl·10d·v² (α = 0,85 при 25 м/с, Cx = 1,1 при d ≥ 2 см), стрела 5 м под γ6 = √(γ1² + γ4²),
+            // затем уравнение состояния к γ1 при той же температуре, E = (Eст + n·Eал)/(1 + n)
+            double s = 272, l = 300, e = (20000 + 7.5 * 6300) / 8.5, g1 = 921 / 1000.0 / s;
+            double g6 = Math.Sqrt(0.921 * 0.921 + Math.Pow(0.625e-4 * 0.85 * 1.1 * 21.6 * 25 * 25, 2)) / s;
+            double sigmW = g6 * l * l / (8 * 5);
+            double right = sigmW - e * g6 * g6 * l * l / (24 * sigmW * sigmW);
+            double lo = 0.1, hi = sigmW;
+            for (int i = 0; i < 100; i++)
+            {
+                double mid = (lo + hi) / 2;
+                if (mid - e * g1 * g1 * l * l / (24 * mid * mid) > right) hi = mid; else lo = mid;
+            }
+            Assert.Equal(lo, Finished(() => CalculateAPI.GetTensionWire(25, span)).Value, 1);
+        }
+
+        [Fact]
+        public void LegacyMech_OfAMeasuredSag_GivesTheTensionOfTheUnitLoad()
+        {
+            var span = Contract(Span300(Wire240()), wireHeightAtMiddle: 15, airTemperature: 25);
+
+            // нагрузка на единицу сечения γ = m/(1000·S), как у натяжения по стреле
+            Assert.Equal(921 / (1000 * 272.0) * 300 * 300 / (8 * 5), Finished(() => CalculateAPI.CalculateMechAll(25, span)).Sigm0, 1);
+        }
+
+        [Fact]
+        public void LegacyMech_OfAnIcedWireInWind_KeepsTheTensionOfItsOwnState()
+        {
+            var span = Contract(Span300(Wire240()), wireHeightAtMiddle: 15, airTemperature: 25);
+            var condition = (Condition)span.Condition;
+            condition.WallIce = 1;
+            condition.SpecificWeightIce = 0.9f;
+            condition.WindSpeed = 25;
+
+            // режим гололёда с ветром при 25 °C пересчитывается сам в себя: Cx = 1,2 у провода с гололёдом в обеих нагрузках
+            var tension = Finished(() => CalculateAPI.GetTensionWire(25, span)).Value;
+            Assert.Equal(tension, Finished(() => CalculateAPI.CalculateMechAll(25, span)).Sigm0, 1);
+        }
+
+        public interface IFailing
+        {
+            int Fail();
+        }
+
+        private class Failing : IFailing
+        {
+            public int Fail() => throw new InvalidOperationException("сбой");
+        }
+
+        private class CallerContext : SynchronizationContext
+        {
+        }
+
+        [Fact]
+        public void LoggingProxy_WithoutLogging_ThrowsTheMethodsOwnException()
+        {
+            var proxy = LoggingAdvice<IFailing>.Create(new Failing(), null, null, ELogLevel.None);
+
+            var ex = Assert.Throws<InvalidOperationException>(() => proxy.Fail());
+            Assert.Contains(nameof(Failing.Fail), ex.StackTrace);
+        }
+
+        [Fact]
+        public void LoggingProxy_KeepsTheCallersSynchronizationContext()
+        {
+            var context = SynchronizationContext.Current;
+            var caller = new CallerContext();
+            SynchronizationContext.SetSynchronizationContext(caller);
+            try
+            {
+                LoggingAdvice<IFailing>.Create(new Failing(), null, null);
+                Assert.Same(caller, SynchronizationContext.Current);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
             }
         }
     }

@@ -131,9 +131,9 @@ namespace SYVIRO.Calculate
                     float temp = float.Parse(row["t"].ToString().Trim());
                     if (temperature <= temp)
                     {
-                        string sqText = (row["coeff"]?.ToString() ?? "").Replace('.', ',').Trim();
+                        string sqText = (row["coeff"]?.ToString() ?? "").Replace(',', '.').Trim();
                         float sq = 0;
-                        if (float.TryParse(sqText, out sq))
+                        if (float.TryParse(sqText, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out sq))
                         {
                             return sq;
                         }

@@ -3,6 +3,7 @@ using System.CodeDom;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Text;
@@ -32,7 +33,8 @@ namespace SYVIRO.Calculate
                 }
                 catch (Exception ex)
                 {
-                    throw ex;
+                    ExceptionDispatchInfo.Capture(ex.InnerException ?? ex).Throw();
+                    throw;
                 }
             }
             ELogLevel eLogLevel = ELogLevel.All;
@@ -136,8 +138,10 @@ namespace SYVIRO.Calculate
             _logError = logError;
             _level = lvl;
             _serializeFunction = serializeFunction;
+            var callerContext = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
             _loggingScheduler = loggingScheduler ?? TaskScheduler.FromCurrentSynchronizationContext();
+            SynchronizationContext.SetSynchronizationContext(callerContext);
         }
 
         private string GetStringValue(object obj)

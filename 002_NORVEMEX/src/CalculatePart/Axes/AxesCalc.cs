@@ -142,6 +142,7 @@ namespace SYVIRO.Calculate.CalculatePart.Axes
             }
             catch (Exception)
             {
+                throw;
             }
             return 0;
         }

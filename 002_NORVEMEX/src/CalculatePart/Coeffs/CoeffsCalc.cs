@@ -142,7 +142,7 @@ namespace SYVIRO.Calculate.CalculatePart.Coeffs
             else
             {
                 Alfa =
-                (alfaSt * CoeffEWire(wire) + wire.SquareAluminiumRated / wire.SquareSteelRated * alfaAl * 6300)
+                (alfaSt * 20000 + wire.SquareAluminiumRated / wire.SquareSteelRated * alfaAl * 6300)
                 /
                 (20000 + wire.SquareAluminiumRated / wire.SquareSteelRated * 6300);
             }

@@ -27,7 +27,7 @@ namespace SYVIRO.Calculate
             float h_c = 113.5f - geogrLatitude;
             float psi = (float)Math.Acos(Math.Cos(h_c * Math.PI / 180) * Math.Cos((180 - orientation) * Math.PI / 180));
             float w_p = Wp(h_c, typeAirPolution);
-            return 0.6f * kMounth * k_h * diametrWire * w_p * (float)Math.Sin(psi * Math.PI / 180) / 100;
+            return 0.6f * kMounth * k_h * diametrWire * w_p * (float)Math.Sin(psi) / 100;
         }
 
 
@@ -44,7 +44,7 @@ namespace SYVIRO.Calculate
         internal static float TemperatureWire(float tAir, float vWind, float directionWind, float iWire, ISpan span)
         {
             IWire wire = span.Wire;
-            float rc = Rc((span.Altitude1 > span.Altitude2 ? span.Altitude1 : span.Altitude2), wire.DiameterWire, span.GeographicLatitude, span.OrientationSpan, span.Condition == null ? ETypeAir.Dust : span.Condition.TypeAirPolution, span.Condition.DateCreate.Month);
+            float rc = Rc((span.Altitude1 > span.Altitude2 ? span.Altitude1 : span.Altitude2), wire.DiameterWire, span.GeographicLatitude, span.OrientationSpan, span.Condition == null ? ETypeAir.Dust : span.Condition.TypeAirPolution, span.Condition == null ? 0 : span.Condition.DateCreate.Month);
             float tWire = tAir + 5;
             float tWire0 = tWire-1;
             int i = 0;
@@ -175,12 +175,12 @@ namespace SYVIRO.Calculate
         }
         private static float DeltaNumerator(float ga, float lengthBigSpan, float sigm0, float lengthSpan, float deltHpr)
         {
-            return (float)MathExtension.MathExt.Cosh(ga * lengthBigSpan / (2 * sigm0)) - (float)MathExtension.MathExt.Cosh(ga * (2 * lengthSpan - lengthBigSpan) / (2 * sigm0)) -
+            return (float)MathExtension.MathExt.ArcCos(ga * lengthBigSpan / (2 * sigm0)) - (float)MathExtension.MathExt.ArcCos(ga * (2 * lengthSpan - lengthBigSpan) / (2 * sigm0)) -
                 deltHpr * ga / sigm0;
         }
         private static float DeltaLengthSpan(float ga, float lengthBigSpan, float sigm0, float lengthSpan, float deltHpr)
         {
-            return DeltaNumerator(ga, lengthBigSpan, sigm0, lengthSpan, deltHpr) / (ga / 2 / sigm0 * ((float)MathExtension.MathExt.Sinh(ga * lengthBigSpan / 2 / sigm0) + (float)MathExtension.MathExt.Sinh(ga * (2 * lengthSpan - lengthBigSpan) / 2 / sigm0)));
+            return DeltaNumerator(ga, lengthBigSpan, sigm0, lengthSpan, deltHpr) / (ga / 2 / sigm0 * ((float)MathExtension.MathExt.ArcSin(ga * lengthBigSpan / 2 / sigm0) + (float)MathExtension.MathExt.ArcSin(ga * (2 * lengthSpan - lengthBigSpan) / 2 / sigm0)));
         }
 
         internal static float TractionMax(float sigmMax, float squareWire)
@@ -193,7 +193,7 @@ namespace SYVIRO.Calculate
             internal static float MaxSagByX(float x, float lengthSpanSmall, float lengthSpan, float sagSmall, float sagBig, float ga, float sigm0)
             {
                 return (2 * x + lengthSpanSmall) / 2 / lengthSpan * (sagBig - sagSmall) + sigm0 / ga + sagSmall -
-                    sigm0 / ga * MathExtension.MathExt.Cosh(x * ga / sigm0);
+                    sigm0 / ga * MathExtension.MathExt.ArcCos(x * ga / sigm0);
             }
 
             internal static float SagSmall(float sigm0, float ga, float lengthSpanSmall)
@@ -414,7 +414,7 @@ namespace SYVIRO.Calculate
                 }
                 else
                 {
-                    b_wTemp = (b_w2 * CoeffEWire(wire) + (wire.SquareAluminiumRated / wire.SquareSteelRated) * b_w1 * 6300) /
+                    b_wTemp = (b_w2 * 20000 + (wire.SquareAluminiumRated / wire.SquareSteelRated) * b_w1 * 6300) /
                         (20000 + wire.SquareAluminiumRated / wire.SquareSteelRated * 6300);
                 }
                 return b_wTemp;
@@ -461,18 +461,17 @@ namespace SYVIRO.Calculate
 
             internal static float P4(float vWind, float diameterWire, float squareWire, float a, float k, float cx = -1)
             {
-                vWind = vWind * vWind;
                 if (cx == -1)
                 {
                     cx = diameterWire < 2 ? Const.Cx.Cx1 : Const.Cx.Cx2;
                 }
-                return Ga4(vWind, diameterWire, a, k, Const.Cx.Cx1) / squareWire;
+                return Ga4(vWind, diameterWire, a, k, cx) / squareWire;
             }
 
             internal static float Ga5(float vWind, float diameterWire, float a, float k, float bR, float cx = -1)
             {
                 vWind = vWind * vWind;
-                cx = (diameterWire < 2 || bR > 0) && cx == -1 ? Const.Cx.Cx1 : Const.Cx.Cx2;
+                cx = cx != -1 ? cx : diameterWire < 2 || bR > 0 ? Const.Cx.Cx1 : Const.Cx.Cx2;
                 return (float)0.625e-4 * a * cx * k * (diameterWire + 2 * bR) * 10 * vWind;
             }
 
@@ -653,7 +652,7 @@ namespace SYVIRO.Calculate
                         height[j + 1] = height[0] + relief.Height;
                         dist[j + 1] = dist[0] + relief.Distance;
                     }
-                    if (reliefs.Count() - 1 == j && x > dist[j] - 0.001f)
+                    if (reliefs.Count() == j && x > dist[j] - 0.001f)
                     {
                         height[j + 1] = sByBeg + sagSmall - heightSupport2;
                         dist[j + 1] = lengthBigSpan / 2;
@@ -668,7 +667,7 @@ namespace SYVIRO.Calculate
                 }
                 catch (Exception)
                 {
-
+                    throw;
                 }
 
                 return 0;
@@ -727,7 +726,7 @@ namespace SYVIRO.Calculate
                 }
                 lengthBigSpan = LengthSpanBig0(lengthSpan, sigmaK, deltHWire, ga);
 
-                if (F1(sigmaK, lengthBigSpan, lengthSpan, wire, sigmR0, ga, tWire, tWireCalc, cCoeff) < 0.0001 || F2(sigmaK, lengthBigSpan, ga, lengthSpan, deltHWire) < 0.0001)
+                if (Math.Abs(F1(sigmaK, lengthBigSpan, lengthSpan, wire, sigmR0, ga, tWire, tWireCalc, cCoeff)) < 0.0001 || Math.Abs(F2(sigmaK, lengthBigSpan, ga, lengthSpan, deltHWire)) < 0.0001)
                 {
                     return sigmaK;
                 }
@@ -736,11 +735,11 @@ namespace SYVIRO.Calculate
 
                 while((float)Math.Sqrt(dSi * dSi + dS1 * dS1) > 0.0001)
                 {
-                    dSi = ((F2(sigmaK, lengthBigSpan, ga, lengthSpan, deltHWire) - F1(sigmaK, lengthBigSpan, lengthSpan, wire, sigmR0, ga, tWire, tWireCalc, cCoeff) * df2dL1(sigmaK, lengthBigSpan, ga, lengthSpan) / df1dL1(sigmaK, lengthBigSpan, ga, lengthSpan, wire, tWire, tWireCalc
-                        , sigmR0, cCoeff)) / (-df2dsi(sigmaK, lengthBigSpan, lengthSpan, ga, deltHWire) + df2dL1(sigmaK, lengthBigSpan, ga, lengthSpan) / df1dL1(sigmaK, lengthBigSpan, ga, lengthSpan, wire, tWire, tWireCalc, sigmR0, cCoeff) 
+                    dSi = ((F2(sigmaK, lengthBigSpan, ga, lengthSpan, deltHWire) - F1(sigmaK, lengthBigSpan, lengthSpan, wire, sigmR0, ga, tWire, tWireCalc, cCoeff) * df2dL1(sigmaK, lengthBigSpan, ga, lengthSpan) / df1dL1(sigmaK, ga, lengthSpan, lengthBigSpan, wire, tWire, tWireCalc
+                        , sigmR0, cCoeff)) / (-df2dsi(sigmaK, lengthBigSpan, lengthSpan, ga, deltHWire) + df2dL1(sigmaK, lengthBigSpan, ga, lengthSpan) / df1dL1(sigmaK, ga, lengthSpan, lengthBigSpan, wire, tWire, tWireCalc, sigmR0, cCoeff) 
                         * df1dsi(sigmaK, lengthBigSpan, ga, deltHWire, lengthSpan)));
                     sigmaK += dSi;
-                    dS1 = -(F1(sigmaK, lengthBigSpan, lengthSpan, wire, sigmR0, ga, tWire, tWireCalc, cCoeff) + df1dsi(sigmaK, lengthBigSpan, ga, deltHWire, lengthSpan) * dSi) / df1dL1(sigmaK, lengthBigSpan, ga, lengthSpan, wire, tWire, tWireCalc, sigmR0, cCoeff);
+                    dS1 = -(F1(sigmaK, lengthBigSpan, lengthSpan, wire, sigmR0, ga, tWire, tWireCalc, cCoeff) + df1dsi(sigmaK, lengthBigSpan, ga, deltHWire, lengthSpan) * dSi) / df1dL1(sigmaK, ga, lengthSpan, lengthBigSpan, wire, tWire, tWireCalc, sigmR0, cCoeff);
                     lengthBigSpan += dS1;
                 }
                 return sigmaK;
@@ -823,9 +822,9 @@ namespace SYVIRO.Calculate
                 float areaWire = wire.SquareAluminiumRated + wire.SquareSteelRated;
                 float massWire = wire.SpecificMassAluminium + wire.SpecificMassSteel;
 
-                float gam = Gamma.Ga(condition.WindSpeed, wire.DiameterWire, massWire, areaWire, condition.WallIce, lengthSpan, Const.RegV[span.IndexAreaDownWind.ToInt()]);
+                float gam = Gamma.Ga(condition.WindSpeed, wire.DiameterWire, massWire, areaWire, condition.WallIce, lengthSpan);
 
-                float gam1 = Gamma.GaMass(condition.WindSpeed, wire.DiameterWire, massWire, condition.WallIce, span.LengthSpan, span.IndexAreaDownWind);
+                float gam1 = Gamma.GaMass(condition.WindSpeed, wire.DiameterWire, massWire, condition.WallIce, span.LengthSpan, span.IndexAreaDownWind) / areaWire;
 
                 float sigmR0 = SigmaR0(span, deltaHWire);
 
@@ -873,6 +872,7 @@ namespace SYVIRO.Calculate
                     float sagB = Sags.SagSmall(sigmaRTemp, gam0, lengthBigSpan);
                     cTemp = Sags.MaxSagByX((span.LengthSpan - lengthSmallSpan) / 2,
                         lengthSmallSpan, span.LengthSpan, sagA, sagB, gam0, sigmaRTemp);
+                    float stepPrev = stepSigm;
 
                     if (cTemp > teoraticHeightMiddleWire)
                     {
@@ -883,7 +883,7 @@ namespace SYVIRO.Calculate
                         stepSigm = -Math.Abs(stepSigm);
                     }
 
-                    if (stepSigm * stepSigm < 0)
+                    if (stepSigm * stepPrev < 0)
                     {
                         stepSigm /= 10;
                     }

@@ -187,7 +187,7 @@ namespace SYVIRO.Calculate.CalculatePart.Gammas
             {
                 cx = diameterWire < 2 ? Const.Cx.Cx1 : Const.Cx.Cx2;
             }
-            return API.Gamma.Ga4(vWind, diameterWire, a, k, Const.Cx.Cx1) / squareWire;
+            return API.Gamma.Ga4(vWind, diameterWire, a, k, cx) / squareWire;
         }
 
         /// <summary>
@@ -203,7 +203,7 @@ namespace SYVIRO.Calculate.CalculatePart.Gammas
         public float Ga5(float vWind, float diameterWire, float a, float k, float bR, float cx = -1, int countWire = 1)
         {
             vWind *= vWind;
-            cx = (diameterWire < 2 || bR > 0) && cx == -1 ? Const.Cx.Cx1 : Const.Cx.Cx2;
+            cx = cx != -1 ? cx : diameterWire < 2 || bR > 0 ? Const.Cx.Cx1 : Const.Cx.Cx2;
             return _coeffs * countWire * a * cx * k * (diameterWire + 2 * bR) * 10 * vWind;
         }
 
@@ -219,8 +219,8 @@ namespace SYVIRO.Calculate.CalculatePart.Gammas
         public float Ga5n(float vWind, float dWind, float diameterWire, float squareWire, float lengthSpan, float bR)
         {
             squareWire *= 1000;
-            diameterWire /= 10;
-            bR /= 10;
+            diameterWire *= 10;
+            bR *= 10;
             var vWind1 = vWind * vWind;
             var qV = vWind1 / 1.6f;
             float cq = 0.7f;
@@ -237,7 +237,7 @@ namespace SYVIRO.Calculate.CalculatePart.Gammas
             else if (lengthSpan < 100) { cl = 1.10f; }
             else if (lengthSpan < 150) { cl = 1.05f; };
             float cd = 1.10f;
-            if (diameterWire < 2) { cd = 1.20f; };
+            if (diameterWire < 20 || bR > 0) { cd = 1.20f; };
             var sinWind = Convert.ToSingle(Math.Sin(dWind * 3.1415927f / 180));
             var sinWind2 = sinWind * sinWind;
             var diametr = (diameterWire + 2 * bR);
