@@ -82,6 +82,75 @@ namespace SYVIRO.Tests
         }
 
         [Fact]
+        public void SpanCalculation_UnderTheWorstConditionsOfTheLine_GivesTheirPermissibleCurrent()
+        {
+            var own = Api().CalculateSpan(Contract(Span300(Wire240()), wireHeightAtMiddle: 15));
+            var worst = Api().CalculateSpan(Contract(Span300(Wire240()), wireHeightAtMiddle: 15), Condition.WorstConditions(EDistanceTemperatureNorming.Tmax, 40));
+
+            // при +40 °C и солнце провод держит меньший ток, чем при замере (+20 °C); температура провода - по замеру
+            Assert.True(worst.Imdd < own.Imdd - 50, $"{worst.Imdd} при +40 °C, {own.Imdd} при замере");
+            Assert.Equal(own.Tpro, worst.Tpro, 2);
+        }
+
+        [Fact]
+        public void MechCalculation_OfASpanWithoutMeasuredPoint_ReportsTheCause()
+        {
+            var span = Contract(Span300(Wire240()), wireHeightAtMiddle: 15);
+            span.Condition.PointsBuildingSpan.Clear();
+
+            Assert.Contains("точкам замера", Assert.Throws<Exception>(() => Api().CalculateMechAll(20, span)).Message);
+        }
+
+        [Fact]
+        public void TerminalEquipment_OfALineWithAFaultySpan_ReportsItsCause()
+        {
+            var line = new LineContract { Name = "ВЛ 110 кВ", From = "А", To = "Б", VoltageClassName = "110" };
+            line.Spans.Add(Contract(Span300(Wire240()), wireHeightAtMiddle: 15));
+            // провод в середине пролёта выше прямой между точками подвеса
+            line.Spans.Add(Contract(Span300(Wire240()), wireHeightAtMiddle: 25));
+
+            Assert.Contains("выше прямой", Assert.ThrowsAny<Exception>(() => Api().CalculateTerminalEquipment(line)).ToString());
+        }
+
+        [Fact]
+        public void WireTemperature_OfASunnySpanHighAboveTheSea_IsRaisedByTheAltitudeCoefficient()
+        {
+            var low = Contract(Span300(Wire240()), wireHeightAtMiddle: 15);
+            var high = Span300(Wire240());
+            high.Altitude1 = high.Altitude2 = 1000;
+            var highContract = Contract(high, wireHeightAtMiddle: 15);
+            low.Condition.TypeAirPolution = highContract.Condition.TypeAirPolution = ETypeAir.Sunny;
+
+            // kвл = 0,116·lg(1000) + 0,752 = 1,1: солнечный нагрев на 10 % больше
+            Assert.True(Api().GetTemperatureWire(highContract) > Api().GetTemperatureWire(low) + 0.3);
+        }
+
+        [Fact]
+        public void StaticApi_WireTemperature_IsOfTheMeasuredAir()
+        {
+            // без тока и без солнечного нагрева провод имеет температуру воздуха замера
+            Assert.Equal(20, CalculateAPI.GetTemperatureWire(Contract(Span300(Wire240()), wireHeightAtMiddle: 15)), 0);
+        }
+
+        [Fact]
+        public void StaticApi_SpanCalculation_OfASpanWithoutMeasuredPoint_Throws()
+        {
+            var span = Contract(Span300(Wire240()), wireHeightAtMiddle: 15);
+            span.Condition.PointsBuildingSpan.Clear();
+
+            Assert.ThrowsAny<Exception>(() => CalculateAPI.CalculateSpan(span));
+        }
+
+        [Fact]
+        public void LogString_OfAStepContainingItself_IsWritten()
+        {
+            var step = new CalcIntermediate { Name = "Шаг" };
+            step.Subresults.Add(step);
+
+            Assert.Contains("Шаг", SYVIRO.Calculate.Extension.ObjectExtension.GetStringValue(step));
+        }
+
+        [Fact]
         public void SpanOverload_OfAThinWireInAStrongWindAfterAnHour_Finishes()
         {
             var wire = new Wire

@@ -302,7 +302,7 @@ namespace SYVIRO.Calculate
                     logStr.Result = EResultCalculation.Error;
                     logStr.Message = ex.GetDescription();
                 }
-                return null;
+                throw;
             }
             finally
             {
@@ -710,12 +710,13 @@ namespace SYVIRO.Calculate
                 var sigmA = GetTensionWire(span.Condition.WireTemperature, span);
                 span.Condition.Sigm0 = sigmA ?? 0;
                  
-                condition = span.Condition;
+                if (condition == null)
+                    condition = span.Condition;
                 
-                condition.WireTemperature = _api.Wires.TemperatureWire(condition.AirTemperature, condition.WindSpeed, condition.WindDirection, condition.TheCurent, span, condition);
+                span.Condition.WireTemperature = _api.Wires.TemperatureWire(span.Condition.AirTemperature, span.Condition.WindSpeed, span.Condition.WindDirection, span.Condition.TheCurent, span, span.Condition);
               
                
-                res.Tpro = condition.WireTemperature;
+                res.Tpro = span.Condition.WireTemperature;
                 
                 var deltaH = _api.Wires.DeltaHWire(span.Altitude1, span.HeightSupport1, span.Altitude2, span.HeightSupport2);
                 
@@ -856,11 +857,11 @@ namespace SYVIRO.Calculate
                  };
                  if (span.Condition.WallIce > 0.1)
                  {
-                     mech = CalculateMechAll(span.Condition.AirTemperature, span, condition : condition);
+                     mech = CalculateMechAll(span.Condition.AirTemperature, span, condition : span.Condition);
                  }
                  else
                  {
-                     mech = CalculateMechAll(res.Tpro, span, condition : condition);
+                     mech = CalculateMechAll(res.Tpro, span, condition : span.Condition);
                  }
  
                  var imin = float.MaxValue;
@@ -1217,7 +1218,7 @@ namespace SYVIRO.Calculate
                     }
                     catch (Exception)
                     {
-                        break;
+                        throw;
                     }
                 }
 

@@ -141,9 +141,11 @@ namespace BrataVo.CalculatePart.Overload
 			float dI = 100.0f;
 			I += dI;
 			float tmp;
+			float tested;
 			do
 			{
-				tmp = this.СalculateTemperature(span, I, timeWire, condition, initTWire);
+				tested = I;
+				tmp = this.СalculateTemperature(span, tested, timeWire, condition, initTWire);
 
 				if (tmp > tempWire)
 				{
@@ -160,7 +162,7 @@ namespace BrataVo.CalculatePart.Overload
 			// когда шаг уже не меняет ток, ближе не подойти
 			} while (Math.Abs(tmp - tempWire) > 0.01 && I + dI != I);
 
-			return I;
+			return tested;
 		}
 	}
 }

@@ -71,7 +71,7 @@ namespace SYVIRO.Calculate
 		}
 		public static float GetTemperatureWire(ISpan span)
 		{
-			return CalculateBaseMethod.TemperatureWire(40, span.Condition.WindSpeed, span.Condition.WindDirection, span.Condition.TheCurent, span);
+			return CalculateBaseMethod.TemperatureWire(span.Condition.AirTemperature, span.Condition.WindSpeed, span.Condition.WindDirection, span.Condition.TheCurent, span);
 		}
 
 		/// <summary>
@@ -190,7 +190,7 @@ namespace SYVIRO.Calculate
 				float sagMax = CalculateBaseMethod.Sags.MaxSagByX(xKoord, lEqSpanBig, lenSpan, sagSmall, sagBig, Ga, sigM0);
 
 				wirePoints = CalculateBaseMethod.PointsOfWire.GetAllPoints(span.Reliefs, sigM0, Ga, lenSpan, lEqSpanBig, lEqSpanSmall,
-					deltaH, span.Altitude1, span.HeightSupport1, span.Altitude2, span.HeightSupport2, 0, 0, 0);
+					deltaH, span.Altitude1, span.HeightSupport1, span.Altitude2, span.HeightSupport2, sagSmall, sagBig, sagMax);
 
 				foreach (var barrier in span.Barriers)
 				{
@@ -340,7 +340,7 @@ namespace SYVIRO.Calculate
 			}
 			catch (Exception)
 			{
-				return null;
+				throw;
 			}
 		}
 

@@ -120,7 +120,7 @@ namespace SYVIRO.Calculate.CalculatePart.Mech
 					var status = CalcIWireBySize(ga, gaMass, deltaHWire, span, barrier,
 						out float iWire, out float tCurrentWire, out float hWire, condition);
 
-					tWire = tWire < tCurrentWire ? tWire : tCurrentWire;
+					tWire = tWire < tCurrentWire || status == 1 ? tWire : tCurrentWire;
 
 					barriers.Add(new ResBarrier
 					{

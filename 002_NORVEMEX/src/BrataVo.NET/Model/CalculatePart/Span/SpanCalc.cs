@@ -53,7 +53,7 @@ namespace SYVIRO.Calculate.CalculatePart.Span
                 if (hMin > yy)
                 {
                     hMin = yy;
-                    lHMin = xx + lengthSmallSpan / 2f;
+                    lHMin = xx - x.Value;
                 }
             }
             return new SpanGroundMin() { HMin = hMin, LMin = lHMin };

@@ -9,7 +9,7 @@ namespace SYVIRO.Calculate.Extension
         {
             float dif_y = y2 - y1;
             float dif_x = x2 - x1;
-            if (dif_x > 1e-4f) return y1 + (x - x1) * dif_y / dif_x;
+            if (System.Math.Abs(dif_x) > 1e-4f) return y1 + (x - x1) * dif_y / dif_x;
             else return y1;
         }
 

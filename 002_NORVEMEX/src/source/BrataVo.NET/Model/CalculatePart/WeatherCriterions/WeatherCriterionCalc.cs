@@ -167,7 +167,7 @@ namespace SYVIRO.Calculate.CalculatePart.WeatherCriterions
                 });
             }
 
-            return (0.6f * Ky * kc * diametrWire * Wp * (float)Math.Sin(angleSun)) / 100;
+            return (0.6f * Ky * kc * Kvl * diametrWire * Wp * (float)Math.Sin(angleSun)) / 100;
         }
 
         /// <summary>

@@ -64,7 +64,7 @@ namespace SYVIRO.Calculate.CalculatePart.Wires
             if (condition == null)
                 condition = span.Condition;
 
-            var Rc = API.WeatherCriterions.Rc(altitude, wire.DiameterWire, span.GeographicLatitude, span.OrientationSpan, condition?.TypeAirPolution ?? ETypeAir.Other, condition.DateCreate.Month);
+            var Rc = API.WeatherCriterions.Rc(altitude, wire.DiameterWire, span.GeographicLatitude, span.OrientationSpan, condition?.TypeAirPolution ?? ETypeAir.Other, condition?.DateCreate.Month ?? 0);
             var Krp = API.Coeffs.Kp(wire);
             var Br = wire.Br(tAir);
             var Km = API.Coeffs.Km(wire);
