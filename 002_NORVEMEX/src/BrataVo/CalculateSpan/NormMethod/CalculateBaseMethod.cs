@@ -595,7 +595,7 @@ namespace SYVIRO.Calculate
 
                 float dx = x2 - x1;
 
-                if (dx > 0.0001)
+                if (Math.Abs(dx) > 0.0001)
                 {
                     return y1 + (x - x1) * dy / (dx);
                 }
