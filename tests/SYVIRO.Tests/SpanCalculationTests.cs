@@ -174,11 +174,13 @@ namespace SYVIRO.Tests
             Assert.True(overload.Result > 0);
         }
 
-        [Fact]
-        public void TerminalEquipmentByPue_ReadsPue7CurrentTable()
+        [Theory]
+        [InlineData("ru-RU")]
+        [InlineData("en-US")] // коэффициент 0.81 из таблицы не должен читаться как 81 при точке - десятичном разделителе
+        public void TerminalEquipmentByPue_ReadsPue7CurrentTable(string cultureName)
         {
             var culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
+            CultureInfo.CurrentCulture = new CultureInfo(cultureName);
             try
             {
                 var line = new LineContract { Name = "ВЛ 110 кВ", From = "А", To = "Б", VoltageClassName = "110" };
@@ -189,28 +191,6 @@ namespace SYVIRO.Tests
                 // ПУЭ-7, табл. 1.3.29: АС-240/32 - 605 А при +25 °C; табл. 1.3.3: при +40 °C коэффициент 0,81
                 var wireRows = result.Terminals.Where(x => x.Type == ETypeTerminal.WireSpan && x.SpanName == "1-2").ToList();
                 Assert.Equal(605, wireRows.First(x => x.Temperature == ETemperatureTerminal.Temp25).Current, 1);
-                Assert.Equal(605 * 0.81, wireRows.First(x => x.Temperature == ETemperatureTerminal.Temp40).Current, 1);
-            }
-            finally
-            {
-                CultureInfo.CurrentCulture = culture;
-            }
-        }
-
-        [Fact]
-        public void TerminalEquipmentByPue_ReadsTheTemperatureCoefficientUnderADotCulture()
-        {
-            var culture = CultureInfo.CurrentCulture;
-            CultureInfo.CurrentCulture = new CultureInfo("en-US");
-            try
-            {
-                var line = new LineContract { Name = "ВЛ 110 кВ", From = "А", To = "Б", VoltageClassName = "110" };
-                line.Spans.Add(Contract(Span300(Wire240()), wireHeightAtMiddle: 15));
-
-                var result = Api().CalculateTerminalEquipment(line, ECalculateMinCurrentMode.Pue);
-
-                // коэффициент 0.81 из таблицы не должен читаться как 81 при точке - десятичном разделителе
-                var wireRows = result.Terminals.Where(x => x.Type == ETypeTerminal.WireSpan && x.SpanName == "1-2").ToList();
                 Assert.Equal(605 * 0.81, wireRows.First(x => x.Temperature == ETemperatureTerminal.Temp40).Current, 1);
             }
             finally
