@@ -19,7 +19,6 @@ using BrataVo.Models.ApiModels;
 using SYVIRO.Models.ContractModels.Line;
 using MvlHelper;
 using Microsoft.Extensions.Caching.Memory;
-using TalviLix;
 using System.Threading.Tasks;
 using SYVIRO.Data;
 using SYVIRO.Calculate.Logger;

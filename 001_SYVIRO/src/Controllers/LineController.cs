@@ -7,7 +7,7 @@ using GlobalLibrary;
 using Microsoft.Extensions.Caching.Memory;
 using Microsoft.EntityFrameworkCore;
 using SYVIRO.Models.Enums;
-using TalviLix.Helpers;
+using SYVIRO.Models.Helpers;
 using GlobalLibrary.Models;
 using SYVIRO.Data.Utilities;
 

@@ -9,7 +9,6 @@ using Microsoft.AspNetCore.Mvc;
 using Microsoft.EntityFrameworkCore;
 using SYVIRO.Data.Utilities;
 using SYVIRO.Models;
-using TalviLix;
 
 namespace SYVIRO.Controllers
 {

@@ -11,7 +11,7 @@ using SYVIRO.Models;
 using SYVIRO.Services;
 using SYVIRO.Data.Utilities;
 using GlobalLibrary;
-using TalviLix.Enums;
+using SYVIRO.Models.Enums;
 using GlobalLibrary.Models;
 using MvlHelper;
 

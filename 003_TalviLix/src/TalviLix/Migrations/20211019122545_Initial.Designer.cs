@@ -7,7 +7,7 @@ using Microsoft.EntityFrameworkCore.Migrations;
 using Npgsql.EntityFrameworkCore.PostgreSQL.Metadata;
 using SYVIRO;
 
-namespace TalviLix.Migrations
+namespace SYVIRO.Models.Migrations
 {
     public partial class Initial
     {

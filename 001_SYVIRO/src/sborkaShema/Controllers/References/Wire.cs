@@ -30,7 +30,7 @@ namespace SYVIRO.Controllers
 		    ActionResult result;
 		    try
 		    {
-			    if (!User.IsInRole(EnumHelper.GetDescription(TalviLix.Enums.ERoles.Admin)))
+			    if (!User.IsInRole(EnumHelper.GetDescription(SYVIRO.Models.Enums.ERoles.Admin)))
 				    return Error("Операция доступна только администратору системы");
 
 			    foreach (var id in ids)
@@ -55,7 +55,7 @@ namespace SYVIRO.Controllers
 
 	    public override ActionResult EditRow(Wire obj)
 	    {
-		    if (!User.IsInRole(EnumHelper.GetDescription(TalviLix.Enums.ERoles.Admin)))
+		    if (!User.IsInRole(EnumHelper.GetDescription(SYVIRO.Models.Enums.ERoles.Admin)))
 			    return Error("Операция доступна только администратору системы");
 			return base.EditRow(obj);
 	    }

@@ -5,7 +5,7 @@ using Npgsql.EntityFrameworkCore.PostgreSQL.Metadata;
 
 #nullable disable
 
-namespace TalviLix.Migrations
+namespace SYVIRO.Models.Migrations
 {
     [DbContext(typeof(MVLContext))]
     [Migration("20211019122545_Initial")]

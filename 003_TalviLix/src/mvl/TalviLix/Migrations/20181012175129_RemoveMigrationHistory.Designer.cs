@@ -6,7 +6,7 @@ using Microsoft.EntityFrameworkCore.Migrations;
 using Npgsql.EntityFrameworkCore.PostgreSQL.Metadata;
 using SYVIRO;
 
-namespace TalviLix.Migrations
+namespace SYVIRO.Models.Migrations
 {
     [DbContext(typeof(MVLContext))]
     class MVLContextModelSnapshot : ModelSnapshot

@@ -1,11 +1,10 @@
 using Microsoft.EntityFrameworkCore;
 using SYVIRO;
 using SYVIRO.Models;
-using TalviLix;
 using System;
 using System.Linq;
 
-namespace TalviLix.Helpers
+namespace SYVIRO.Models.Helpers
 {
     public static class DcLineHelper
     {
@@ -21,7 +20,7 @@ namespace TalviLix.Helpers
             }
             catch (Exception ex)
             {
-                Logger.AddLogAsync(ex);
+                SYVIRO.Logger.AddLogAsync(ex);
                 return -1;
             }
         }

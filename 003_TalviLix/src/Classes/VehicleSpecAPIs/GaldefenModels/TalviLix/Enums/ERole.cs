@@ -1,6 +1,6 @@
 using System.ComponentModel;
 
-namespace TalviLix.Enums;
+namespace SYVIRO.Models.Enums;
 
 public enum ERoles
 {
