@@ -269,7 +269,7 @@ namespace SYVIRO.Models.BussinessModels
                             TerminalEquipmentId = terminal.Id,
                             Current = t.Value.Value
                         };
-                        if (db != null) db.CurrentsLoad.Add((CurrentLoad)currentNew); else terminal.CurrentLoads.Add(currentNew);
+                        if (db != null) db.CurrentsLoad.Add(currentNew); else terminal.CurrentLoads.Add(currentNew);
                     }
                     else
                     {
