@@ -67,9 +67,9 @@ namespace SYVIRO
         {
             switch (id)
             {
-                case 0:
+                case (int)LogEventEnum.Exception:
                     return "Ошибка";
-                case 1:
+                case (int)LogEventEnum.Info:
                     return "Информационное сообщение";
                 default:
                     return "Неопозннаное событие";
