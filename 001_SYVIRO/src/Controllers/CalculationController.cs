@@ -15,7 +15,7 @@ using Microsoft.AspNetCore.Hosting;
 using System.Text;
 using Microsoft.EntityFrameworkCore;
 using SYVIRO.Data.Extensions;
-using BrataVo.Models.ApiModels;
+using SYVIRO.Calculate.Models.ApiModels;
 using SYVIRO.Models.ContractModels.Line;
 using MvlHelper;
 using Microsoft.Extensions.Caching.Memory;

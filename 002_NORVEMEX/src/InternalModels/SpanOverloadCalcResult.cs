@@ -1,4 +1,4 @@
-namespace BrataVo.Models.ApiModels
+namespace SYVIRO.Calculate.Models.ApiModels
 {
     public class SpanOverloadCalcResult
     {

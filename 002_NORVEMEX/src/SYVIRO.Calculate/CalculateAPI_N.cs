@@ -16,8 +16,8 @@ using SYVIRO.Calculate.Logger.Models;
 using SYVIRO.Calculate.Models;
 using SYVIRO.Calculate.Models.Internal;
 using SYVIRO.Models.CalcViewModels;
-using BrataVo.Models.ApiModels;
-using BrataVo.Models.ContractModels;
+using SYVIRO.Calculate.Models.ApiModels;
+using SYVIRO.Calculate.Models.ContractModels;
 
 namespace SYVIRO.Calculate
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using SYVIRO.Calculate.Contract;
 using SYVIRO.Calculate.Enums;
 using SYVIRO.Calculate.Models;
-using BrataVo.Models.ApiModels;
+using SYVIRO.Calculate.Models.ApiModels;
 
 namespace SYVIRO.Models.CalcViewModels
 {

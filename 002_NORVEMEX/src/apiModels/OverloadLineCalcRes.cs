@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace BrataVo.Models.ApiModels
+namespace SYVIRO.Calculate.Models.ApiModels
 {
 	public class OverloadLineCalcRes
 	{

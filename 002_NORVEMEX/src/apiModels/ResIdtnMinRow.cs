@@ -2,7 +2,7 @@ using SYVIRO.Calculate.Contract;
 using SYVIRO.Calculate.Enums;
 using System.Collections.Generic;
 
-namespace BrataVo.Models.ApiModels
+namespace SYVIRO.Calculate.Models.ApiModels
 {
 	public class ResIdtnMinRow
 	{

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using SYVIRO.Calculate.Enums;
 using SYVIRO.Calculate.Contract;
 
-namespace BrataVo.Models.ContractModels
+namespace SYVIRO.Calculate.Models.ContractModels
 {
 	public class SpanCalcContract : ISpan
 	{

@@ -1,10 +1,9 @@
 using SYVIRO.Calculate.CalculatePart;
-using SYVIRO.Calculate.CalculatePart.Overload;
 using SYVIRO.Calculate.Contract;
 using SYVIRO.Calculate.Enums;
 using System;
 
-namespace BrataVo.CalculatePart.Overload
+namespace SYVIRO.Calculate.CalculatePart.Overload
 {
     class OverloadCalc : IOverloadCalc
     {

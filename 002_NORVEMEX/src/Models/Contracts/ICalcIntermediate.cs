@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace BrataVo.Models.Contracts
+namespace SYVIRO.Calculate.Models.Contracts
 {
     public interface ICalcIntermediate
     {

@@ -14,7 +14,6 @@ using SYVIRO.Calculate.CalculatePart.Span;
 using SYVIRO.Calculate.CalculatePart.Wires;
 using SYVIRO.Calculate.CalculatePart.WeatherCriterions;
 using SYVIRO.Calculate.Logger;
-using BrataVo.CalculatePart.Overload;
 using System;
 
 namespace SYVIRO.Calculate.CalculatePart
