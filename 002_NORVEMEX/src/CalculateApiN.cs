@@ -1522,8 +1522,8 @@ namespace SYVIRO.Calculate
                         span.Wire.DiameterWire, span.GeographicLatitude, 
                         span.OrientationSpan, cond.TypeAirPolution,
                         cond.DateCreate.Month, null);
-                    var myString = phiC.ToString("0.0");
-                    var fullWireName = wireName + myString;
+                    var phiCText = phiC.ToString("0.0");
+                    var fullWireName = wireName + phiCText;
                     if (!spansForwardCalc.ContainsKey(fullWireName))
                     {
                         spansForwardCalc.Add(fullWireName, span);

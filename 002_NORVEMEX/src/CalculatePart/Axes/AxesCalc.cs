@@ -95,21 +95,21 @@ namespace SYVIRO.Calculate.CalculatePart.Axes
                 var reliefPointX = new float[reliefs.Count() + 2];
                 var y0 = API.Axes.Y0(ga, sigm0);
 
-                float ysmall;
-                float ybig;
+                float yEnd;
+                float xEnd;
                 if ((altitudeH1 + heightSupport1) > (altitudeH2 + heightSupport2))
                 {
                     y[0] = y0 + sagBig - heightSupport1;
                     reliefPointX[0] = 0f - lengthBigSpan / 2;
-                    ysmall = y0 + sagSmall - heightSupport2;
-                    ybig = lengthSmallSpan / 2;
+                    yEnd = y0 + sagSmall - heightSupport2;
+                    xEnd = lengthSmallSpan / 2;
                 }
                 else
                 {
                     y[0] = y0 + sagSmall - heightSupport1;
                     reliefPointX[0] = 0 - lengthSmallSpan / 2;
-                    ysmall = y0 + sagBig - heightSupport2;
-                    ybig = lengthBigSpan / 2;
+                    yEnd = y0 + sagBig - heightSupport2;
+                    xEnd = lengthBigSpan / 2;
                 }
 
                 int i = 0;
@@ -120,8 +120,8 @@ namespace SYVIRO.Calculate.CalculatePart.Axes
                     reliefPointX[i + 1] = reliefPointX[0] + r.Distance;
                 }
               
-                y[i + 1] = ysmall;
-                reliefPointX[i + 1] = ybig;
+                y[i + 1] = yEnd;
+                reliefPointX[i + 1] = xEnd;
 
                 int number = 0;
                 if (x > reliefPointX[reliefPointX.Count() - 2])

@@ -229,20 +229,20 @@ namespace SYVIRO.Calculate.CalculatePart.Coeffs
         #region Cud
         public float Cud(ETypeWire typeWire)
         {
-            float Bc = 0;
+            float Cud = 0;
             if (typeWire == ETypeWire.Aluminium)
             {
-                Bc = 886;
+                Cud = 886;
             }
             else if (typeWire == ETypeWire.Copper)
             {
-                Bc = 384;
+                Cud = 384;
             }
             else if (typeWire == ETypeWire.Steel)
             {
-                Bc = 437;
+                Cud = 437;
             }
-            return Bc;
+            return Cud;
         }
         #endregion
 

@@ -28,13 +28,13 @@ namespace SYVIRO.Calculate.CalculatePart.Overload
 		{
 			if (wire.TypeWire == ETypeWire.AluminiumSteel)
 			{
-				float luminiumC =
+				float aluminiumC =
 					API.Coeffs.Cud(ETypeWire.Aluminum) *
 					(1.0f + API.Coeffs.Bc(ETypeWire.Aluminum) * tWire);
-				float teelC =
+				float steelC =
 					API.Coeffs.Cud(ETypeWire.Steel) *
 					(1.0f + API.Coeffs.Bc(ETypeWire.Steel) * tWire);
-				return luminiumC * wire.SpecificMassAluminium / 1000 + teelC * wire.SpecificMassSteel / 1000;
+				return aluminiumC * wire.SpecificMassAluminium / 1000 + steelC * wire.SpecificMassSteel / 1000;
 			}
 			return API.Coeffs.Cud(wire.TypeWire) * (1.0f + API.Coeffs.Bc(wire.TypeWire) * tWire);
 		}

@@ -141,8 +141,8 @@ namespace SYVIRO.Calculate.CalculatePart.PointsOfWire
             else
                 x0 = -lengthSmallSpan / 2;
             x0 += barrier.Distance;
-            float heightБarrierToWire = API.Points.HeightBarrierToWire(reliefs, x0, sagSmall, sagBig, lengthSmallSpan, lengthBigSpan, ga, sigm0, heightSupport1, heightSupport2, barrier.Height, barrier.Altitude, altitudeH1, altitudeH2); 
-            return heightБarrierToWire;
+            float heightBarrierToWire = API.Points.HeightBarrierToWire(reliefs, x0, sagSmall, sagBig, lengthSmallSpan, lengthBigSpan, ga, sigm0, heightSupport1, heightSupport2, barrier.Height, barrier.Altitude, altitudeH1, altitudeH2); 
+            return heightBarrierToWire;
         }
 
         //Определение координат точки по формулам провода

@@ -285,11 +285,11 @@ namespace SYVIRO.Calculate.CalculatePart.Sigm
                 for (int iter = 0; Math.Abs(Hx - Hsp) > 0.001f && iter < 50000; iter++)
                 {
                     API.LengthSpans.LengthEqSpan(gaMass, sigm, span.LengthSpan, deltHWire, ref lengthEqSpanBig, ref lengthEqSpanSmall);
-                    float sigmaMax = API.Sags.Sag(sigm, gaMass, lengthEqSpanBig);
-                    float sigmaMin = API.Sags.Sag(sigm, gaMass, lengthEqSpanSmall);
+                    float sagMax = API.Sags.Sag(sigm, gaMass, lengthEqSpanBig);
+                    float sagMin = API.Sags.Sag(sigm, gaMass, lengthEqSpanSmall);
                     float lengthEqSpan_2 = -lengthEqSpanBig / 2;
                     sigm += deltaSigm;
-                    Hsp = API.Axes.yEarthToX(span.Reliefs, lengthEqSpan_2 + point.Distance, sigmaMax, sigmaMin, lengthEqSpanBig, lengthEqSpanSmall, gaMass, sigm, span.HeightSupport1, span.HeightSupport2, span.Altitude1, span.Altitude2);
+                    Hsp = API.Axes.yEarthToX(span.Reliefs, lengthEqSpan_2 + point.Distance, sagMax, sagMin, lengthEqSpanBig, lengthEqSpanSmall, gaMass, sigm, span.HeightSupport1, span.HeightSupport2, span.Altitude1, span.Altitude2);
                     if (Hsp > Hx && deltaSigm > 0)
                         deltaSigm *= -0.1f;
                     if (Hsp < Hx && deltaSigm < 0)
