@@ -334,8 +334,8 @@ namespace SYVIRO.Calculate
 				calcSpan.Tj = res.Tj;
 				calcSpan.Barriers = barrierList;
 				calcSpan.AllowableDistanceGround = span.AllowableDistanceGround;
-				calcSpan.AllowableVoltage = wire.BrakingForce / (wire.SquareAluminiumRated + wire.SquareSteelRated)/ 9.81f/ 2f;
-				calcSpan.AllowableMaxVoltage = wire.BrakingForce / 9.81f / 2f;
+				calcSpan.AllowableVoltage = wire.BrakingForce / (wire.SquareAluminiumRated + wire.SquareSteelRated)/ Const.g/ 2f;
+				calcSpan.AllowableMaxVoltage = wire.BrakingForce / Const.g / 2f;
 				return calcSpan;
 			}
 			catch (Exception)

@@ -2334,7 +2334,7 @@ namespace SYVIRO.Calculate
                 var Qrad = epI * kL * xi * wire.DiameterWire * P * (float)Math.Sin(alphaI) / 100;
                 
                 const float ksg = 1.05f;
-                var DP = 3.14159f * wire.DiameterWireEquivalent / 100;
+                var DP = Const.Pi * wire.DiameterWireEquivalent / 100;
                 
                 var Td = 150f;
                 var Tad = 180f;

@@ -27,7 +27,7 @@ namespace SYVIRO.Calculate
             float h_c = 113.5f - geogrLatitude;
             float psi = (float)Math.Acos(Math.Cos(h_c * Math.PI / 180) * Math.Cos((180 - orientation) * Math.PI / 180));
             float w_p = Wp(h_c, typeAirPolution);
-            return 0.6f * kMounth * k_h * diametrWire * w_p * (float)Math.Sin(psi) / 100;
+            return Const.EConsumption * kMounth * k_h * diametrWire * w_p * (float)Math.Sin(psi) / 100;
         }
 
 
@@ -224,7 +224,7 @@ namespace SYVIRO.Calculate
                 float o_t = 1 / (tAir + 273);
                 float d_p = dWire * dWire * dWire;
                 float second = nuj * nuj;
-                return 9.81f * d_p * o_t * (tWire - tAir) / second;
+                return Const.g * d_p * o_t * (tWire - tAir) / second;
             }
 
             /// <summary>
@@ -279,9 +279,9 @@ namespace SYVIRO.Calculate
                 float nu = Criterion.CriterionNusselt(re, nuWithGr);
                 float aw = AlfaK(nu, lyambda, dWire);
 
-                float sl = alfaL * 3.14159f * dWire;
+                float sl = alfaL * Const.Pi * dWire;
 
-                atw = (aw * 3.14159f * dWire);
+                atw = (aw * Const.Pi * dWire);
 
                 return sl + atw;
             }
@@ -375,19 +375,19 @@ namespace SYVIRO.Calculate
                 float e_t = 0;
                 if (wire.TypeWire == ETypeWire.UNSC)
                 {
-                    e_t = 6300;
+                    e_t = Const.E.Eal;
                 }
                 else if (ETypeWire.Steel == wire.TypeWire)
                 {
-                    e_t = 20000;
+                    e_t = Const.E.Est;
                 }
                 else if (ETypeWire.Copper == wire.TypeWire)
                 {
-                    e_t = 13000;
+                    e_t = Const.E.Em;
                 }
                 else
                 {
-                    e_t = (20000 + (wire.SquareAluminiumRated / wire.SquareSteelRated) * 6300) /
+                    e_t = (Const.E.Est + (wire.SquareAluminiumRated / wire.SquareSteelRated) * Const.E.Eal) /
                         (1 + wire.SquareAluminiumRated / wire.SquareSteelRated);
                 }
 
@@ -414,8 +414,8 @@ namespace SYVIRO.Calculate
                 }
                 else
                 {
-                    b_wTemp = (b_w2 * 20000 + (wire.SquareAluminiumRated / wire.SquareSteelRated) * b_w1 * 6300) /
-                        (20000 + wire.SquareAluminiumRated / wire.SquareSteelRated * 6300);
+                    b_wTemp = (b_w2 * Const.E.Est + (wire.SquareAluminiumRated / wire.SquareSteelRated) * b_w1 * Const.E.Eal) /
+                        (Const.E.Est + wire.SquareAluminiumRated / wire.SquareSteelRated * Const.E.Eal);
                 }
                 return b_wTemp;
             }
@@ -607,7 +607,7 @@ namespace SYVIRO.Calculate
 
             internal static float CWire(float massAl, float massSt, float tWire)
             {
-                return massAl * 886 + massSt * 437;
+                return massAl * Const.Cm.Cal + massSt * Const.Cm.Cst;
             }
         }
 
@@ -854,7 +854,7 @@ namespace SYVIRO.Calculate
                 float massWire = wire.SpecificMassAluminium + wire.SpecificMassSteel;
                 float p1 = Gamma.P1(massWire, areaWire);
 
-                float cx = 1.2f;
+                float cx = Const.Cx.Cx1;
                 float p4 = Gamma.P4(condition.WindSpeed, wire.DiameterWire,  areaWire, alphaHand, k_pr, cx);
                 float gam0 = Gamma.Ga(condition.WindSpeed, wire.DiameterWire, massWire, areaWire, 0, span.LengthSpan, 0);
                 float sigmaRTemp = Sags.SagMiddle(p1 + p4, span.LengthSpan, teoraticHeightMiddleWire);

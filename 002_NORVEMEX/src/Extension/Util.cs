@@ -15,8 +15,8 @@ namespace SYVIRO.Calculate.Extension
 
         internal static float CWire(float massAl, float massSt, float tWire)
         {
-            float cAl = 886 * (1 + 0.000534f * tWire);
-            float cSt = 437 * (1 + 0.001076f * tWire);
+            float cAl = Const.Cm.Cal * (1 + 0.000534f * tWire);
+            float cSt = Const.Cm.Cst * (1 + 0.001076f * tWire);
             return massAl * cAl + massSt * cSt;
         }
     }

@@ -204,7 +204,7 @@ namespace SYVIRO.Calculate.CalculatePart.Alfa
                 inter.Subresults.Add(new CalcIntermediate()
                 {
                     Name = "Постоянная излучения",
-                    Value = 0.6f,
+                    Value = Const.ERadiation,
                     Info = "Константа, монография с. 19",
                     Format = "N2"
                 });

@@ -92,23 +92,23 @@ namespace SYVIRO.Calculate.CalculatePart.Coeffs
             var Ewire = 0.0f;
             if (wire.TypeWire == ETypeWire.Aluminium)
             {
-                Ewire = 6300;
+                Ewire = Const.E.Eal;
             }
             else if (ETypeWire.Steel == wire.TypeWire)
             {
-                Ewire = 20000;
+                Ewire = Const.E.Est;
             }
             else if (ETypeWire.Copper == wire.TypeWire)
             {
-                Ewire = 13000;
+                Ewire = Const.E.Em;
             }
             else if (ETypeWire.AluminiumSteel == wire.TypeWire)
             {
-                Ewire = 8450;
+                Ewire = Const.E.Ealst;
             }
             else
             {
-                Ewire = (20000 + wire.SquareAluminiumRated / wire.SquareSteelRated * 6300) / (1 + (float)(wire.SquareAluminiumRated / wire.SquareSteelRated));
+                Ewire = (Const.E.Est + wire.SquareAluminiumRated / wire.SquareSteelRated * Const.E.Eal) / (1 + (float)(wire.SquareAluminiumRated / wire.SquareSteelRated));
             }
 
             return Ewire;
@@ -142,9 +142,9 @@ namespace SYVIRO.Calculate.CalculatePart.Coeffs
             else
             {
                 Alfa =
-                (alfaSt * 20000 + wire.SquareAluminiumRated / wire.SquareSteelRated * alfaAl * 6300)
+                (alfaSt * Const.E.Est + wire.SquareAluminiumRated / wire.SquareSteelRated * alfaAl * Const.E.Eal)
                 /
-                (20000 + wire.SquareAluminiumRated / wire.SquareSteelRated * 6300);
+                (Const.E.Est + wire.SquareAluminiumRated / wire.SquareSteelRated * Const.E.Eal);
             }
             return Alfa;
         }
@@ -232,7 +232,7 @@ namespace SYVIRO.Calculate.CalculatePart.Coeffs
             float Cud = 0;
             if (typeWire == ETypeWire.Aluminium)
             {
-                Cud = 886;
+                Cud = Const.Cm.Cal;
             }
             else if (typeWire == ETypeWire.Copper)
             {
@@ -240,7 +240,7 @@ namespace SYVIRO.Calculate.CalculatePart.Coeffs
             }
             else if (typeWire == ETypeWire.Steel)
             {
-                Cud = 437;
+                Cud = Const.Cm.Cst;
             }
             return Cud;
         }

@@ -38,7 +38,7 @@ namespace SYVIRO.Calculate.CalculatePart.Criterions
             float b_t = 1.0f / (tAir + 273.0f);
             var dWire1 = dWire * dWire * dWire;
             var nuj1 = nuj * nuj;
-            return 9.81f * dWire1 * b_t * (tWire - tAir) / nuj1;
+            return Const.g * dWire1 * b_t * (tWire - tAir) / nuj1;
         }
 
 

@@ -41,7 +41,7 @@ namespace SYVIRO.Calculate.CalculatePart.Gammas
         /// <returns>Gamma1</returns>
         public float Ga1n(float massWire, float sWire)
         {
-            return 9.81f * massWire / (1000 * sWire);
+            return Const.g * massWire / (1000 * sWire);
         }
 
         /// <summary>

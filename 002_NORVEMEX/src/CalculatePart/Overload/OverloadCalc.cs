@@ -83,7 +83,7 @@ namespace SYVIRO.Calculate.CalculatePart.Overload
 			float highest_altitude = span.Altitude1 > span.Altitude2 ? span.Altitude1 : span.Altitude2;
 			float rc = API.WeatherCriterions.Rc(highest_altitude, span.Wire.DiameterWire, span.GeographicLatitude,
 				 span.OrientationSpan, condition.TypeAirPolution, condition.DateCreate.Month);  //  розрахунок тепловтрат
-			float F = 3.14159f * span.Wire.DiameterWireEquivalent / 100; // периметр по окружности
+			float F = Const.Pi * span.Wire.DiameterWireEquivalent / 100; // периметр по окружности
 																	   // расчет установившейся температуры
 			for (timeInProccess = 0, step = 1.0f; timeInProccess < timeWire;)
 			{

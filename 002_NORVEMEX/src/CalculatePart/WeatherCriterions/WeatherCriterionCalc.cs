@@ -167,7 +167,7 @@ namespace SYVIRO.Calculate.CalculatePart.WeatherCriterions
                 });
             }
 
-            return (0.6f * Ky * kc * Kvl * diametrWire * Wp * (float)Math.Sin(angleSun)) / 100;
+            return (Const.EConsumption * Ky * kc * Kvl * diametrWire * Wp * (float)Math.Sin(angleSun)) / 100;
         }
 
         /// <summary>
@@ -179,7 +179,7 @@ namespace SYVIRO.Calculate.CalculatePart.WeatherCriterions
         /// <param name="dWire">Диаметр провода</param>
         public float Rv(float alfaT, float tWire, float tAir, float dWire, CalcIntermediate inter = null)
         {
-            float S = 3.14159f * dWire;
+            float S = Const.Pi * dWire;
 
             if (inter != null)
             {

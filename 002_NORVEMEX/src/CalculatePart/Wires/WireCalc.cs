@@ -69,7 +69,7 @@ namespace SYVIRO.Calculate.CalculatePart.Wires
             var Br = wire.Br(tAir);
             var Km = API.Coeffs.Km(wire);
             var R20 = wire.Resistivity20 / 1000;
-            var S = 3.14159f * wire.DiameterWireEquivalent / 100;
+            var S = Const.Pi * wire.DiameterWireEquivalent / 100;
             var I = API.Currents.CalculateCurrentToWire(iWire, span.CountWire);
 
             var A = Km * Krp * I * R20;
@@ -183,11 +183,11 @@ namespace SYVIRO.Calculate.CalculatePart.Wires
             ///2) Интенсивность солнечной радиации (Вт/кв.м)
             float Wp = API.WeatherCriterions.Wp(orientationPowerLine, cond.TypeAirPolution);
             //% 3) Площадь теплоотдачи провода (на 1 м длины) Формула 9.54 
-            var S = 3.14159f * wire.DiameterWireEquivalent / 100;
+            var S = Const.Pi * wire.DiameterWireEquivalent / 100;
             //4) Мощность (Вт) потерь тепла с 1 м провода Формула 9.23
             var Pv = API.Alfas.AlfaT(tempWire, cond.AirTemperature, cond.WindSpeed, cond.WindDirection, wire.DiameterWire, wire.DiameterWireEquivalent) * S * (tempWire - cond.AirTemperature);
             //5) Мощность (Вт) нагрева провода солнечной радиацией Формула 9.57
-            var Pc = (0.6f * Kc_x * kc * wire.DiameterWire * Wp * (float)Math.Sin(angleSun)) / 100;
+            var Pc = (Const.EConsumption * Kc_x * kc * wire.DiameterWire * Wp * (float)Math.Sin(angleSun)) / 100;
             //6) Сопротивление 1 м провода (Ом) Формула 9.55
             var Ro = wire.Resistivity20 / 1000;
 
