@@ -175,12 +175,12 @@ namespace SYVIRO.Calculate
         }
         private static float DeltaNumerator(float ga, float lengthBigSpan, float sigm0, float lengthSpan, float deltHpr)
         {
-            return (float)MathExtension.MathExt.ArcCos(ga * lengthBigSpan / (2 * sigm0)) - (float)MathExtension.MathExt.ArcCos(ga * (2 * lengthSpan - lengthBigSpan) / (2 * sigm0)) -
+            return MathExtension.MathExt.ArcCos(ga * lengthBigSpan / (2 * sigm0)) - MathExtension.MathExt.ArcCos(ga * (2 * lengthSpan - lengthBigSpan) / (2 * sigm0)) -
                 deltHpr * ga / sigm0;
         }
         private static float DeltaLengthSpan(float ga, float lengthBigSpan, float sigm0, float lengthSpan, float deltHpr)
         {
-            return DeltaNumerator(ga, lengthBigSpan, sigm0, lengthSpan, deltHpr) / (ga / 2 / sigm0 * ((float)MathExtension.MathExt.ArcSin(ga * lengthBigSpan / 2 / sigm0) + (float)MathExtension.MathExt.ArcSin(ga * (2 * lengthSpan - lengthBigSpan) / 2 / sigm0)));
+            return DeltaNumerator(ga, lengthBigSpan, sigm0, lengthSpan, deltHpr) / (ga / 2 / sigm0 * (MathExtension.MathExt.ArcSin(ga * lengthBigSpan / 2 / sigm0) + MathExtension.MathExt.ArcSin(ga * (2 * lengthSpan - lengthBigSpan) / 2 / sigm0)));
         }
 
         internal static float TractionMax(float sigmMax, float squareWire)
@@ -616,12 +616,12 @@ namespace SYVIRO.Calculate
             internal static float Yx(float x, float ga1, float sigm)
             {
                 float sByBeg = Ybeg(ga1, sigm);
-                return sByBeg * (float)MathExtension.MathExt.ArcCos(x / sByBeg);
+                return sByBeg * MathExtension.MathExt.ArcCos(x / sByBeg);
             }
 
             internal static float Yx(float x, float y0)
             {
-                return y0 * (float)MathExtension.MathExt.ArcCos(x / y0);
+                return y0 * MathExtension.MathExt.ArcCos(x / y0);
             }
 
             internal static float Ybeg(float ga1, float sigm)
@@ -675,7 +675,7 @@ namespace SYVIRO.Calculate
 
             internal static float yEarthToX(IEnumerable<IRelief> reliefs, float x, float sagSmall, float sagBig, float lengthSmallSpan, float lengthBigSpan, float ga, float sigm0, float heightSupport1, float heightSupport2)
             {
-                return Ybeg(ga, sigm0) * (float)MathExtension.MathExt.ArcCos(x * ga / sigm0) - yEarth(reliefs, x, sagSmall, sagBig, lengthSmallSpan, lengthBigSpan, ga, sigm0, heightSupport1, heightSupport2);
+                return Ybeg(ga, sigm0) * MathExtension.MathExt.ArcCos(x * ga / sigm0) - yEarth(reliefs, x, sagSmall, sagBig, lengthSmallSpan, lengthBigSpan, ga, sigm0, heightSupport1, heightSupport2);
             }
 
             internal static float yEarthToMiddle(IEnumerable<IRelief> reliefs, float altitude1, float altitude2, float lengthSpan)
@@ -754,14 +754,14 @@ namespace SYVIRO.Calculate
             {
                 float coeffE = Coeffs.CoeffEWire(wire);
                 float coeffB = Coeffs.CoeffIncrementLengthWire(wire);
-                return (float)MathExtension.MathExt.ArcSin(ga * lengthSpanSmall / 2 / sigm0) +
-                    (float)MathExtension.MathExt.ArcSin(ga * (2 * lengthSpan - lengthSpanSmall) / 2 / sigm0) -
+                return MathExtension.MathExt.ArcSin(ga * lengthSpanSmall / 2 / sigm0) +
+                    MathExtension.MathExt.ArcSin(ga * (2 * lengthSpan - lengthSpanSmall) / 2 / sigm0) -
                     (1 + coeffB * (tWire - tWireCalc)) * (ga * c / sigm0 + ga * c / coeffE - sigmR0 * ga * c / coeffE / sigm0);
             }
 
             private static float F2(float sigm0, float lengthSpanSmall, float ga, float lengthSpan, float deltaHWire)
             {
-                return (float)MathExtension.MathExt.ArcCos(ga * lengthSpanSmall / 2 / sigm0) - (float)MathExtension.MathExt.ArcCos(ga * (2 * lengthSpan - lengthSpanSmall) / 2 / sigm0) -
+                return MathExtension.MathExt.ArcCos(ga * lengthSpanSmall / 2 / sigm0) - MathExtension.MathExt.ArcCos(ga * (2 * lengthSpan - lengthSpanSmall) / 2 / sigm0) -
                        ga * deltaHWire / sigm0;
             }
 
@@ -769,29 +769,29 @@ namespace SYVIRO.Calculate
             {
                 float E_t = Coeffs.CoeffEWire(wire);
                 float b_wTemp = Coeffs.CoeffIncrementLengthWire(wire);
-                return -ga * lengthSpanSmall / 2 / sigm0 / sigm0 * (float)MathExtension.MathExt.ArcCos(ga * lengthSpanSmall / 2 / sigm0) -
-                    ga * (2 * lengthSpan - lengthSpanSmall) / 2 / sigm0 / sigm0 * (float)MathExtension.MathExt.ArcCos(ga * (2 * lengthSpan - lengthSpanSmall) / 2 / sigm0) -
+                return -ga * lengthSpanSmall / 2 / sigm0 / sigm0 * MathExtension.MathExt.ArcCos(ga * lengthSpanSmall / 2 / sigm0) -
+                    ga * (2 * lengthSpan - lengthSpanSmall) / 2 / sigm0 / sigm0 * MathExtension.MathExt.ArcCos(ga * (2 * lengthSpan - lengthSpanSmall) / 2 / sigm0) -
 
                     (1 + b_wTemp * (tWire - tWireCalc)) * (sigmR0 * ga * c / E_t / sigm0 / sigm0 - ga * c / sigm0 / sigm0);
             }
 
             private static float df1dsi(float sigm0, float lengthSpanSmall, float ga, float deltaHWire, float lengthSpan)
             {
-                return ga * lengthSpanSmall / 2 / sigm0 / sigm0 * (float)MathExtension.MathExt.ArcSin(ga * lengthSpanSmall / 2 / sigm0) +
-                    ga * (2 * lengthSpan - lengthSpanSmall) / 2 / sigm0 / sigm0 * (float)MathExtension.MathExt.ArcSin(ga * (2 * lengthSpan - lengthSpanSmall) / 2 / sigm0) +
+                return ga * lengthSpanSmall / 2 / sigm0 / sigm0 * MathExtension.MathExt.ArcSin(ga * lengthSpanSmall / 2 / sigm0) +
+                    ga * (2 * lengthSpan - lengthSpanSmall) / 2 / sigm0 / sigm0 * MathExtension.MathExt.ArcSin(ga * (2 * lengthSpan - lengthSpanSmall) / 2 / sigm0) +
                     ga * deltaHWire / sigm0 / sigm0;
             }
 
             private static float df2dsi(float sigm0, float lengthSpanSmall, float lengthSpan, float ga, float deltaHWire)
             {
-                return ga * lengthSpanSmall / 2 / sigm0 / sigm0 * (float)MathExtension.MathExt.ArcSin(ga * lengthSpanSmall / 2 / sigm0) +
-                    ga * (2 * lengthSpan - lengthSpanSmall) / 2 / sigm0 / sigm0 * (float)MathExtension.MathExt.ArcSin(ga * (2 * lengthSpan - lengthSpanSmall) / 2 / sigm0) +
+                return ga * lengthSpanSmall / 2 / sigm0 / sigm0 * MathExtension.MathExt.ArcSin(ga * lengthSpanSmall / 2 / sigm0) +
+                    ga * (2 * lengthSpan - lengthSpanSmall) / 2 / sigm0 / sigm0 * MathExtension.MathExt.ArcSin(ga * (2 * lengthSpan - lengthSpanSmall) / 2 / sigm0) +
                     ga * deltaHWire / sigm0 / sigm0;
             }
             
             private static float df2dL1(float sigm0, float lengthSpanSmall, float ga, float lengthSpan)
             {
-                return ga / 2 / sigm0 * ((float)MathExtension.MathExt.ArcSin(ga * lengthSpanSmall / 2 / sigm0) + (float)MathExtension.MathExt.ArcSin(ga * (2 * lengthSpan - lengthSpanSmall) / 2 / sigm0));
+                return ga / 2 / sigm0 * (MathExtension.MathExt.ArcSin(ga * lengthSpanSmall / 2 / sigm0) + MathExtension.MathExt.ArcSin(ga * (2 * lengthSpan - lengthSpanSmall) / 2 / sigm0));
             }
 
             private static float CoeffA(float sigmTemp, float lengthSpan, float ga, IWire wire, float tWire, float tWireCalc, float sigmR0, float gaMass)
@@ -804,7 +804,7 @@ namespace SYVIRO.Calculate
 
             private static float CoeffC(float sigmR0, float ga, float lengthSpanSmall, float lengthSpanBig)
             {
-                return (sigmR0 / ga * ((float)MathExtension.MathExt.ArcSin(ga * lengthSpanSmall / (2 * sigmR0)) + (float)MathExtension.MathExt.ArcSin(ga * lengthSpanBig / (2 * sigmR0))));
+                return (sigmR0 / ga * (MathExtension.MathExt.ArcSin(ga * lengthSpanSmall / (2 * sigmR0)) + MathExtension.MathExt.ArcSin(ga * lengthSpanBig / (2 * sigmR0))));
             }
             
 
@@ -928,7 +928,7 @@ namespace SYVIRO.Calculate
                 {
                     maxSag = Sags.MaxSagByX(x, lengthSmallSpan, lengthSpan, sagSmall, sagBig, ga, sigm0);
                 }
-                float dl = (float)lengthSpan / 100;
+                float dl = lengthSpan / 100;
                 
                 float xBegin = -lengthBigSpan / 2;
 

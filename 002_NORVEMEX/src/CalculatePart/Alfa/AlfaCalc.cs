@@ -224,7 +224,7 @@ namespace SYVIRO.Calculate.CalculatePart.Alfa
                 });
             }
 
-            var tCoeef = 3.4020002f * ((float)t14 - (float)t24) / (tWire - tAir);
+            var tCoeef = 3.4020002f * (t14 - t24) / (tWire - tAir);
 
             return tCoeef;
         }

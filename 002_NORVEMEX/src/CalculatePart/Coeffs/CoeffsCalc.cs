@@ -108,7 +108,7 @@ namespace SYVIRO.Calculate.CalculatePart.Coeffs
             }
             else
             {
-                Ewire = (Const.E.Est + wire.SquareAluminiumRated / wire.SquareSteelRated * Const.E.Eal) / (1 + (float)(wire.SquareAluminiumRated / wire.SquareSteelRated));
+                Ewire = (Const.E.Est + wire.SquareAluminiumRated / wire.SquareSteelRated * Const.E.Eal) / (1 + wire.SquareAluminiumRated / wire.SquareSteelRated);
             }
 
             return Ewire;
@@ -126,7 +126,7 @@ namespace SYVIRO.Calculate.CalculatePart.Coeffs
             var alfaAl = 0.000023f;
             var alfaSt = 0.000012f;
             var alfaAlSt = 0.000017f;
-            var Alfa = (float)0.0f;
+            var Alfa = 0.0f;
             if (wire.TypeWire == ETypeWire.Aluminium)
             {
                 Alfa = alfaAl;

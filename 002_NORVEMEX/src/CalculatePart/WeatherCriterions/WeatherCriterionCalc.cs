@@ -77,7 +77,7 @@ namespace SYVIRO.Calculate.CalculatePart.WeatherCriterions
             
             var Hc = 113.5f - geogrLatitude;
             // 2) Активный угол наклона солнечных лучей относительно линии Формула 2.29 Монография с.8
-            var orientationPowerLine = (float)(180f - orientation);
+            var orientationPowerLine = 180f - orientation;
             var angleSun = Math.Acos(Math.Cos(Hc * Math.PI / 180) * Math.Cos(orientationPowerLine * Math.PI / 180));
 
            // 3) Интенсивность солнечной радиации (Вт/кв.м)
