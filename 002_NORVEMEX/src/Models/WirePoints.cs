@@ -21,7 +21,6 @@ namespace SYVIRO.Calculate.Models
         public WirePoints()
         {
             DistancesOfBarrier = new Dictionary<Guid, float>();
-            var arr = new List<Internal.PointF>();
         }
     }
 }
