@@ -92,23 +92,23 @@ namespace SYVIRO.Calculate.CalculatePart.Coeffs
             var Ewire = 0.0f;
             if (wire.TypeWire == ETypeWire.Aluminium)
             {
-                Ewire = 6300;
+                Ewire = Const.E.Eal;
             }
             else if (ETypeWire.Steel == wire.TypeWire)
             {
-                Ewire = 20000;
+                Ewire = Const.E.Est;
             }
             else if (ETypeWire.Copper == wire.TypeWire)
             {
-                Ewire = 13000;
+                Ewire = Const.E.Em;
             }
             else if (ETypeWire.AluminiumSteel == wire.TypeWire)
             {
-                Ewire = 8450;
+                Ewire = Const.E.Ealst;
             }
             else
             {
-                Ewire = (20000 + wire.SquareAluminiumRated / wire.SquareSteelRated * 6300) / (1 + (float)(wire.SquareAluminiumRated / wire.SquareSteelRated));
+                Ewire = (Const.E.Est + wire.SquareAluminiumRated / wire.SquareSteelRated * Const.E.Eal) / (1 + wire.SquareAluminiumRated / wire.SquareSteelRated);
             }
 
             return Ewire;
@@ -126,7 +126,7 @@ namespace SYVIRO.Calculate.CalculatePart.Coeffs
             var alfaAl = 0.000023f;
             var alfaSt = 0.000012f;
             var alfaAlSt = 0.000017f;
-            var Alfa = (float)0.0f;
+            var Alfa = 0.0f;
             if (wire.TypeWire == ETypeWire.Aluminium)
             {
                 Alfa = alfaAl;
@@ -142,9 +142,9 @@ namespace SYVIRO.Calculate.CalculatePart.Coeffs
             else
             {
                 Alfa =
-                (alfaSt * 20000 + wire.SquareAluminiumRated / wire.SquareSteelRated * alfaAl * 6300)
+                (alfaSt * Const.E.Est + wire.SquareAluminiumRated / wire.SquareSteelRated * alfaAl * Const.E.Eal)
                 /
-                (20000 + wire.SquareAluminiumRated / wire.SquareSteelRated * 6300);
+                (Const.E.Est + wire.SquareAluminiumRated / wire.SquareSteelRated * Const.E.Eal);
             }
             return Alfa;
         }
@@ -229,20 +229,20 @@ namespace SYVIRO.Calculate.CalculatePart.Coeffs
         #region Cud
         public float Cud(ETypeWire typeWire)
         {
-            float Bc = 0;
+            float Cud = 0;
             if (typeWire == ETypeWire.Aluminium)
             {
-                Bc = 886;
+                Cud = Const.Cm.Cal;
             }
             else if (typeWire == ETypeWire.Copper)
             {
-                Bc = 384;
+                Cud = 384;
             }
             else if (typeWire == ETypeWire.Steel)
             {
-                Bc = 437;
+                Cud = Const.Cm.Cst;
             }
-            return Bc;
+            return Cud;
         }
         #endregion
 

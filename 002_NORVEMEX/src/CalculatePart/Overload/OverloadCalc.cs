@@ -1,10 +1,9 @@
 using SYVIRO.Calculate.CalculatePart;
-using SYVIRO.Calculate.CalculatePart.Overload;
 using SYVIRO.Calculate.Contract;
 using SYVIRO.Calculate.Enums;
 using System;
 
-namespace BrataVo.CalculatePart.Overload
+namespace SYVIRO.Calculate.CalculatePart.Overload
 {
     class OverloadCalc : IOverloadCalc
     {
@@ -29,13 +28,13 @@ namespace BrataVo.CalculatePart.Overload
 		{
 			if (wire.TypeWire == ETypeWire.AluminiumSteel)
 			{
-				float luminiumC =
+				float aluminiumC =
 					API.Coeffs.Cud(ETypeWire.Aluminum) *
 					(1.0f + API.Coeffs.Bc(ETypeWire.Aluminum) * tWire);
-				float teelC =
+				float steelC =
 					API.Coeffs.Cud(ETypeWire.Steel) *
 					(1.0f + API.Coeffs.Bc(ETypeWire.Steel) * tWire);
-				return luminiumC * wire.SpecificMassAluminium / 1000 + teelC * wire.SpecificMassSteel / 1000;
+				return aluminiumC * wire.SpecificMassAluminium / 1000 + steelC * wire.SpecificMassSteel / 1000;
 			}
 			return API.Coeffs.Cud(wire.TypeWire) * (1.0f + API.Coeffs.Bc(wire.TypeWire) * tWire);
 		}
@@ -84,7 +83,7 @@ namespace BrataVo.CalculatePart.Overload
 			float highest_altitude = span.Altitude1 > span.Altitude2 ? span.Altitude1 : span.Altitude2;
 			float rc = API.WeatherCriterions.Rc(highest_altitude, span.Wire.DiameterWire, span.GeographicLatitude,
 				 span.OrientationSpan, condition.TypeAirPolution, condition.DateCreate.Month);  //  розрахунок тепловтрат
-			float F = 3.14159f * span.Wire.DiameterWireEquivalent / 100; // периметр по окружности
+			float F = Const.Pi * span.Wire.DiameterWireEquivalent / 100; // периметр по окружности
 																	   // расчет установившейся температуры
 			for (timeInProccess = 0, step = 1.0f; timeInProccess < timeWire;)
 			{

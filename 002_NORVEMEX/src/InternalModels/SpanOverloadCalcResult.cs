@@ -1,7 +1,0 @@
-namespace BrataVo.Models.ApiModels
-{
-    public class SpanOverloadCalcResult
-    {
-		public float OverloadCurrent { get; set; }
-	}
-}

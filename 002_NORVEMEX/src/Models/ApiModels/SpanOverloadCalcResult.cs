@@ -1,0 +1,7 @@
+namespace SYVIRO.Calculate.Models.ApiModels
+{
+    public class SpanOverloadCalcResult
+    {
+		public float OverloadCurrent { get; set; }
+	}
+}
