@@ -209,19 +209,19 @@ namespace SYVIRO.Controllers
                     defCond = false;
                 }
 
-                var _pointsWire = api.GetWirePoints(span, airT, cur, defCond);    
+                var pointsWire = api.GetWirePoints(span, airT, cur, defCond);    
                 logger.SaveSteps();
                 return Success(new
                 {
-                    points = _pointsWire.Points,
-                    midPointTeoreticWire = _pointsWire.MidPointTeoreticWire,
-                    midPointWire = _pointsWire.MidPointWire,
-                    midEarthPoint = _pointsWire.MidEarthPoint,
-                    lengthToEarth = _pointsWire.LengthToEarth,
-                    minPointWire = _pointsWire.MinPointWire,
-                    minPointEarth = _pointsWire.MinPointEarth,
-                    minLengthToEarth = _pointsWire.MinLengthToEarth,
-                    barriers = _pointsWire.DistancesOfBarrier
+                    points = pointsWire.Points,
+                    midPointTeoreticWire = pointsWire.MidPointTeoreticWire,
+                    midPointWire = pointsWire.MidPointWire,
+                    midEarthPoint = pointsWire.MidEarthPoint,
+                    lengthToEarth = pointsWire.LengthToEarth,
+                    minPointWire = pointsWire.MinPointWire,
+                    minPointEarth = pointsWire.MinPointEarth,
+                    minLengthToEarth = pointsWire.MinLengthToEarth,
+                    barriers = pointsWire.DistancesOfBarrier
                 });
             }
             catch (SYVIRO.Calculate.Exceptions.InvalidModelCalculationException ex)
@@ -661,12 +661,12 @@ namespace SYVIRO.Controllers
                 logger.Level = ELogLevel.Prog_Test;
                 var api = new CalculateApiN<LoggerCalculateHelper<MVLContext>>(logger);
                 List<IWire> wires = new List<IWire>();
-                var _filteredWires = _db.Wires.AsEnumerable();
+                var filteredWires = _db.Wires.AsEnumerable();
                 if (wireId.HasValue)
                 {
-                    _filteredWires = _filteredWires.Where(x => x.Id == wireId);
+                    filteredWires = filteredWires.Where(x => x.Id == wireId);
                 }
-                foreach (var w in _filteredWires) {
+                foreach (var w in filteredWires) {
                     wires.Add(new Models.ContractModels.WireContract(w));
                 }
                 var calcRes = api.CalculateWireDtn(wires);
@@ -1300,7 +1300,7 @@ namespace SYVIRO.Controllers
         }
 
         private SYVIRO.Models.CalcViewModels.SpanCalcView GetResultSpanModel(ICalcSpan span, ISpan baseSpan,
-                IEnumerable<SYVIRO.Models.TypeAirPolution> _typesAirPolution = null)
+                IEnumerable<SYVIRO.Models.TypeAirPolution> typesAirPolution = null)
         {
             var viewRes = new SYVIRO.Models.CalcViewModels.SpanCalcView(span, baseSpan);
             
@@ -1324,13 +1324,13 @@ namespace SYVIRO.Controllers
                     polutionId = GuideHelper.TypeAir.NotInclude;
                     break;
             }
-            if (_typesAirPolution == null)
+            if (typesAirPolution == null)
             {
                 typeAir = _db.TypeAirPolutions.AsNoTracking().FirstOrDefault(x => x.Id == polutionId);
             }
             else
             {
-                typeAir = _typesAirPolution.FirstOrDefault(x => x.Id == polutionId);
+                typeAir = typesAirPolution.FirstOrDefault(x => x.Id == polutionId);
             }
             viewRes.TypeAirPolutionName = typeAir == null ? "" : typeAir.Name;
             return viewRes;
@@ -1361,13 +1361,13 @@ namespace SYVIRO.Controllers
                 {
                     isName = true;
                 }
-                var censor = resEquips.FirstOrDefault(x => x.Current == t.Current
+                var sameEquipment = resEquips.FirstOrDefault(x => x.Current == t.Current
                     && x.CurrentLoadLong.All(c => t.CurrentLoadLong.Any(tc => tc.TheCurrent == c.TheCurrent))
                     && x.CurrentLoadMaximum.All(c => t.CurrentLoadMaximum.Any(tc => tc.TheCurrent == c.TheCurrent))
                     && x.TypeTerminal == t.TypeTerminal
                     && x.Position == t.Position
                     && (isName ? x.Name == t.Name : true));
-                if (censor == null)
+                if (sameEquipment == null)
                 {
                     resEquips.Add(new TerminalEquipmentContract
                     {
@@ -1387,14 +1387,13 @@ namespace SYVIRO.Controllers
                 }
                 else
                 {
-                    censor.Count++;
+                    sameEquipment.Count++;
                 }
             }
             line.Terminals = resEquips.ToList();
             var modelCalcRes = api.CalculateTerminalEquipment(line);
-            var tmpCalcRes = modelCalcRes;
             
-            additionName = additionName.Trim().Remove(additionName.Length - 2) + " на " + (position == 0 ? tmpCalcRes.From : tmpCalcRes.To) + ")";
+            additionName = additionName.Trim().Remove(additionName.Length - 2) + " на " + (position == 0 ? modelCalcRes.From : modelCalcRes.To) + ")";
             var modelView = new SYVIRO.Models.CalcViewModels.TerminalCalcView()
             {
                 AdditionName = additionName,
@@ -1403,7 +1402,7 @@ namespace SYVIRO.Controllers
                 From = model.NameFrom,
                 To = model.NameTo,
                 TableRowsCount = GetCountRows(resEquips),
-                Rows = tmpCalcRes.Terminals
+                Rows = modelCalcRes.Terminals
             };
             resTerms.Add(modelView);
             return modelView;
@@ -1432,9 +1431,8 @@ namespace SYVIRO.Controllers
             var termsNames = Enum.GetValues(typeof(ETypeTerminal)).Cast<ETypeTerminal>().Distinct();
             var temperatures = Enum.GetValues(typeof(ETemperatureTerminal)).Cast<ETemperatureTerminal>().Distinct();
             var current = Enum.GetValues(typeof(ETypeTerminalCurrent)).Cast<ETypeTerminalCurrent>().Distinct();
-            foreach (var t in termsNames)
+            foreach (var termType in termsNames)
             {
-                var termType = (ETypeTerminal)t;
                 if (termType != ETypeTerminal.Cable && termType != ETypeTerminal.Beam)
                 {
                     bool isName = false;
@@ -1448,7 +1446,7 @@ namespace SYVIRO.Controllers
                         {
                             for (byte pos = 0; pos < 2; pos++)
                             {
-                                var groups = terms.Where(x => x.Type == termType && x.TypeCurrent == (ETypeTerminalCurrent)curType && x.Temperature == (ETemperatureTerminal)temp && x.Position == pos).GroupBy(g => isName ? "" : "");
+                                var groups = terms.Where(x => x.Type == termType && x.TypeCurrent == curType && x.Temperature == temp && x.Position == pos).GroupBy(g => isName ? "" : "");
                                 foreach (var group in groups)
                                 {
                                     if (group.Count() >= 1)
@@ -1520,11 +1518,11 @@ namespace SYVIRO.Controllers
                                         {
                                             Position = pos,
                                             Name = isName ? nameRes : "",
-                                            Type = (ETypeTerminal)termType,
+                                            Type = termType,
                                             Group = 1,
-                                            Temperature = (ETemperatureTerminal)temp,
+                                            Temperature = temp,
                                             Count = countRes,
-                                            TypeCurrent = (ETypeTerminalCurrent)curType,
+                                            TypeCurrent = curType,
                                             SpanName = tFrist.SpanName,
                                             Current = finalRes
                                         });
@@ -1548,9 +1546,8 @@ namespace SYVIRO.Controllers
             int countBusTire = 0;
             int countRest1 = 0;
             int countRest2 = 0;
-            foreach (var t in tableTypes)
+            foreach (var typeTerm in tableTypes)
             {
-                var typeTerm = (ETypeTerminal)t;
                 var powers = terminals.Where(x => x.TypeTerminal == typeTerm);
                 var powerGroup = powers.GroupBy(x => x.Position).Select(x => new { Name = x.Key, List = x.ToList() });
 
@@ -1589,9 +1586,8 @@ namespace SYVIRO.Controllers
             int countBusTire = 0;
             int countRest1 = 0;
             int countRest2 = 0;
-            foreach (var t in tableTypes)
+            foreach (var typeTerm in tableTypes)
             {
-                var typeTerm = (ETypeTerminal)t;
                 var powers = rows.Where(x => x.Type == typeTerm && x.Temperature == ETemperatureTerminal.Norma && x.TypeCurrent == ETypeTerminalCurrent.Max);
                 var powerGroup = powers.GroupBy(x => x.Position).Select(x => new { Name = x.Key, List = x.ToList() });
 
@@ -1637,14 +1633,14 @@ namespace SYVIRO.Controllers
                 {
                     isName = true;
                 }
-                var censor = resEquips.FirstOrDefault(x => x.Current == t.Current 
+                var sameEquipment = resEquips.FirstOrDefault(x => x.Current == t.Current 
                     && x.CurrentLoadLong.All(c => t.CurrentLoadLong.Any(tc => tc.TheCurrent == c.TheCurrent))
                     && x.CurrentLoadMaximum.All(c => t.CurrentLoadMaximum.Any(tc => tc.TheCurrent == c.TheCurrent))
                     && x.TypeTerminal == t.TypeTerminal
                     && x.Position == t.Position
                     && x.Group == t.Group
                     && (isName ? x.Name == t.Name : true));
-                if (censor == null)
+                if (sameEquipment == null)
                 {
                     resEquips.Add(new TerminalEquipmentContract
                     {
@@ -1664,7 +1660,7 @@ namespace SYVIRO.Controllers
                 }
                 else
                 {
-                    censor.Count += t.Count;
+                    sameEquipment.Count += t.Count;
                 }
             }
             line.Terminals = resEquips.ToList();

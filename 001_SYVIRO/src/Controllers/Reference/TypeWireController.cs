@@ -219,12 +219,12 @@ namespace SYVIRO.Controllers
                 }
                 else
                 {
-                    var _editObj = _db.TypeWires.FirstOrDefault(x => x.Id == obj.Id);
-                    if (_editObj.IsNotNull())
+                    var editObj = _db.TypeWires.FirstOrDefault(x => x.Id == obj.Id);
+                    if (editObj.IsNotNull())
                     {
-                        _editObj.IsDel = obj.IsDel;
-                        _editObj.Name = obj.Name;
-                        _editObj.Brand = obj.Brand;
+                        editObj.IsDel = obj.IsDel;
+                        editObj.Name = obj.Name;
+                        editObj.Brand = obj.Brand;
                     }
                 }
 
