@@ -184,7 +184,7 @@ namespace SYVIRO.Data.Import
 										var point = m.PointBuildingSpans.FirstOrDefault();
 										point.Id = Guid.NewGuid();
 										point.MeteringConditionsId = metering.IsNull() ? m.Id : metering.Id;
-										point.Distance = (float)Math.Round((float)(span.LengthSpan / 2), 2);
+										point.Distance = (float)Math.Round(span.LengthSpan / 2, 2);
 									}
 									else
 									{

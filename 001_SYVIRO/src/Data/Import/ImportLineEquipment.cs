@@ -47,7 +47,7 @@ namespace SYVIRO.Data.Import
                         var countDuplicate = 0;
 
                         var watchLine = context.Lines.AsNoTracking().Include(x => x.Dcs);
-                        var equqpments = context.ElementTerminalEquipment.Where(x => x.TypeTerminalEquipmentId == typeEquipmentId).ToList();
+                        var lineEquipments = context.ElementTerminalEquipment.Where(x => x.TypeTerminalEquipmentId == typeEquipmentId).ToList();
 
                         var num = 2;
                         foreach (var item in equipments)
@@ -81,7 +81,7 @@ namespace SYVIRO.Data.Import
                             var psName = item["StationName"].GetClearText(); // Наименование подстанции (StationName)
                             var lineName = item["LineName"].GetClearText(); // Наименование линии (LineName)
                             var codeWorkplaceEquipment = item["CodeWorkplace"].GetClearText(); // Код технического места оборудования (CodeWorkplace)
-                            var voltaqeLine = item["ULine"].GetClearText(); // Класс напряжения линии (ULine)
+                            var voltageLine = item["ULine"].GetClearText(); // Класс напряжения линии (ULine)
 
                             if (strCurrent.IsNull() || strTension.IsNull()
                                 || strCurrent.ToUpper() == "НЕТ ДАННЫХ".ToUpper() || strTension.ToUpper() == "НЕТ ДАННЫХ".ToUpper())
@@ -160,7 +160,7 @@ namespace SYVIRO.Data.Import
                             }
 
                             
-                            var lineVoltage = ImportVoltageClass(voltaqeLine, isImportVoltage, updateToken, context);
+                            var lineVoltage = ImportVoltageClass(voltageLine, isImportVoltage, updateToken, context);
                             var linesByName = watchLine.Where(x => (x.NameFrom.ToUpper() == psName.ToUpper() || x.NameTo.ToUpper() == psName.ToUpper())
                                 && (x.Name.ToUpper() == lineName.ToUpper() || x.UniqueLineID.ToUpper() == lineName.ToUpper()));
                             if (lineVoltage.IsNotNull())
@@ -203,7 +203,7 @@ namespace SYVIRO.Data.Import
 
 
                             #region Оборудование
-                            if (codeWorkplaceEquipment.IsNotEmpty() && equqpments.Any(x => x.CodeWorkplace?.ToUpper() == codeWorkplaceEquipment.ToUpper() && x.LineId != lineInf.Id)) // обнаружен дубликат кода технического места
+                            if (codeWorkplaceEquipment.IsNotEmpty() && lineEquipments.Any(x => x.CodeWorkplace?.ToUpper() == codeWorkplaceEquipment.ToUpper() && x.LineId != lineInf.Id)) // обнаружен дубликат кода технического места
                             {
                                 Logger.AddLogImportAsync("Ошибка, при импорте КО для ПС " + lineName + "обнаружен дубликат кода места технического оборудования " + codeWorkplaceEquipment, ETypeImport.ApplyFile, EResultImport.Error, updateToken);
                                 tProgress?.MessageLog.AddLog(0, "Дубликат кода технического места " + codeWorkplaceEquipment + " для ПС " + lineName + ", строка " + num + ";");
@@ -211,7 +211,7 @@ namespace SYVIRO.Data.Import
                                 continue;
                             }
                             equipm.CodeWorkplace = codeWorkplaceEquipment;
-                            var tEquipment = equqpments.FirstOrDefault(x => (equipm.CodeWorkplace.IsEmpty() || x.CodeWorkplace?.ToUpper() == equipm.CodeWorkplace.ToUpper())
+                            var tEquipment = lineEquipments.FirstOrDefault(x => (equipm.CodeWorkplace.IsEmpty() || x.CodeWorkplace?.ToUpper() == equipm.CodeWorkplace.ToUpper())
                             && x.TypeTerminalEquipmentId == typeEquipmentId && x.Position == equipm.Position && x.LineId == lineInf.Id);
 
                             
@@ -224,12 +224,12 @@ namespace SYVIRO.Data.Import
                                 {
                                     equipm.Id = tEquipment.Id;
 
-                                    equqpments.Remove(tEquipment);
+                                    lineEquipments.Remove(tEquipment);
                                     tEquipment.TerminalEquipmentId = equipm.TerminalEquipmentId;
                                     tEquipment.WireId = equipm.WireId;
                                     tEquipment.LineId = equipm.LineId;
                                     tEquipment.Count = equipm.Count;
-                                    equqpments.Add(tEquipment);
+                                    lineEquipments.Add(tEquipment);
                                     countUpdate++;
                                     Logger.AddLogImportAsync("Концевое оборудование линии успешно обновлено " + equipm.CodeWorkplace, ETypeImport.ApplyFile, EResultImport.Success, updateToken);
 
@@ -243,7 +243,7 @@ namespace SYVIRO.Data.Import
 
                             if (tEquipment.IsNull())
                             {
-                                equqpments.Add(equipm);
+                                lineEquipments.Add(equipm);
                                 equipm.Id = Guid.NewGuid();
                                 context.ElementTerminalEquipment.Add(equipm);
                                 Logger.AddLogImportAsync("Концевое оборудование линии успешно добавлено " + equipm.CodeWorkplace, ETypeImport.ApplyFile, EResultImport.Success, updateToken);

@@ -269,10 +269,10 @@ namespace SYVIRO.Data.Import
                             progress.Report(tProgress);
                         }
 
-                        var db1 = db.HistoryImports.FirstOrDefault(x => x.UpdateToken == updateToken);
-                        if (db1 != null)
+                        var importHistory = db.HistoryImports.FirstOrDefault(x => x.UpdateToken == updateToken);
+                        if (importHistory != null)
                         {
-                            db1.Result = countError > 0 ? EResultImport.Импорт_с_ошибкой : EResultImport.Успешно;
+                            importHistory.Result = countError > 0 ? EResultImport.Импорт_с_ошибкой : EResultImport.Успешно;
                         }
 
                         db.SaveChanges();                        
@@ -296,11 +296,11 @@ namespace SYVIRO.Data.Import
 
                     using (MVLContext ctx = new MVLContext())
                     {
-                        var db = ctx.HistoryImports.FirstOrDefault(x => x.UpdateToken == updateToken);
+                        var importHistory = ctx.HistoryImports.FirstOrDefault(x => x.UpdateToken == updateToken);
 
-                        if(db != null)
+                        if(importHistory != null)
                         {
-                            db.Result = EResultImport.Ошибка;
+                            importHistory.Result = EResultImport.Ошибка;
                         }
 
                         ctx.SaveChanges();
