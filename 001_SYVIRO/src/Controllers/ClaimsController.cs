@@ -251,13 +251,13 @@ namespace SYVIRO.Controllers
                 }
                 _db.SaveChanges();
 
-                var claim1 = _db.Claims
+                var claimForEmail = _db.Claims
                             .Include(x => x.ClaimStatus)
                             .Include(x => x.ClaimCategory)
                             .Include(x => x.User)
                             .FirstOrDefault(x => x.Id == obj.Id);
-                if (claim1 != null)
-                    SendEmail(claim1, eaAction);
+                if (claimForEmail != null)
+                    SendEmail(claimForEmail, eaAction);
 
                 return Success(obj.Id);
             }
@@ -276,7 +276,7 @@ namespace SYVIRO.Controllers
                 {
                     if (!claim.UserId.Equals(GetCurrentUser().Id) && !User.IsInRole(ERoles.Admin.GetDescription()))
                         return Error("Вы не можете удалить данную заявку");
-                    var claim1 = _db.Claims
+                    var claimForEmail = _db.Claims
                                 .Include(x => x.ClaimStatus)
                                 .Include(x => x.ClaimCategory)
                                 .Include(x => x.User)
@@ -284,8 +284,8 @@ namespace SYVIRO.Controllers
                                 .FirstOrDefault(x => x.Id == id);
                     _db.Claims.Remove(claim);
                     _db.SaveChanges();
-                    if (claim1 != null)
-                        SendEmail(claim1, EmailAction.eaDelete);
+                    if (claimForEmail != null)
+                        SendEmail(claimForEmail, EmailAction.eaDelete);
                 }
                 return Success();
             }

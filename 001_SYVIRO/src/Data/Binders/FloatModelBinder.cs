@@ -33,10 +33,10 @@ namespace SYVIRO.Data.Binders
                 if (valueProviderResult != ValueProviderResult.None)
                 {
                     bindingContext.ModelState.SetModelValue(bindingContext.ModelName, valueProviderResult);
-                    string modelState = valueProviderResult.FirstValue.Replace(".", ",");
+                    string valueText = valueProviderResult.FirstValue.Replace(".", ",");
 
                     double result = 0;
-                    success = double.TryParse(modelState, out result);
+                    success = double.TryParse(valueText, out result);
                     if (success)
                         bindingContext.Result = ModelBindingResult.Success(Convert.ChangeType(result, _type));
                 }
